@@ -1,0 +1,6 @@
+public class LeaderboardData
+{
+    public string Id;
+    public string Tag;
+    public int Score;
+}

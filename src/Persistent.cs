@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Persistent<T>
+{
+    public T Value;
+
+    public Persistent(T _value)
+    {
+        this.Value = _value;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public static class Vector2Extension
+{
+    public static Vector2 FromString(string s)
+    {
+        s = s.Trim();
+        string[] arr = s.Split('.', ',', '|', ';');
+        return (arr.Length == 2 ? new Vector2(float.Parse(arr[0]), float.Parse(arr[1])) : Vector2.zero);
+    }
+}
