@@ -6,6 +6,7 @@ using System.IO;
 using System.ComponentModel;
 
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 
 public class DebugManager : MonoBehaviour {

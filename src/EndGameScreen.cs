@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.SceneManagement;
 
 public class EndGameScreen : BaseScreen

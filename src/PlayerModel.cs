@@ -19,6 +19,17 @@ using PlayerData = PlayerManager.PlayerData;
 /// </summary>
 public class PlayerModel : MonoBehaviour
 {
+    /// <summary>
+    /// Sprite indices for SetInPosition.
+    /// </summary>
+    public static class animationStates
+    {
+        /// <summary>
+        /// The held wind-up sprite that Animate(3,0,7) throws from.
+        /// </summary>
+        public const int Attack0 = 5;
+    }
+
     #region PUBLIC VARIABLES
 
     public GameObject HatAnchor;

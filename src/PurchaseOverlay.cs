@@ -1,7 +1,6 @@
 #define DEBUGMODE
 
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 //-----------------------------------------

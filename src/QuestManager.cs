@@ -206,7 +206,7 @@ public class QuestManager : MonoBehaviour
 		return quests;
 	}
 
-	public void TrackQuest(string qTag, int increment)
+	public void TrackQuest(string qTag, int increment = 1)
 	{
 		for (int i = 0; i < QUESTS_NUMBER; i++)
 		{

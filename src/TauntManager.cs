@@ -1,8 +1,6 @@
 using UnityEngine;
-using Distance;
 using System.Collections.Generic;
 using System.Xml;
-using UI;
 using UnityEngine.SocialPlatforms;
 
 using Name = Util.Id;

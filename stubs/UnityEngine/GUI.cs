@@ -1,0 +1,195 @@
+// Stand-in for Unity's immediate-mode GUI, which is the stand-in's renderer: each call records what
+// it draws (kind, rect after GUI.matrix, text, texture name) as "the screen" of the frame, and
+// GUI.Button / GUI.Toggle answer true when a fed click falls inside their rect.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum TextClipping { Overflow, Clip }
+
+    public class GUIContent
+    {
+        public string text = "";
+        public Texture image;
+        public string tooltip = "";
+        public static GUIContent none => new GUIContent("");
+        public GUIContent() { }
+        public GUIContent(string text) { this.text = text; }
+        public GUIContent(Texture image) { this.image = image; }
+        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
+        public GUIContent(GUIContent src) { text = src.text; image = src.image; tooltip = src.tooltip; }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor = Color.black;
+        public Texture2D background;
+    }
+
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int horizontal => left + right;
+        public int vertical => top + bottom;
+    }
+
+    public class GUIStyle
+    {
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public bool wordWrap, richText;
+        public TextClipping clipping;
+        public ImagePosition imagePosition;
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(),
+                             focused = new GUIStyleState(), onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState();
+        public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset(), overflow = new RectOffset();
+        public Vector2 contentOffset;
+        public float fixedWidth, fixedHeight;
+        public bool stretchWidth = true, stretchHeight;
+        public string name = "";
+
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other)
+        {
+            if (other == null) return;
+            font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
+            wordWrap = other.wordWrap; richText = other.richText; clipping = other.clipping; imagePosition = other.imagePosition;
+            normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active); focused = Copy(other.focused);
+            onNormal = Copy(other.onNormal); onHover = Copy(other.onHover); onActive = Copy(other.onActive);
+            padding = other.padding; margin = other.margin; border = other.border; overflow = other.overflow;
+            contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight; name = other.name;
+        }
+        static GUIStyleState Copy(GUIStyleState s) => new GUIStyleState { textColor = s.textColor, background = s.background };
+        public static GUIStyle none => new GUIStyle();
+        public static implicit operator GUIStyle(string name) => new GUIStyle { name = name };
+
+        /// <summary>Text size from a fixed advance of 0.55 em a character and 1.2 em a line.</summary>
+        public float lineHeight => Size * 1.2f;
+        int Size => fontSize > 0 ? fontSize : 14;
+        public Vector2 CalcSize(GUIContent content)
+        {
+            string[] lines = (content?.text ?? "").Split('\n');
+            float w = 0;
+            foreach (string l in lines) w = Mathf.Max(w, l.Length * Size * 0.55f);
+            if (content?.image != null) w += content.image.width;
+            return new Vector2(w + padding.horizontal, lines.Length * lineHeight + padding.vertical);
+        }
+        public float CalcHeight(GUIContent content, float width)
+        {
+            int lines = 0;
+            float perLine = Mathf.Max(1f, (width - padding.horizontal) / (Size * 0.55f));
+            foreach (string l in (content?.text ?? "").Split('\n')) lines += wordWrap ? Mathf.Max(1, Mathf.CeilToInt(l.Length / perLine)) : 1;
+            return lines * lineHeight + padding.vertical;
+        }
+    }
+
+    public class GUISkin : Object
+    {
+        public Font font;
+        public GUIStyle label = new GUIStyle(), button = new GUIStyle { alignment = TextAnchor.MiddleCenter },
+                        box = new GUIStyle { alignment = TextAnchor.UpperCenter }, toggle = new GUIStyle(), textField = new GUIStyle();
+    }
+
+    public static class GUI
+    {
+        internal static readonly List<ScreenItem> s_drawn = new List<ScreenItem>();
+        static List<ScreenItem> s_frame = new List<ScreenItem>();
+        static readonly Stack<Vector2> s_scroll = new Stack<Vector2>();
+        static Vector2? s_click;
+        static bool s_clickDown;
+
+        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+        public static int depth;
+        public static bool enabled = true, changed;
+        public static Matrix4x4 matrix = Matrix4x4.identity;
+        public static GUISkin skin = new GUISkin();
+
+        internal static void BeginFrame()
+        {
+            s_frame = new List<ScreenItem>();
+            s_scroll.Clear();
+            matrix = Matrix4x4.identity; color = Color.white; depth = 0; enabled = true;
+        }
+        internal static void EndFrame()
+        {
+            s_drawn.Clear(); s_drawn.AddRange(s_frame);
+            s_click = null;
+        }
+        internal static void Feed(Vector2 guiPoint, bool down) { s_click = guiPoint; s_clickDown = down; }
+
+        static Rect ToScreen(Rect r)
+        {
+            Vector2 off = s_scroll.Count > 0 ? s_scroll.Peek() : Vector2.zero;
+            Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x + off.x, r.y + off.y, 0));
+            Vector3 b = matrix.MultiplyPoint3x4(new Vector3(r.xMax + off.x, r.yMax + off.y, 0));
+            return Rect.MinMaxRect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y));
+        }
+        static Rect Record(string kind, Rect r, string text, Texture tex)
+        {
+            Rect s = ToScreen(r);
+            if (color.a > 0.01f) s_frame.Add(new ScreenItem { Kind = kind, Rect = s, Text = text, Texture = tex != null ? tex.name : null });
+            return s;
+        }
+        static bool Clicked(Rect screenRect) => enabled && s_click.HasValue && !s_clickDown && screenRect.Contains(s_click.Value);
+
+        public static void Label(Rect r, string text) => Record("label", r, text, null);
+        public static void Label(Rect r, string text, GUIStyle style) => Record("label", r, text, null);
+        public static void Label(Rect r, GUIContent content) => Record("label", r, content?.text, content?.image);
+        public static void Label(Rect r, GUIContent content, GUIStyle style) => Record("label", r, content?.text, content?.image);
+        public static void Label(Rect r, Texture image) => Record("label", r, null, image);
+        public static void Label(Rect r, Texture image, GUIStyle style) => Record("label", r, null, image);
+        public static void Box(Rect r, string text) => Record("box", r, text, null);
+        public static void Box(Rect r, string text, GUIStyle style) => Record("box", r, text, null);
+        public static void Box(Rect r, GUIContent content) => Record("box", r, content?.text, content?.image);
+        public static void Box(Rect r, GUIContent content, GUIStyle style) => Record("box", r, content?.text, content?.image);
+        public static void Box(Rect r, Texture image) => Record("box", r, null, image);
+        public static void Box(Rect r, Texture image, GUIStyle style) => Record("box", r, null, image);
+        public static bool Button(Rect r, string text) => Clicked(Record("button", r, text, null));
+        public static bool Button(Rect r, string text, GUIStyle style) => Clicked(Record("button", r, text, null));
+        public static bool Button(Rect r, GUIContent content) => Clicked(Record("button", r, content?.text, content?.image));
+        public static bool Button(Rect r, GUIContent content, GUIStyle style) => Clicked(Record("button", r, content?.text, content?.image));
+        public static bool Button(Rect r, Texture image) => Clicked(Record("button", r, null, image));
+        public static bool Button(Rect r, Texture image, GUIStyle style) => Clicked(Record("button", r, null, image));
+        public static bool Toggle(Rect r, bool value, string text) => Clicked(Record("toggle", r, text, null)) ? !value : value;
+        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) => Clicked(Record("toggle", r, text, null)) ? !value : value;
+        public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style) => Clicked(Record("toggle", r, content?.text, content?.image)) ? !value : value;
+        public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) => Clicked(Record("toggle", r, null, image)) ? !value : value;
+        public static void DrawTexture(Rect r, Texture image) => Record("texture", r, null, image);
+        public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend = true, float imageAspect = 0) => Record("texture", r, null, image);
+        public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Record("texture", r, null, image);
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
+        {
+            Vector2 off = s_scroll.Count > 0 ? s_scroll.Peek() : Vector2.zero;
+            s_scroll.Push(new Vector2(off.x + position.x - scrollPosition.x, off.y + position.y - scrollPosition.y));
+            return scrollPosition;
+        }
+        public static void EndScrollView() { if (s_scroll.Count > 0) s_scroll.Pop(); }
+    }
+
+    public static class GUIUtility
+    {
+        public static void RotateAroundPivot(float angle, Vector2 pivot) =>
+            GUI.matrix = Matrix4x4.Translate(pivot) * Matrix4x4.Rotate(Quaternion.Euler(0, 0, angle)) * Matrix4x4.Translate(-(Vector3)pivot) * GUI.matrix;
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot) =>
+            GUI.matrix = Matrix4x4.Translate(pivot) * Matrix4x4.Scale(new Vector3(scale.x, scale.y, 1)) * Matrix4x4.Translate(-(Vector3)pivot) * GUI.matrix;
+    }
+
+    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, Used }
+
+    public class Event
+    {
+        public EventType type = EventType.Repaint;
+        public Vector2 mousePosition;
+        public KeyCode keyCode;
+        public static Event current { get; } = new Event();
+        public void Use() { type = EventType.Used; }
+    }
+}
