@@ -5,6 +5,7 @@ using UnityEngine;
 /// OnRelease on a release inside the collider; the sprite shows Pressed while held and Normal
 /// otherwise (a null sprite leaves the current one).
 /// </summary>
+[RequireComponent(typeof(SpriteRenderer), typeof(BoxCollider2D))]
 public class ClickableSprite : MonoBehaviour
 {
     // Passed to the handlers.

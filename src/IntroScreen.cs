@@ -101,6 +101,7 @@ public class IntroScreen : BaseScreen
     {
       SetMainVariables();
       MetaManager.GetInstance().Broadcast(MetaManager.MessageType.LoadingComplete);
+      GoToGame();
     }
   }
 

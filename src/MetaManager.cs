@@ -31,14 +31,14 @@ public class MetaManager : MonoBehaviour {
 
   void CreateManagers() {
     foreach(string managerName in ManagersToCreate) {
-      GameObject go = new GameObject(managerName);
-      go.transform.parent = transform;
+      CreateManager(managerName);
     }
   }
 
   public void CreateManager(string managerName) {
     GameObject go = new GameObject(managerName);
     go.transform.parent = transform;
+    go.AddComponent(Type.GetType(managerName));
   }
 
   void UpdateManagerList() {

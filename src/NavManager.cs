@@ -145,6 +145,9 @@ public class NavManager : MonoBehaviour {
   }
 
   private void StartStateMachine() {
+    if(m_currentState.OnEnter != null) {
+      SendEvent(m_currentState.OnEnter.Id);
+    }
   }
 
   private void ProcessEvent(string navEvent) {

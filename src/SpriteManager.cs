@@ -85,7 +85,7 @@ public class SpriteManager : MonoBehaviour {
             {
                 m_arrSprites.Add(absoluteImagePath, sprite);
             }
-            onLoad();
+            if (onLoad != null) onLoad();
         }
     }
 

@@ -22,6 +22,7 @@ namespace PlayerIOClient
 		internal Connection(TcpClient tcp)
 		{
 			m_tcp = tcp;
+			m_tcp.ReceiveTimeout = 0;
 			m_stream = tcp.GetStream();
 		}
 

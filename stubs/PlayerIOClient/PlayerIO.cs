@@ -105,6 +105,7 @@ namespace PlayerIOClient
 	internal static class Handshake
 	{
 		private const int CONNECT_TIMEOUT_MS = 5000;
+		private const int ANSWER_TIMEOUT_MS = 10000;
 
 		public static TcpClient Open(ServerAddress address)
 		{
@@ -116,6 +117,8 @@ namespace PlayerIOClient
 					throw new PlayerIOError("ConnectionFailed", "No answer from the game server at " + address + " within " + CONNECT_TIMEOUT_MS + " ms");
 				}
 				tcp.NoDelay = true;
+				// Only for the handshake; a room connection waits for messages as long as it lasts.
+				tcp.ReceiveTimeout = ANSWER_TIMEOUT_MS;
 				return tcp;
 			}
 			catch

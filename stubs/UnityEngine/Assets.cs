@@ -227,7 +227,7 @@ namespace UnityEngine
                 return s_values;
             }
         }
-        internal static void Reload() { s_values = null; }
+        public static void Reload() { s_values = null; }
 
         static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);

@@ -11,6 +11,13 @@ namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+    /// <summary>AddComponent first adds the listed components that the object lacks.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute
+    {
+        public readonly Type[] Types;
+        public RequireComponent(params Type[] types) { Types = types; }
+    }
     public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
@@ -127,6 +134,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform)) return transform;
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type t in r.Types) if (GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             m_components.Add(c);
@@ -411,7 +420,7 @@ namespace UnityEngine
         }
 
         internal static bool IsSerialized(FieldInfo f) =>
-            (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsStatic;
+            (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsStatic;
 
         static bool Serializable(Type t)
         {
@@ -419,7 +428,7 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsPointer) return false;
             if (t.IsGenericType) return false;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsSerializable || t.Assembly == typeof(Object).Assembly;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly;
         }
 
         static object Map(object v, Dictionary<Object, Object> map, Type type)

@@ -84,8 +84,12 @@ namespace UnityEngine
         /// scene, which gets no messages and stays across scene loads; Instantiate copies it in.</summary>
         public static GameObject Prefab(GameObject go)
         {
-            foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) t.gameObject.m_asset = true;
-            if (s_deferred != null) s_deferred.RemoveAll(mb => mb.gameObject.m_asset);
+            using (Defer())
+            {
+                Placeholders.Fill(go, 0);
+                foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) { t.gameObject.m_asset = true; s_objects.Remove(t.gameObject); }
+                s_deferred.RemoveAll(mb => mb.gameObject.m_asset);
+            }
             return go;
         }
 
@@ -245,8 +249,7 @@ namespace UnityEngine
             AsyncOperation op = s_pendingOp; s_pendingOp = null;
             foreach (GameObject go in LiveObjects().Where(g => g.transform.parent == null && !g.m_kept).ToList()) DestroyNow(go);
             ActiveSceneName = name;
-            var built = new List<GameObject>();
-            int before = s_objects.Count;
+            var before = new HashSet<GameObject>(s_objects);
             using (Defer())
             {
                 if (SceneTable == null || !SceneTable(name))
@@ -261,7 +264,7 @@ namespace UnityEngine
                     cam.orthographic = true;
                     cam.transform.position = new Vector3(0, 0, -10);
                 }
-                foreach (GameObject go in s_objects.Skip(before).Where(g => !g.m_asset).ToList()) Placeholders.Fill(go, 0);
+                foreach (GameObject go in s_objects.Where(g => !before.Contains(g) && !g.m_asset).ToList()) Placeholders.Fill(go, 0);
             }
             op?.Complete();
             SceneManagement.SceneManager.RaiseLoaded(name);

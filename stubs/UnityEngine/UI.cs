@@ -43,10 +43,12 @@ namespace UnityEngine.UI
         public float fillAmount { get; set; } = 1f;
     }
 
-    public class Button : Behaviour
+    /// <summary>A click (mouse up over it, as a pointer click) runs onClick.</summary>
+    public class Button : MonoBehaviour
     {
         public bool interactable { get; set; } = true;
         public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
+        void OnMouseUpAsButton() { if (interactable) onClick.Invoke(); }
     }
 
     public class Toggle : Behaviour
