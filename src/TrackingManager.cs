@@ -182,7 +182,7 @@ public class TrackingManager : MonoBehaviour, ISingletonManager
         str += "&an=" + WWW.EscapeURL(AppName);
         str += "&tid=" + PropertyId;
         str += "&aid=" + PackageName;
-        str += "&cid=" + StorageManager.GetString("UNIQUE_ID", string.Empty);
+        str += "&cid=" + m_strClientId;
         str += "&av=" + AppVersion;
         str += "&qt=" + 60 + "&z=" + 185;
         str += "&ds=app";

@@ -122,7 +122,7 @@ public class UserManager : MonoBehaviour
         GetCoins();
         s_nCoins -= coins;
         StorageManager.SetInt("COINS", s_nCoins);
-        OverlayManager.GetInstance().GetOverlay("PurchaseOverlay").GetComponent<PurchaseOverlay>().SendMessage("Highlight");
+        OverlayManager.GetInstance().GetOverlay("PurchaseOverlay").GetComponent<PurchaseOverlay>().SendMessage("Highlight", SendMessageOptions.DontRequireReceiver);
     }
 
     public static void AddCoins(int coins)
@@ -134,7 +134,7 @@ public class UserManager : MonoBehaviour
         GetCoins();
         s_nCoins += coins;
         StorageManager.SetInt("COINS", s_nCoins);
-        OverlayManager.GetInstance().GetOverlay("PurchaseOverlay").GetComponent<PurchaseOverlay>().SendMessage("Highlight");
+        OverlayManager.GetInstance().GetOverlay("PurchaseOverlay").GetComponent<PurchaseOverlay>().SendMessage("Highlight", SendMessageOptions.DontRequireReceiver);
 
         AchievementManagerOLD.GetInstance().Track("COINS_MAX", s_nCoins, AchievementManagerOLD.TargetType.IfLarger);
     }
