@@ -16,6 +16,18 @@ public class BootTests
   }
 
   [Fact]
+  public void TheInstallIdIsKeptAcrossStarts()
+  {
+    Engine.Boot(1f);
+    string id = StorageManager.GetString("UNIQUE_ID");
+
+    Engine.Boot(1f, sameData: true);
+
+    Assert.False(string.IsNullOrEmpty(id));
+    Assert.Equal(id, StorageManager.GetString("UNIQUE_ID"));
+  }
+
+  [Fact]
   public void BootSignsInAndLoadsTheServerSettings()
   {
     using (var server = new Engine.Server())

@@ -10,10 +10,11 @@ using Xunit;
 /// <summary>Starts the game as the start does: a fresh engine and data folder, the scene table, the first scene.</summary>
 static class Engine
 {
-  public static void Boot(float seconds = 5f, string server = "127.0.0.1:1")
+  public static void Boot(float seconds = 5f, string server = "127.0.0.1:1", bool sameData = false)
   {
     Player.Reset();
-    Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+    if (!sameData)
+      Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
     Environment.SetEnvironmentVariable("GAME_SERVER", server);
     PlayerPrefs.Reload();
     Player.SceneTable = Scenes.Build;
