@@ -46,7 +46,7 @@ public static class Scenes
     Add<AchievementManagerOLD>(managers);
     Add<HatManager>(managers).Hats = Hats();
     Add<CoinsManager>(managers);
-    Add<PlayerManager>(managers);
+    Add<PlayerManager>(managers).PlayerModelTemplate = PlayerModelTemplate();
     Add<ChallengeManager>(managers);
     Add<AppleManager>(managers);
     Add<GoogleManager>(managers);
@@ -73,6 +73,22 @@ public static class Scenes
     if (rate)
       popup.AddComponent<RatePopup>();
     return Player.Prefab(popup);
+  }
+
+  /// <summary>A character: its sprite, a trigger head, a hat position for each of its 8 sprites, the stun stars.</summary>
+  static PlayerModel PlayerModelTemplate()
+  {
+    GameObject go = new GameObject("PlayerModel", typeof(SpriteRenderer), typeof(PolygonCollider2D));
+    go.GetComponent<PolygonCollider2D>().isTrigger = true;
+    PlayerModel model = go.AddComponent<PlayerModel>();
+    model.Renderer = go.GetComponent<SpriteRenderer>();
+    model.HatPosition = new Vector3[8];
+    for (int i = 0; i < model.HatPosition.Length; i++)
+      model.HatPosition[i] = new Vector3(0, 0.6f, 0);
+    model.HatStunPosition = new Vector3(0, 0.5f, 0);
+    model.StunStarsPrefab = Player.Prefab(new GameObject("StunStars", typeof(SpriteRenderer)));
+    Player.Prefab(go);
+    return model;
   }
 
   /// <summary>The hats, Id = index, the golden one last.</summary>
