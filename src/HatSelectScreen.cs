@@ -297,6 +297,11 @@ public class HatSelectScreen : BaseScreen
             
             NavManager.GetInstance().SendEvent("to_hatopening");
             
+          }, delegate
+          {
+            // Closed or failed without its reward: the music and the chest buttons are as before.
+            SoundManager.GetInstance().SetMusicMuted(bActive);
+            m_bGoingToHatOpen = false;
           });
 
           TrackingManager.GetInstance().Track(TrackingManager.TrackingType.Adverts, new string[] { "RewardVideoFreeHat", "Start" });

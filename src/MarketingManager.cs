@@ -21,6 +21,7 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 	private Heyzap.HZVideoAd.AdDisplayListener m_cbVideoAdListener;
 
 	private Action m_cbRewardAction;
+	private Action m_cbClosedAction;
 
 	private bool m_bMuted;
 
@@ -123,10 +124,18 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 				case "hide":
 				case "failed":
 				case "fetch_failed":
+					// Closed or failed before its reward: the caller undoes what it set up for the video.
+					Action cbClosed = m_cbClosedAction;
+					m_cbClosedAction = null;
+					if (cbClosed != null)
+					{
+						cbClosed();
+					}
 					Heyzap.HZIncentivizedAd.Fetch();
 					break;
 
 				case "incentivized_result_complete":
+					m_cbClosedAction = null;
 					if (m_cbRewardAction != null)
 					{
 						m_cbRewardAction();
@@ -185,9 +194,10 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 		Heyzap.HZVideoAd.Show();
     }
 
-	public void ShowRewardVideo(Action rewardAction)
+	public void ShowRewardVideo(Action rewardAction, Action closedAction = null)
 	{
 		m_cbRewardAction = rewardAction;
+		m_cbClosedAction = closedAction;
 		Heyzap.HZIncentivizedAd.SetDisplayListener(m_cbRewardedAdListener);
 		Heyzap.HZIncentivizedAd.Show();
 	}

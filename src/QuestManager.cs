@@ -229,6 +229,8 @@ public class QuestManager : MonoBehaviour
 				m_arrQuestScores[i] = 0;
 			}
 		}
+
+		SaveQuests();
 	}
 
 	public bool QuestsCompleted()

@@ -16,6 +16,8 @@ public static class Scenes
     {
       case "Intro": Intro(); return true;
       case "MainScreen": MainScreen(); return true;
+      case "HatSelectScreen": HatSelectScreen(); return true;
+      case "HatOpeningScreen": HatOpeningScreen(); return true;
       default: return false;
     }
   }
@@ -32,7 +34,7 @@ public static class Scenes
     Add<NavManager>(managers);
     Add<ScreenManager>(managers);
     Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Player.Prefab(new GameObject("PurchaseOverlay", typeof(PurchaseOverlay))).GetComponent<PurchaseOverlay>() };
-    Add<PopupManager>(managers).PopupObject = new GameObject[] { PopupPrefab(false), PopupPrefab(false), PopupPrefab(true) };
+    Add<PopupManager>(managers).PopupObject = new GameObject[] { PopupPrefab(false), PopupPrefab(false, true), PopupPrefab(true) };
     Add<TextManager>(managers).Fonts = new Font[] { new Font("Default") };
     Add<SoundManager>(managers);
     Add<InputManager>(managers);
@@ -66,12 +68,14 @@ public static class Scenes
     return go.AddComponent<T>();
   }
 
-  /// <summary>A popup; the Special2 kind is the rate popup.</summary>
-  static GameObject PopupPrefab(bool rate)
+  /// <summary>A popup; the Special1 kind offers the golden hat at its price, the Special2 kind is the rate popup.</summary>
+  static GameObject PopupPrefab(bool rate, bool golden = false)
   {
     GameObject popup = new GameObject(rate ? "RatePopup" : "Popup", typeof(Popup));
     if (rate)
       popup.AddComponent<RatePopup>();
+    if (golden)
+      popup.AddComponent<GoldenHatPopupText>();
     return Player.Prefab(popup);
   }
 
@@ -91,7 +95,7 @@ public static class Scenes
     return model;
   }
 
-  /// <summary>The hats, Id = index, the golden one last.</summary>
+  /// <summary>The hats, Id = index, the golden one last, each drawn by a sprite named after it.</summary>
   static Hat[] Hats()
   {
     string[] names = { "Cap", "Beanie", "Bucket Hat", "Visor", "Top Hat", "Cowboy Hat", "Viking Helmet", "Crown", "Golden Hat" };
@@ -106,6 +110,9 @@ public static class Scenes
       hats[i].Id = i;
       hats[i].Name = names[i];
       hats[i].Rarity = rarities[i];
+      hats[i].Renderer = new GameObject(names[i], typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+      hats[i].Renderer.transform.SetParent(go.transform, false);
+      hats[i].Renderer.sprite = Resources.Load<Sprite>("hats/" + names[i]);
       Player.Prefab(go);
     }
     return hats;
@@ -149,6 +156,84 @@ public static class Scenes
     go.transform.SetParent(owner.transform, false);
     go.transform.position = new Vector3(x, y, 0);
     return go;
+  }
+  #endregion
+
+  #region HatSelectScreen
+  /// <summary>Hat select: the hat grid from its anchor, the character on its platform between Previous and Next,
+  /// the hat's name and rarity, the counters, the quests panel (texts, checkmarks, reward button named CollectButton),
+  /// the reward coins, the chest buttons and Play.</summary>
+  static void HatSelectScreen()
+  {
+    HatSelectScreen screen = new GameObject("HatSelectScreen").AddComponent<HatSelectScreen>();
+    screen.Columns = 3;
+    screen.CellSize = 1f;
+    screen.HatSize = 1f;
+    screen.HatListAnchor = Anchor(screen, "HatListAnchor", -2, 3.5f);
+    screen.Platform = Anchor(screen, "Platform", -6.5f, -0.5f);
+    screen.TutorialHighlight = Anchor(screen, "TutorialHighlight", -1, -4);
+    screen.TutorialHighlight.SetActive(false);
+    screen.PreviousButton = Button(screen, "PreviousButton", -8.2f, -3f);
+    screen.NextButton = Button(screen, "NextButton", -4.8f, -3f);
+    screen.CoinsButton = Button(screen, "CoinsButton", -1, -4);
+    screen.CoinsButton.gameObject.AddComponent<CoinsButton>();
+    screen.TimerButton = Button(screen, "TimerButton", 2.5f, -4);
+    screen.TimerButton.gameObject.AddComponent<TimerButton>().TimerText = Text(screen.TimerButton, "TimerText", 2.5f, -4);
+    screen.PlayButton = Button(screen, "PlayButton", 6.5f, -4);
+    screen.HatName = Text(screen, "HatName", -6.5f, 3.5f);
+    screen.RarityBullet = Anchor(screen, "RarityBullet", -8.5f, 3.5f).AddComponent<SpriteRenderer>();
+    screen.UnlockedHatsNumber = Text(screen, "UnlockedHatsNumber", -7f, 4.5f);
+    screen.TotalHatsNumber = Text(screen, "TotalHatsNumber", -6f, 4.5f);
+    screen.QuestsCounter = Text(screen, "QuestsCounter", 6.5f, 2.5f);
+    screen.QuestsCounter.gameObject.SetActive(false);
+
+    GameObject background = new GameObject("HatBackground", typeof(SpriteRenderer));
+    screen.HatBackground = background.AddComponent<HatBackground>();
+    screen.HatBackground.NewBanner = Anchor(screen.HatBackground, "NewBanner", 0.7f, 0.7f);
+    screen.HatBackground.NewBanner.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/new_banner");
+    Player.Prefab(background);
+
+    screen.Quests = Anchor(screen, "Quests", 6.5f, 2.5f).AddComponent<QuestHolder>();
+    screen.Quests.QuestTexts = new TextMesh[3];
+    screen.Quests.Checkmarks = new GameObject[3];
+    for (int i = 0; i < 3; i++)
+    {
+      screen.Quests.QuestTexts[i] = Text(screen.Quests, "QuestText" + i, 6.5f, 3.5f - i);
+      screen.Quests.Checkmarks[i] = Anchor(screen.Quests, "Checkmark" + i, 9f, 3.5f - i);
+      screen.Quests.Checkmarks[i].AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/checkmark");
+      screen.Quests.Checkmarks[i].SetActive(false);
+    }
+    GameObject collect = Anchor(screen.Quests, "CollectButton", 6.5f, 0.3f);
+    collect.AddComponent<BoxCollider2D>().size = new Vector2(3f, 1f);
+    screen.Quests.Button = collect.AddComponent<QuestButton>();
+    screen.Quests.Button.Renderer = collect.AddComponent<SpriteRenderer>();
+
+    screen.DissapearingCoins = new DissapearingCoin[3];
+    for (int i = 0; i < 3; i++)
+    {
+      GameObject coin = Anchor(screen, "DissapearingCoin" + i, 5.5f + i, 0.3f);
+      coin.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/coin");
+      screen.DissapearingCoins[i] = coin.AddComponent<DissapearingCoin>();
+      coin.SetActive(false);
+    }
+  }
+
+  static TextMesh Text(Component owner, string name, float x, float y)
+  {
+    return Anchor(owner, name, x, y).AddComponent<TextMesh>();
+  }
+  #endregion
+
+  #region HatOpeningScreen
+  /// <summary>Hat opening: the chest in the middle, touched to open.</summary>
+  static void HatOpeningScreen()
+  {
+    HatOpeningScreen screen = new GameObject("HatOpeningScreen").AddComponent<HatOpeningScreen>();
+    screen.Chest = Anchor(screen, "Chest", 0, -1).AddComponent<Chest>();
+    screen.Chest.Renderer = screen.Chest.gameObject.AddComponent<SpriteRenderer>();
+    screen.Chest.Renderer.sprite = Resources.Load<Sprite>("ui/chest_closed");
+    screen.Chest.OpenSprite = Resources.Load<Sprite>("ui/chest_open");
+    screen.Chest.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 3f);
   }
   #endregion
 }
