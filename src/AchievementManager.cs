@@ -55,7 +55,7 @@ public class AchievementManager : MonoBehaviour
 			{
 				if(template.Id == a.Id)
 				{
-					a.Progress = (a.Target * template.Progress);
+					a.Progress = (a.Target * template.Progress * 0.01f);
 				}
 			}
 

@@ -42,6 +42,14 @@ public class IntroScreen : BaseScreen
     m_nActionCounter++;
     SkinManager.GetInstance().Init(delegate ()
     {
+      // The wallet needs the skin's starting coins: publish the user and collect its granted coins
+      m_nActionCounter++;
+      UserManager.PublishUser(this, AppleManager.GetInstance().GetPlayerAlias(), string.Empty);
+      UserManager.RetrieveCoins(this, delegate
+      {
+        m_bCoinsRetrieved = true;
+        OnActionComplete();
+      });
       OnActionComplete();
     });
     PlayerIoManager.GetInstance().SignIn(delegate
@@ -118,6 +126,10 @@ public class IntroScreen : BaseScreen
   {
     DebugManager.Print("IntroScreen::SetMainVariables()");
     Wyvern objWyvern = Wyvern.GetInstance();
+    objWyvern.Init(delegate ()
+    {
+      objWyvern.SetStatics(typeof(ConstantManager));
+    });
   }
 
 }

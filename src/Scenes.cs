@@ -54,7 +54,9 @@ public static class Scenes
     Add<PurchaseManager>(managers);
     Add<NotificationManager>(managers);
     Add<PlayerIoManager>(managers);
-    Add<Wyvern>(managers);
+    Add<Wyvern>(managers).UseServerPath = true;
+    Add<PlayFabManager>(managers);
+    Add<MiniclipManager>(managers);
 
     new GameObject("IntroScreen").AddComponent<IntroScreen>();
   }

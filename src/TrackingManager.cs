@@ -183,7 +183,9 @@ public class TrackingManager : MonoBehaviour, ISingletonManager
         str += "&tid=" + PropertyId;
         str += "&aid=" + PackageName;
         str += "&cid=" + m_strClientId;
-        str += "&av=" + AppVersion;
+        if (m_strAppVersion == string.Empty)
+            m_strAppVersion = AppVersion;
+        str += "&av=" + WWW.EscapeURL(m_strAppVersion);
         str += "&qt=" + 60 + "&z=" + 185;
         str += "&ds=app";
         return str;

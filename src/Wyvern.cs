@@ -122,6 +122,11 @@ public class Wyvern : MonoBehaviour
             TextAsset txtAsset = (TextAsset)Resources.Load(LocalPath, typeof(TextAsset));
             m_xmlDoc.LoadXml(txtAsset.text);
             ParseXml();
+
+            if (m_cbInit != null)
+            {
+                m_cbInit();
+            }
         }
     }
 

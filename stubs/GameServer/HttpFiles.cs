@@ -1,5 +1,6 @@
 // Game-server stand-in: the HTTP side, Player.IO's game file system. GET /<name> answers the file
-// <name> of the GameFS folder (the game's bgsettings.txt, quests.xml), 404 for anything else.
+// <name> of the GameFS folder (the game's bgsettings.txt, quests.xml); the studio's web back-end
+// (WebBackend.cs) answers its paths; 404 for anything else.
 using System;
 using System.IO;
 using System.Net;
@@ -11,6 +12,7 @@ namespace GameServer
 	{
 		private readonly HttpListener m_listener = new HttpListener();
 		private readonly string m_folder;
+		private readonly WebBackend m_web = new WebBackend();
 
 		public HttpFiles(int port, string folder)
 		{
@@ -51,6 +53,7 @@ namespace GameServer
 			string name = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
 			string path = Path.Combine(m_folder, name);
 			HttpListenerResponse response = context.Response;
+			if (m_web.Answer(context)) { return; }
 
 			// Only plain file names straight inside the folder.
 			bool known = context.Request.HttpMethod == "GET" && name.Length > 0 && name.IndexOfAny(new[] { '/', '\\' }) < 0 &&

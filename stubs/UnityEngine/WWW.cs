@@ -85,7 +85,6 @@ namespace UnityEngine
             try
             {
                 var req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, target);
-                req.Headers.Host = new Uri(url).Authority;
                 if (postData != null)
                 {
                     req.Content = new ByteArrayContent(postData);
