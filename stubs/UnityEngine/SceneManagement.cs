@@ -23,5 +23,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Scenes load singly here, so there is nothing else to unload; done at once.</summary>
         public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
         internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene(name), LoadSceneMode.Single);
+        /// <summary>A new start has no listeners left from the last one.</summary>
+        internal static void Reset() => sceneLoaded = null;
     }
 }
