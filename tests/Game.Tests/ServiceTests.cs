@@ -21,6 +21,7 @@ public class ServiceTests : IDisposable
     UserManager.SetCoins(-1);
     Engine.Boot(1f, online ? m_server.Address : "127.0.0.1:1", sameData);
     Assert.True(Engine.RunUntil(() => NavManager.GetInstance().GetCurrentState().Id == "MainScreen"));
+    Player.Run(1f);
   }
 
   string Web => "127.0.0.1:" + (int.Parse(m_server.Address.Split(':')[1]) + 1);
