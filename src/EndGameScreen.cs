@@ -61,7 +61,7 @@ public class EndGameScreen : BaseScreen
     {
         base.Awake();
 
-        bool request = StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9 && StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1;
+        bool request = StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9 && StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1;
         if (HatManager.GetInstance().IsGoldenHatLocked() && !request)
         {
             MarketingManager.GetInstance().CountAndShowAds();
@@ -82,10 +82,12 @@ public class EndGameScreen : BaseScreen
             if (isP2Winner)
             {
                 this.m_objPlayerModel = PlayerManager.GetInstance().GetPlayerModel(StorageManager.GetInt(MainLogic.RIGHT_RANDOM_MODEL_INDEX, 0));
+                this.m_objPlayerModel.SetHat(HatManager.GetInstance().GetHat(StorageManager.GetInt(MainLogic.RIGHT_RANDOM_HAT_INDEX, 0)));
             }
             else
             {
                 this.m_objPlayerModel = PlayerManager.GetInstance().GetPlayerModel(StorageManager.GetInt(MainLogic.LEFT_RANDOM_MODEL_INDEX, 0));
+                this.m_objPlayerModel.SetHat(HatManager.GetInstance().GetHat(StorageManager.GetInt(MainLogic.LEFT_RANDOM_HAT_INDEX, 0)));
             }
 
             this.DeleteLocalMultiplayerKeys();
@@ -94,6 +96,7 @@ public class EndGameScreen : BaseScreen
         {
             this.m_nPlayerId = PlayerManager.GetInstance().GetSelectedPlayerId();
             this.m_objPlayerModel = PlayerManager.GetInstance().GetPlayerModel(this.m_nPlayerId);
+            this.m_objPlayerModel.SetHat(HatManager.GetInstance().GetSelectedHat());
         }
 
         this.m_objPlayerModel.transform.position = this.Platform.transform.position;
@@ -124,7 +127,7 @@ public class EndGameScreen : BaseScreen
             case "Win":
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_PLAYED, 1);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_WON, 1);
-                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9)
+                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9)
                 {
                     if (StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1)
                     {
@@ -153,7 +156,7 @@ public class EndGameScreen : BaseScreen
                 this.StatisticsContainer.SetActive(true);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_PLAYED, 1);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_WON, 1);
-                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9)
+                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9)
                 {
                     if (StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1)
                     {
@@ -232,7 +235,7 @@ public class EndGameScreen : BaseScreen
                     this.Confetti.SetActive(true);
                     StorageManager.SetInt("TimeAttackWasNewHighScore", 0);
                     TrackingManager.GetInstance().Track(TrackingManager.TrackingType.Gameplay, new string[] { "TimeAttackHighScore", string.Empty + StorageManager.GetInt("TimeAttackHighScore", 0) });
-                    AchievementManager.GetInstance().TrackLeaderboard("TIME_ATTACK", StorageManager.GetInt("TimeAttackHighScore", 0));
+                    AchievementManager.GetInstance().TrackLeaderboard("TIME_ATTACK", 0, StorageManager.GetInt("TimeAttackHighScore", 0));
                     this.m_objPlayerModel.WinGame(true);
                 }
                 m_sSound = "snd_victory";
@@ -282,6 +285,8 @@ public class EndGameScreen : BaseScreen
                     this.GainedCoins.fontSize = 50;
                 }
                 this.DoubleButton.gameObject.SetActive(false);
+            }, () => {
+                SoundManager.GetInstance().SetMusicMuted(previousMusicState);
             });
         };
         this.ContinueButton.OnClick += (int id) =>

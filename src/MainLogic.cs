@@ -513,6 +513,11 @@ public class MainLogic : BaseScreen, IPlayerIoListener
                 cbAnimateOut();
             };
         }
+        else
+        {
+            // No dimmer yet (Start didn't get that far): leave at once, as BaseScreen does.
+            base.AnimateOut(cbAnimateOut);
+        }
     }
 
     public void WinGame()

@@ -21,6 +21,7 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 	private Heyzap.HZVideoAd.AdDisplayListener m_cbVideoAdListener;
 
 	private Action m_cbRewardAction;
+	private Action m_cbCloseAction;
 
 	private bool m_bMuted;
 
@@ -123,6 +124,11 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 				case "hide":
 				case "failed":
 				case "fetch_failed":
+					if (m_cbCloseAction != null)
+					{
+						m_cbCloseAction();
+						m_cbCloseAction = null;
+					}
 					Heyzap.HZIncentivizedAd.Fetch();
 					break;
 
@@ -185,16 +191,19 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 		Heyzap.HZVideoAd.Show();
     }
 
-	public void ShowRewardVideo(Action rewardAction)
+	// rewardAction runs only when the video completes; closeAction whenever it closes or fails.
+	public void ShowRewardVideo(Action rewardAction, Action closeAction = null)
 	{
 		m_cbRewardAction = rewardAction;
+		m_cbCloseAction = closeAction;
 		Heyzap.HZIncentivizedAd.SetDisplayListener(m_cbRewardedAdListener);
 		Heyzap.HZIncentivizedAd.Show();
 	}
 	
     public void CountAndShowAds()
     {
-        if (StorageManager.GetInt(ADS_COUNTER_TAG) >= SettingsManager.GetInstance().Get("ADS_FREQUENCY", 2) &&
+        // The counter holds the end screens since the last interstitial, this one not yet counted.
+        if (StorageManager.GetInt(ADS_COUNTER_TAG) + 1 >= SettingsManager.GetInstance().Get("ADS_FREQUENCY", 2) &&
             IsInterstitialAvailable())
         {
             Debug.Log("MarketingManager::CountAndShowAds - Showing Interstitial");

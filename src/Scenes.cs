@@ -16,6 +16,7 @@ public static class Scenes
     {
       case "Intro": Intro(); return true;
       case "MainScreen": MainScreen(); return true;
+      case "EndGameScreen": EndGameScreen(); return true;
       default: return false;
     }
   }
@@ -149,6 +150,43 @@ public static class Scenes
     go.transform.SetParent(owner.transform, false);
     go.transform.position = new Vector3(x, y, 0);
     return go;
+  }
+  #endregion
+
+  #region EndGameScreen
+  /// <summary>The end of a match: the winner's platform, the banner, the coins won (with the double-coins
+  /// button), the time-attack scores, the online statistics and Continue; the containers start hidden.</summary>
+  static void EndGameScreen()
+  {
+    EndGameScreen screen = new GameObject("EndGameScreen").AddComponent<EndGameScreen>();
+    screen.Platform = Anchor(screen, "Platform", 0, -1);
+    screen.Banner = Anchor(screen, "Banner", 0, 4).AddComponent<SpriteRenderer>();
+    screen.Confetti = Hidden(Anchor(screen, "Confetti", 0, 3));
+    screen.CoinContainer = Hidden(Anchor(screen, "CoinContainer", 5, 1));
+    screen.GainedCoins = Label(screen.CoinContainer.transform, "GainedCoins", 5, 1, "");
+    screen.DoubleCoinsLabel = Hidden(Label(screen.CoinContainer.transform, "DoubleCoinsLabel", 5, 0, "x2").gameObject);
+    screen.StatisticsContainer = Hidden(Anchor(screen, "StatisticsContainer", -5, 1));
+    screen.StatOnlineWins = Label(screen.StatisticsContainer.transform, "StatOnlineWins", -5, 1, "");
+    screen.StatOnlineLosses = Label(screen.StatisticsContainer.transform, "StatOnlineLosses", -5, 0, "");
+    screen.TimeAttackStuffContainer = Hidden(Anchor(screen, "TimeAttackStuffContainer", 0, 3));
+    screen.Score = Label(screen.TimeAttackStuffContainer.transform, "Score", -2, 3, "");
+    screen.HighScore = Label(screen.TimeAttackStuffContainer.transform, "HighScore", 2, 3, "");
+    screen.NewHighScoreFlag = Hidden(Label(screen.TimeAttackStuffContainer.transform, "NewHighScoreFlag", 2, 4, "New high score!").gameObject);
+    screen.DoubleButton = Button(screen, "DoubleButton", 0, -4);
+    screen.ContinueButton = Button(screen, "ContinueButton", 5, -4);
+  }
+
+  static GameObject Hidden(GameObject go)
+  {
+    go.SetActive(false);
+    return go;
+  }
+
+  static TextMesh Label(Component owner, string name, float x, float y, string text)
+  {
+    TextMesh label = Anchor(owner, name, x, y).AddComponent<TextMesh>();
+    label.text = text;
+    return label;
   }
   #endregion
 }
