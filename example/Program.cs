@@ -59,7 +59,7 @@ static class Program
       case "quit": return false;
       default: Console.WriteLine("[start] unknown command " + w[0]); break;
     }
-    while (Player.InputPending) Frames(1);
+    while (Player.InputPending && !Player.QuitRequested) Frames(1);
     return true;
   }
 

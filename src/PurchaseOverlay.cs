@@ -75,11 +75,7 @@ public class PurchaseOverlay : BaseOverlay
 	//---------------------
 	public void Update()
 	{
-		if((bool)InputManager.GetInstance().Get(InputManager.ActionType.Escape, true))
-		{
-			BackButton();
-		}
-
+		// Escape reaches BackButton through ScreenManager's Back poll (Escape is bound to both).
 		m_texCurrent = NavManager.GetInstance().GetRootState().Id.Contains("MainScreen") ? m_texSettings : m_texBack;
 	}
 	

@@ -18,6 +18,8 @@ public static class Scenes
       case "MainScreen": MainScreen(); return true;
       case "HatSelectScreen": HatSelectScreen(); return true;
       case "HatOpeningScreen": HatOpeningScreen(); return true;
+      case "SettingsScreen": SettingsScreen(); return true;
+      case "StatsScreen": StatsScreen(); return true;
       default: return false;
     }
   }
@@ -234,6 +236,47 @@ public static class Scenes
     screen.Chest.Renderer.sprite = Resources.Load<Sprite>("ui/chest_closed");
     screen.Chest.OpenSprite = Resources.Load<Sprite>("ui/chest_open");
     screen.Chest.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 3f);
+  }
+  #endregion
+
+  #region SettingsScreen
+  /// <summary>Settings: the music and sound buttons, each with its icon, and Restore purchases below.</summary>
+  static void SettingsScreen()
+  {
+    SettingsScreen screen = new GameObject("SettingsScreen").AddComponent<SettingsScreen>();
+    screen.Background = new GameObject("Background").AddComponent<SpriteRenderer>();
+    screen.MusicButton = Button(screen, "MusicButton", -3, 1);
+    screen.MusicRenderer = Anchor(screen.MusicButton, "MusicRenderer", -3, 1).AddComponent<SpriteRenderer>();
+    screen.SoundButton = Button(screen, "SoundButton", 3, 1);
+    screen.SoundRenderer = Anchor(screen.SoundButton, "SoundRenderer", 3, 1).AddComponent<SpriteRenderer>();
+    screen.RestorePurchasesButton = Button(screen, "RestorePurchasesButton", 0, -2.5f);
+  }
+  #endregion
+
+  #region StatsScreen
+  /// <summary>Stats: the platform the character stands on at the left, the eight numbers in a column at the right,
+  /// in TextManager's default font.</summary>
+  static void StatsScreen()
+  {
+    StatsScreen screen = new GameObject("StatsScreen").AddComponent<StatsScreen>();
+    screen.Background = new GameObject("Background").AddComponent<SpriteRenderer>();
+    screen.Platform = Anchor(screen, "Platform", -4.5f, -1.5f);
+    screen.StatGamesPlayed = Label(screen, "StatGamesPlayed", 0);
+    screen.StatGamesWon = Label(screen, "StatGamesWon", 1);
+    screen.StatGamesWonConsecutive = Label(screen, "StatGamesWonConsecutive", 2);
+    screen.StatGamesLost = Label(screen, "StatGamesLost", 3);
+    screen.StatPerfectGames = Label(screen, "StatPerfectGames", 4);
+    screen.StatPerfectShots = Label(screen, "StatPerfectShots", 5);
+    screen.StatOpponentHits = Label(screen, "StatOpponentHits", 6);
+    screen.StatTotalTimesScored = Label(screen, "StatTotalTimesScored", 7);
+  }
+
+  static UnityEngine.UI.Text Label(Component owner, string name, int row)
+  {
+    UnityEngine.UI.Text text = Anchor(owner, name, 4, 3.5f - row).AddComponent<UnityEngine.UI.Text>();
+    text.font = TextManager.GetInstance().GetFont("Default");
+    text.fontSize = TextManager.ResizeText(40);
+    return text;
   }
   #endregion
 }

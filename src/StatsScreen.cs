@@ -43,6 +43,7 @@ public class StatsScreen : BaseScreen
         m_objPlayerModel = PlayerManager.GetInstance().GetSelectedPlayerModel();
         m_objPlayerModel.transform.position = Platform.transform.position;
         m_objPlayerModel.transform.rotation = Quaternion.Euler(0, 180, 0);
+        m_objPlayerModel.SetHat(HatManager.GetInstance().GetSelectedHat());
 
         StatGamesPlayed.text          = string.Empty + TrackingManager.GetInstance().GetStatistic(TrackingManager.STAT_BATTLES_PLAYED);
         StatGamesWon.text             = string.Empty + TrackingManager.GetInstance().GetStatistic(TrackingManager.STAT_BATTLES_WON);
