@@ -134,7 +134,11 @@ namespace UnityEngine
             s_objects.Clear(); s_destroyQueue.Clear(); s_timers.Clear(); s_inputSteps.Clear();
             while (s_mainThread.TryDequeue(out _)) { }
             s_pendingScene = null; ActiveSceneName = ""; QuitRequested = false; Errors.Clear();
-            Time.Reset(); Input.Reset(); GUI.BeginFrame(); PlayerPrefs.Reload(); SceneManagement.SceneManager.Reset();
+            Time.Reset(); Input.Reset(); GUI.BeginFrame(); PlayerPrefs.Reload();
+            // as a new process: the stand-ins' static events keep no listeners of the last start
+            foreach (Type t in typeof(Player).Assembly.GetTypes())
+                foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
         }
 
         #region Objects

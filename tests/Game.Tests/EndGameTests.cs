@@ -112,10 +112,10 @@ public class EndGameTests
     var shown = new List<int>();
     int screen = 0;
     Application.LogCallback log = (message, stack, type) => { if (message == "Heyzap: showing interstitial") shown.Add(screen); };
+    Engine.Boot();
     Application.logMessageReceived += log;
     try
     {
-      Engine.Boot();
       for (screen = 1; screen <= 4; screen++)
       {
         Win();
