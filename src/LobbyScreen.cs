@@ -49,6 +49,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
 
   public override void OnDestroy()
   {
+    base.OnDestroy();
     PlayerIoManager.GetInstance().UnregisterListener(this);
   }
 
@@ -103,7 +104,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
   private void Update()
   {
     // Searching timeout!
-    if (m_swTimeoutTimer.Elapsed.Seconds > Timeout)
+    if (m_swTimeoutTimer.Elapsed.TotalSeconds > Timeout)
     {
       m_swTimeoutTimer.Reset();
       Popup objPopup = PopupManager.GetInstance().CreatePopup(PopupManager.PopupType.Default);

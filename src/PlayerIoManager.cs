@@ -392,10 +392,10 @@ public class PlayerIoManager : MonoBehaviour
 		// Load the setting from our game server
 		SettingsManager.GetInstance().Load( settingsFile, questFile );
 		
-		if( m_onSignedIn != null ) { m_onSignedIn(); }
-	
+		// Set before the callback, so a JoinRoom waiting on the sign-in finds the client.
 		m_client = client;
 
+		if( m_onSignedIn != null ) { m_onSignedIn(); }
 	}
 	
 	//--------------------------------------------------------------

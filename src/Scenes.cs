@@ -21,6 +21,7 @@ public static class Scenes
       case "EndGameScreen": EndGameScreen(); return true;
       case "SettingsScreen": SettingsScreen(); return true;
       case "StatsScreen": StatsScreen(); return true;
+      case "LobbyScreen": LobbyScreen(); return true;
       default: return false;
     }
   }
@@ -317,6 +318,21 @@ public static class Scenes
     text.font = TextManager.GetInstance().GetFont("Default");
     text.fontSize = TextManager.ResizeText(40);
     return text;
+  }
+  #endregion
+
+  #region LobbyScreen
+  /// <summary>The lobby: the two platforms off screen at the sides (each slides in when its character arrives),
+  /// the spinning ball and the searching text between them, the home button as Cancel; a minute's search at most.</summary>
+  static void LobbyScreen()
+  {
+    LobbyScreen screen = new GameObject("LobbyScreen").AddComponent<LobbyScreen>();
+    screen.LeftPlatform = Anchor(screen, "LeftPlatform", -12, -1);
+    screen.RightPlatform = Anchor(screen, "RightPlatform", 12, -1);
+    screen.SpinningBall = Anchor(screen, "SpinningBall", 0, 0);
+    screen.SearchingText = Label(screen, "SearchingText", 0, 2, "Searching for an opponent...");
+    screen.CancelButton = Button(screen, "CancelButton", 8.5f, 4.5f);
+    screen.Timeout = 60;
   }
   #endregion
 }
