@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Online play: the lobby and matchmaking, the online match, the opponent leaving, reject, no server.</summary>
+public class OnlineTests : IDisposable
+{
+  readonly Engine.Server m_server = new Engine.Server();
+  readonly List<Opponent> m_opponents = new List<Opponent>();
+
+  public void Dispose()
+  {
+    m_opponents.ForEach(o => o.Connection?.Disconnect());
+    m_server.Dispose();
+  }
+
+  /// <summary>Boots with the tutorial done, opens hat select (online) and presses Play.</summary>
+  void BootToLobby(string server = null)
+  {
+    Engine.Boot(0f, server ?? m_server.Address);
+    StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
+    Player.Run(5f);
+    Press("OnlineMultiplayer", 2f);
+    Press("PlayButton", 0.5f);
+    Assert.Equal("LobbyScreen", State());
+  }
+
+  static void Press(string name, float seconds = 1f)
+  {
+    Assert.True(Player.Press(name), "nothing named " + name);
+    Player.Run(seconds);
+  }
+
+  static string State() { return NavManager.GetInstance().GetCurrentState().Id; }
+  static string PopupTitle() { return PopupManager.GetInstance().IsShowing() ? UnityEngine.Object.FindObjectOfType<Popup>().PopupTextTitle.text : null; }
+
+  /// <summary>A second player: a plain Player.IO client of the stand-in that joins the room and sends what the game sends.</summary>
+  sealed class Opponent
+  {
+    public Connection Connection;
+    public readonly List<Message> Received = new List<Message>();
+
+    public Opponent(int hat, int character, string version = "rc2")
+    {
+      PlayerIO.Authenticate("game", "public", new Dictionary<string, string> { { "userId", "Opponent" } }, null,
+        client => client.Multiplayer.CreateJoinRoom("$service-room$", "Battlegolf", true, null, null, connection =>
+        {
+          connection.OnMessage += (sender, m) => Received.Add(m);
+          connection.Send("Init", hat, character, DateTime.UtcNow.Ticks, version, "Opponent");
+          Connection = connection;
+        }, null), null);
+      Assert.True(Engine.RunUntil(() => Connection != null));
+    }
+
+    public Message Get(string type) { return Received.LastOrDefault(m => m.Type == type); }
+  }
+
+  Opponent Join(int hat = 3, int character = 1)
+  {
+    Opponent opponent = new Opponent(hat, character);
+    m_opponents.Add(opponent);
+    return opponent;
+  }
+
+  [Fact]
+  public void TheLobbySearchesThenShowsTheOpponentAndPlays()
+  {
+    MainLogic.DiffTime = long.MinValue;
+    BootToLobby();
+    LobbyScreen lobby = UnityEngine.Object.FindObjectOfType<LobbyScreen>();
+    Assert.True(Engine.RunUntil(() => MainLogic.DiffTime != long.MinValue));
+    Assert.InRange(MainLogic.DiffTime, -TimeSpan.TicksPerSecond, TimeSpan.TicksPerSecond);
+    Assert.True(lobby.SearchingText.gameObject.activeInHierarchy);
+    Assert.True(lobby.CancelButton.gameObject.activeInHierarchy);
+
+    Opponent opponent = Join(hat: 3, character: 1);
+    Assert.True(Engine.RunUntil(() => lobby.RightPlatform.GetComponentInChildren<PlayerModel>() != null));
+    Assert.Equal(3, lobby.RightPlatform.GetComponentInChildren<Hat>().Id);
+    Assert.Contains("Golfer2", lobby.RightPlatform.GetComponentInChildren<SpriteRenderer>().sprite.name);
+    Assert.False(lobby.SearchingText.gameObject.activeInHierarchy);
+    Assert.False(lobby.CancelButton.gameObject.activeInHierarchy);
+    Assert.Equal("Opponent", PlayerIoManager.GetInstance().GetOtherPlayerName());
+    Assert.True(PlayerIoManager.GetInstance().IsServer());
+
+    // The level data as the opponent got it: indices, then x, then y.
+    Assert.True(Engine.RunUntil(() => opponent.Get("Match") != null));
+    Message match = opponent.Get("Match");
+    Assert.StartsWith("Guest", match.GetString(5));
+    Assert.False(match.GetBoolean(2));
+    int count = match.GetInt(3);
+    byte[] data = match.GetByteArray(4);
+    Assert.Equal(Enumerable.Range(0, count).Select(i => BitConverter.ToInt32(data, i * 4)), MainLogic.LevelIndices);
+    Assert.Equal(Enumerable.Range(0, count).Select(i => BitConverter.ToSingle(data, (count + i) * 4)), MainLogic.LevelXPositions);
+    Assert.Equal(Enumerable.Range(0, count).Select(i => BitConverter.ToSingle(data, (2 * count + i) * 4)), MainLogic.LevelYPositions);
+    Assert.Equal(MainLogic.LevelIndices[0], MainLogic.CurrentLevelIndex);
+
+    Player.Run(2.5f);
+    Assert.Equal("PlayingOnline", State());
+  }
+
+  [Fact]
+  public void CancelAndTheSearchTimeoutLeaveTheRoom()
+  {
+    BootToLobby();
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    Press("CancelButton");
+    Assert.Equal("PreparingOnlineMultiplayer", State());
+    Assert.True(Engine.RunUntil(() => !PlayerIoManager.GetInstance().IsInRoom()));
+
+    Press("PlayButton", 0.5f);
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    LobbyScreen lobby = UnityEngine.Object.FindObjectOfType<LobbyScreen>();
+    Assert.Equal(60, lobby.Timeout);
+    lobby.Timeout = 1;
+    Assert.True(Engine.RunUntil(() => PopupTitle() == "No opponents found. Keep trying?"));
+    Assert.True(Engine.RunUntil(() => !PlayerIoManager.GetInstance().IsInRoom()));
+
+    long firstInit = MainLogic.InitTime;
+    Press("OK");
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom() && MainLogic.InitTime != firstInit));
+    Assert.Equal("LobbyScreen", State());
+    Assert.True(lobby.SpinningBall.activeSelf);
+
+    Assert.True(Engine.RunUntil(() => PopupTitle() != null));
+    Press("Cancel");
+    Assert.Equal("PreparingOnlineMultiplayer", State());
+  }
+
+  [Fact]
+  public void WithoutTheServerPlayEndsInThePopupAndBack()
+  {
+    BootToLobby("127.0.0.1:1");
+    Assert.True(Engine.RunUntil(() => PopupTitle() == "Server is unavailable, try again later."));
+    Press("OK");
+    Assert.Equal("PreparingOnlineMultiplayer", State());
+    Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
+  }
+
+  [Fact]
+  public void AWrongVersionIsRejectedWithTheServersReason()
+  {
+    BootToLobby();
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    PlayerIoManager.GetInstance().Send("Init", 0, 0, DateTime.UtcNow.Ticks, "rc1", "Old");
+    Assert.True(Engine.RunUntil(() => PopupTitle() != null));
+    Assert.StartsWith("Please update the game", PopupTitle());
+    Player.Run(1f);
+    Assert.Equal("PreparingOnlineMultiplayer", State());
+    Assert.False(PlayerIoManager.GetInstance().IsInRoom());
+  }
+}
