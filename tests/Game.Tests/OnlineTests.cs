@@ -151,4 +151,16 @@ public class OnlineTests : IDisposable
     Assert.Equal("PreparingOnlineMultiplayer", State());
     Assert.False(PlayerIoManager.GetInstance().IsInRoom());
   }
+
+  [Fact]
+  public void ALostServerConnectionEndsInThePopupAndBack()
+  {
+    BootToLobby();
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    m_server.Dispose();
+    Assert.True(Engine.RunUntil(() => PopupTitle() == "Your opponent has left the match."));
+    Player.Run(1f);
+    Assert.Equal("PreparingOnlineMultiplayer", State());
+    Assert.False(PlayerIoManager.GetInstance().IsInRoom());
+  }
 }
