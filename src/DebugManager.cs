@@ -138,11 +138,23 @@ public class DebugManager : MonoBehaviour {
 	}
 	
 	private void StartFileLog(){
-
+		// One file per run in the LOGS folder under the data folder; the oldest go past MAX_LOG_FILES.
+		string folder = Path.Combine(Application.persistentDataPath, Path.GetFileName(m_logPath));
+		Directory.CreateDirectory(folder);
+		string[] arrFiles = Directory.GetFiles(folder, "*.log");
+		Array.Sort(arrFiles);
+		for(int i=0; i<=arrFiles.Length - MAX_LOG_FILES; i++){
+			File.Delete(arrFiles[i]);
+		}
+		m_logFileStream = new StreamWriter(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + ".log"));
+		m_logFileStream.AutoFlush = true;
 	}
 	
 
 	private void LogToFile(string line){
+		if(m_logFileStream != null){
+			m_logFileStream.WriteLine(line);
+		}
 	}
 	
 	// Add here the debug functionality you want per test per episode. Pretty useless.

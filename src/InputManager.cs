@@ -398,13 +398,13 @@ public class InputManager : MonoBehaviour
 				
 				{ ActionType.Down, new Action(new TriggerList(){
 						KeyCode.DownArrow, 
-						KeyCode.W,
+						KeyCode.S,
 						new Trigger("Vertical", -1.0f),
 						new Trigger("Vertical_1", -1.0f)} ) },
 				
 				{ ActionType.Up, new Action(new TriggerList(){
 						KeyCode.UpArrow, 
-						KeyCode.S,
+						KeyCode.W,
 						new Trigger("Vertical", 1.0f),
 						new Trigger("Vertical_1", 1.0f)} ) },
 				

@@ -518,6 +518,8 @@ public class MainLogic : BaseScreen, IPlayerIoListener
     public void WinGame()
     {
         DebugManager.Print("MainLogic::WinGame()");
+        // The left player reaches the winning score; CheckWinCondition ends the match as a win.
+        m_leftPlayerController.SetScore(ChallengeManager.WIN_SCORE);
     }
 
     public void Update()

@@ -36,6 +36,7 @@ public static class Scenes
     Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Player.Prefab(new GameObject("PurchaseOverlay", typeof(PurchaseOverlay))).GetComponent<PurchaseOverlay>() };
     Add<PopupManager>(managers).PopupObject = new GameObject[] { PopupPrefab(false), PopupPrefab(false, true), PopupPrefab(true) };
     Add<TextManager>(managers).Fonts = new Font[] { new Font("Default") };
+    Add<TauntManager>(managers);
     Add<SoundManager>(managers);
     Add<InputManager>(managers);
     Add<SpriteManager>(managers);

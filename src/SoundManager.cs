@@ -96,8 +96,9 @@ public class SoundManager : UnityEngine.MonoBehaviour
     private void OnApplicationFocus(bool hasFocus)
     {
         DebugManager.Print("SoundManager::OnApplicationFocus() ", hasFocus);
-        SetMusicMuted(!hasFocus);
-        SetSoundsMuted(!hasFocus);
+        // Focus changes the volumes only; the player's mute flags stay as they are.
+        m_musicSource.volume = (hasFocus && !m_bMuted && !m_bMusicMuted) ? MAX_MUSIC_VOLUME : 0;
+        UnityEngine.AudioListener.volume = hasFocus ? 1 : 0;
     }
 
     public bool IsMuted()

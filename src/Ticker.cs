@@ -150,6 +150,8 @@ public class Ticker : MonoBehaviour
 		}		
 		else if(list == m_arrItems || list == m_arrHeldItems || list == m_arrQueuedItems)
 			return;
+		else if(hold)
+			m_arrHeldItems = m_arrItems;
 		
 		m_bVisible = true;
 		m_arrQueuedItems=list;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input, fed by the host through Player (Tap, Click, Press, Key): touches,
-// mouse position and buttons, keys down/held/up per frame; axes and buttons read 0/false.
+// mouse position and buttons, keys down/held/up per frame; the engine's default axes and buttons
+// that the game reads (Horizontal, Vertical, Fire3) from their keys, any other reads 0/false.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -44,11 +45,17 @@ namespace UnityEngine
         public static bool GetKey(string name) => s_held.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
         public static bool GetKeyDown(string name) => s_down.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
         public static bool GetKeyUp(string name) => s_up.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
-        public static float GetAxis(string axisName) => 0f;
-        public static float GetAxisRaw(string axisName) => 0f;
-        public static bool GetButton(string buttonName) => false;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
+        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
+        public static float GetAxisRaw(string axisName) =>
+            axisName == "Horizontal" ? Axis(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D)
+            : axisName == "Vertical" ? Axis(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W) : 0f;
+        public static bool GetButton(string buttonName) => ButtonKeys(buttonName).Any(s_held.Contains);
+        public static bool GetButtonDown(string buttonName) => ButtonKeys(buttonName).Any(s_down.Contains);
+        public static bool GetButtonUp(string buttonName) => ButtonKeys(buttonName).Any(s_up.Contains);
+        static float Axis(KeyCode neg, KeyCode altNeg, KeyCode pos, KeyCode altPos) =>
+            (s_held.Contains(pos) || s_held.Contains(altPos) ? 1f : 0f) - (s_held.Contains(neg) || s_held.Contains(altNeg) ? 1f : 0f);
+        static KeyCode[] ButtonKeys(string name) =>
+            name == "Fire3" ? new[] { KeyCode.LeftShift, KeyCode.Mouse2, KeyCode.JoystickButton2 } : new KeyCode[0];
         public static void ResetInputAxes() { }
 
         internal static void BeginFrame()
