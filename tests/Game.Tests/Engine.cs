@@ -35,19 +35,19 @@ static class Engine
     return true;
   }
 
-  /// <summary>The game server stand-in on a port of its own, serving the game's files; stopped on Dispose.</summary>
+  /// <summary>The game server stand-in on a port of its own, serving the game's files (or those of a folder given); stopped on Dispose.</summary>
   public sealed class Server : IDisposable
   {
     readonly Process m_process;
     public readonly string Address;
 
-    public Server()
+    public Server(string files = null)
     {
       int port = 20000 + Environment.ProcessId % 20000;
       Address = "127.0.0.1:" + port;
       m_process = Process.Start(new ProcessStartInfo("dotnet")
       {
-        ArgumentList = { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), "--port", port.ToString(), "--gamefs", Path.Combine(AppContext.BaseDirectory, "GameFS") },
+        ArgumentList = { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), "--port", port.ToString(), "--gamefs", files ?? Path.Combine(AppContext.BaseDirectory, "GameFS") },
         RedirectStandardOutput = true,
       });
       string line;
