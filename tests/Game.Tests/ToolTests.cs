@@ -205,4 +205,66 @@ public class ToolTests
     Assert.False(File.Exists(Path.Combine(dir, "2000-03.log")));
     Assert.True(File.Exists(Path.Combine(dir, "2000-04.log")));
   }
+
+  /// <summary>The soak robot, started as the code would start it with DebugManager.Soak on: among the persistent managers.</summary>
+  static SoakManager StartSoak(string script = null)
+  {
+    GameObject go = new GameObject("SoakManager");
+    go.transform.SetParent(GameObject.Find("Managers").transform, false);
+    SoakManager soak = go.AddComponent<SoakManager>();
+    Player.Frame();
+    if (script != null)
+    {
+      string dir = Path.Combine(Application.persistentDataPath, "soak");
+      Directory.CreateDirectory(dir);
+      File.WriteAllText(Path.Combine(dir, "soak_menu.txt"), script);
+      System.Environment.SetEnvironmentVariable("GAME_RESOURCES", dir);
+      soak.ParseScript();
+      System.Environment.SetEnvironmentVariable("GAME_RESOURCES", null);
+    }
+    soak.Run();
+    return soak;
+  }
+
+  [Fact]
+  public void TheSoakRobotPlaysARoundOverTheMenusOnceThePopupCloses()
+  {
+    Engine.Boot(3f);
+    PopupManager.GetInstance().Show(PopupManager.GetInstance().CreatePopup());
+    SoakManager soak = StartSoak();
+    Player.Run(2f);
+    Assert.True(PopupManager.GetInstance().IsShowing());
+    Assert.Equal("MainScreen", ScreenManager.GetInstance().GetScreenName());
+
+    PopupManager.GetInstance().Hide();
+    var screens = new System.Collections.Generic.List<string>();
+    for (int i = 0; i < 600; i++)
+    {
+      Player.Frame();
+      string name = ScreenManager.GetInstance().GetScreenName();
+      if (screens.Count == 0 || screens[screens.Count - 1] != name)
+        screens.Add(name);
+    }
+
+    Assert.True(soak.IsRunning());
+    Assert.Equal(new[] { "MainScreen", "HatSelectScreen", "MainScreen", "HatSelectScreen" }, screens.Take(4));
+    Assert.Contains(Player.Drawn, d => d.Text != null && d.Text.StartsWith("SOAKING"));
+    soak.Stop();
+    Player.Run(1f);
+    string stopped = ScreenManager.GetInstance().GetScreenName();
+    Player.Run(6f);
+    Assert.False(soak.IsRunning());
+    Assert.Equal(stopped, ScreenManager.GetInstance().GetScreenName());
+    Assert.Empty(Player.Errors);
+  }
+
+  [Fact]
+  public void TheSoakRobotSkipsUnknownAndOtherPlatformLines()
+  {
+    Engine.Boot(3f);
+    StartSoak("jump 3\n%IOS% go StatsScreen\n// go StatsScreen\n%ANDROID% go HatSelectScreen\nwait 600\n");
+    Player.Run(3f);
+
+    Assert.Equal("HatSelectScreen", ScreenManager.GetInstance().GetScreenName());
+  }
 }
