@@ -66,6 +66,11 @@ public class ToolTests
     Assert.Equal("Default", text.GetFont("Default").name);
     Assert.Null(text.GetFont("Missing"));
     Assert.Equal(36, TextManager.ResizeText(40));
+    GUIText label = new GameObject("Label").AddComponent<GUIText>();
+    label.fontSize = 20;
+    TextManager.ResizeTexts();
+    TextManager.ResizeTexts();
+    Assert.Equal(32, label.fontSize);
   }
 
   [Fact]
