@@ -16,7 +16,7 @@ public class ToolTests
   }
 
   /// <summary>A skin zip (skin.xml with these vars) in a folder of its own, loaded as SkinManager loads its skin.</summary>
-  public static void LoadSkin(string vars, params string[] textures)
+  internal static void LoadSkin(string vars, params string[] textures)
   {
     string dir = Path.Combine(Application.persistentDataPath, "skin");
     Directory.CreateDirectory(dir);
