@@ -224,8 +224,6 @@ public class MovieScreen : BaseScreen
         Instance = this;
         Camera.main.backgroundColor = Color.white;
         m_strBackName = "MapScreen";
-
-        base.Awake();
     }
 
     // this will run through the frames

@@ -303,6 +303,7 @@ public class ScreenManager : MonoBehaviour
                     }
                 }
             }
+            m_strLevelToLoad = string.Empty;
         }
     }
 
