@@ -309,7 +309,7 @@ public class GameplayOverlay : BaseOverlay
         if (bWon && m_bShowLevelSticker)
         {
             GUI.DrawTexture(m_levelStickerRect, m_levelSticker, ScaleMode.ScaleAndCrop);
-            if (!OverlayManager.GetInstance().IsVisible("StoreOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
+            if (!OverlayManager.GetInstance().IsVisible("PurchaseOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
             {
                 if (GUI.Button(m_levelStickerRect, string.Empty, m_buttonStyle))
                 {
@@ -322,7 +322,7 @@ public class GameplayOverlay : BaseOverlay
         if (bWon && m_bShowUpgradeSticker || bButton)
         {
             GUI.DrawTexture(m_upgradeStickerRect, m_upgradeSticker, ScaleMode.ScaleAndCrop);
-            if (!OverlayManager.GetInstance().IsVisible("StoreOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
+            if (!OverlayManager.GetInstance().IsVisible("PurchaseOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
             {
                 if (GUI.Button(m_upgradeStickerRect, string.Empty, m_buttonStyle) || (bButton))
                 {
@@ -345,7 +345,7 @@ public class GameplayOverlay : BaseOverlay
 
         m_centerButtonStyle.normal.background = m_centerButtonStyle.hover.background = (bWon ? m_continueTexture : m_tryagainTexture);
         m_centerButtonStyle.active.background = (bWon ? m_continuePressedTexture : m_tryagainPressedTexture);
-        if (!OverlayManager.GetInstance().IsVisible("StoreOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
+        if (!OverlayManager.GetInstance().IsVisible("PurchaseOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
         {
             if (GUI.Button(m_animatedCenterRect, string.Empty, m_centerButtonStyle) || (bool)InputManager.GetInstance().Get(InputManager.ActionType.Advance, false))
             {

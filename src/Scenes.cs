@@ -18,6 +18,7 @@ public static class Scenes
       case "MainScreen": MainScreen(); return true;
       case "HatSelectScreen": HatSelectScreen(); return true;
       case "HatOpeningScreen": HatOpeningScreen(); return true;
+      case "Level": Level(); return true;
       default: return false;
     }
   }
@@ -33,7 +34,8 @@ public static class Scenes
     Add<ConstantManager>(managers);
     Add<NavManager>(managers);
     Add<ScreenManager>(managers);
-    Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Player.Prefab(new GameObject("PurchaseOverlay", typeof(PurchaseOverlay))).GetComponent<PurchaseOverlay>() };
+    Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Overlay<PurchaseOverlay>(), Overlay<SettingsOverlay>(), Overlay<CreditsOverlay>(),
+                                                                      Overlay<GameplayOverlay>(), Overlay<InteractionOverlay>(), Overlay<SkillOverlay>() };
     Add<PopupManager>(managers).PopupObject = new GameObject[] { PopupPrefab(false), PopupPrefab(false, true), PopupPrefab(true) };
     Add<TextManager>(managers).Fonts = new Font[] { new Font("Default") };
     Add<SoundManager>(managers);
@@ -59,8 +61,17 @@ public static class Scenes
     Add<Wyvern>(managers).UseServerPath = true;
     Add<PlayFabManager>(managers);
     Add<MiniclipManager>(managers);
+    Add<MinigameManager>(managers);
+    Add<CmaManager>(managers);
+    Add<CharacterManager>(managers);
 
     new GameObject("IntroScreen").AddComponent<IntroScreen>();
+  }
+
+  /// <summary>An overlay prefab, named like its class as OverlayManager looks it up.</summary>
+  static BaseOverlay Overlay<T>() where T : BaseOverlay
+  {
+    return Player.Prefab(new GameObject(typeof(T).Name, typeof(T))).GetComponent<T>();
   }
 
   static T Add<T>(GameObject parent) where T : Component
@@ -236,6 +247,24 @@ public static class Scenes
     screen.Chest.Renderer.sprite = Resources.Load<Sprite>("ui/chest_closed");
     screen.Chest.OpenSprite = Resources.Load<Sprite>("ui/chest_open");
     screen.Chest.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(3f, 3f);
+  }
+  #endregion
+
+  #region Level
+  /// <summary>A level, the root one: the player character with its joystick, the camera that follows it, a coin to pick up.</summary>
+  static void Level()
+  {
+    global::Level.CurrentLevelId = "root";
+    new GameObject("Level").AddComponent<Level>();
+    Camera camera = new GameObject("Main Camera", typeof(AudioListener), typeof(CameraControl)) { tag = "MainCamera" }.AddComponent<Camera>();
+    camera.orthographic = true;
+    camera.transform.position = new Vector3(0, 0, -10);
+    GameObject player = new GameObject("Player", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D));
+    player.GetComponent<SpriteRenderer>().sprite = Sprite.Blank("player");
+    player.GetComponent<Rigidbody2D>().gravityScale = 0;
+    player.AddComponent<PlayerCharacter>().Joystick = Anchor(player.GetComponent<PlayerCharacter>(), "Joystick", 0, 0).AddComponent<MyJoystick>();
+    GameObject coin = Anchor(camera, "Coin", 3, 0);
+    coin.AddComponent<BoxCollider2D>().isTrigger = true;
   }
   #endregion
 }
