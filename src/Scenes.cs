@@ -260,7 +260,7 @@ public static class Scenes
     camera.orthographic = true;
     camera.transform.position = new Vector3(0, 0, -10);
     GameObject player = new GameObject("Player", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D));
-    player.GetComponent<SpriteRenderer>().sprite = Sprite.Blank("player");
+    player.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Characters/Golfer1/01");
     player.GetComponent<Rigidbody2D>().gravityScale = 0;
     player.AddComponent<PlayerCharacter>().Joystick = Anchor(player.GetComponent<PlayerCharacter>(), "Joystick", 0, 0).AddComponent<MyJoystick>();
     GameObject coin = Anchor(camera, "Coin", 3, 0);

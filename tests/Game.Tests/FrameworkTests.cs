@@ -50,7 +50,7 @@ public class FrameworkTests
         Player.Run(0.5f);
         Player.Click(skip.Rect.center.x, skip.Rect.center.y);
         Player.Run(0.5f);
-        Assert.Equal("Tutorial", State());
+        Assert.Equal("Intro", State());
         Assert.Equal(1, StorageManager.GetInt("INTRO_PLAYED"));
     }
 
@@ -70,6 +70,115 @@ public class FrameworkTests
         Assert.Contains(Player.Errors, e => e.Contains("NOBODY"));
         Assert.DoesNotContain(Player.Drawn, d => d.Kind == "label");
         Assert.Equal("MainScreen", State());
+    }
+    #endregion
+
+    /// <summary>The movie's first play takes the nav into the framework's first level; its root sends tutorial_started.</summary>
+    static void BootToLevel()
+    {
+        Engine.Boot();
+        Open("MovieScreen", 0.5f);
+        for (int i = 0; i < 2; i++)
+        {
+            ScreenItem skip = Player.Drawn.Single(d => d.Kind == "button");
+            Player.Click(skip.Rect.center.x, skip.Rect.center.y);
+            Player.Run(0.3f);
+        }
+        Player.Run(2f);
+        Assert.Equal("Playing", State());
+    }
+
+    static T Overlay<T>() where T : BaseOverlay
+    {
+        return OverlayManager.GetInstance().GetOverlay(typeof(T).Name).GetComponent<T>();
+    }
+
+    static void Click(Func<ScreenItem, bool> which, float seconds = 0.2f, bool first = false)
+    {
+        ScreenItem item = first ? Player.Drawn.First(which) : Player.Drawn.Last(which);
+        Player.Click(item.Rect.center.x, item.Rect.center.y);
+        Player.Run(seconds);
+    }
+
+    #region Overlays
+    [Fact]
+    public void OverlaysShowTheirPanelsAndSendTheirEvents()
+    {
+        BootToLevel();
+        OverlayManager overlays = OverlayManager.GetInstance();
+        overlays.SetVisible(true, "GameplayOverlay");
+        Player.Run(1f);
+        Assert.True(Shown("Failure!"));
+        overlays.SetVisible(true, "SettingsOverlay");
+        Player.Run(1f);
+        Assert.True(Shown("Settings"));
+        Click(d => d.Kind == "toggle", first: true);
+        Assert.True(SoundManager.GetInstance().IsMuted());
+        Assert.Equal(1, StorageManager.GetInt(SoundManager.MUTED_TAG));
+        overlays.SetVisible(false);
+        Player.Run(1f);
+
+        overlays.SetVisible(true, "CreditsOverlay");
+        Player.Run(1f);
+        Assert.True(Shown("Credits"));
+        Assert.True(Shown("- Art -"));
+        Click(d => d.Kind == "button");
+        Assert.Equal("MainScreen", State());
+    }
+    #endregion
+
+    #region Minigames
+    static InteractionOverlay StartMinigame(string id)
+    {
+        BootToLevel();
+        InteractionOverlay overlay = Overlay<InteractionOverlay>();
+        overlay.AddInteraction(InteractionOverlay.InteractionType.Minigame, id);
+        Player.Run(1f);
+        Assert.Equal("Interaction", State());
+        Click(d => d.Kind == "button");
+        return overlay;
+    }
+
+    [Fact]
+    public void ABookIsShownAndClosed()
+    {
+        BootToLevel();
+        Overlay<InteractionOverlay>().AddInteraction(InteractionOverlay.InteractionType.Text, "chest");
+        Player.Run(1f);
+        Click(d => d.Kind == "button", 1f);
+        Assert.True(Shown("The old chest"));
+        Click(d => d.Kind == "button" && d.Rect.y > Screen.height / 2, 1f);
+        Assert.Equal("Playing", State());
+    }
+
+    [Fact]
+    public void TheBaseMinigameIsWonByATapAndLostByRunningOut()
+    {
+        StartMinigame("base");
+        Click(d => d.Text != null && d.Text.Contains("MINIGAME"), 1f);
+        Assert.Equal("Playing", State());
+
+        StartMinigame("circuit");
+        Player.Run(4f);
+        Assert.Equal("Playing", State());
+    }
+
+    [Fact]
+    public void TheMazeIsWonByTheMouseOnItsPathAndLostAfterThreeAttempts()
+    {
+        StartMinigame("maze");
+        Click(d => d.Texture == "mazeObject");
+        Click(d => d.Texture == "mazeBackgroundWhite" && d.Rect.x == Player.Drawn.Where(w => w.Texture == "mazeBackgroundWhite").Max(w => w.Rect.x), 1f);
+        Assert.Equal("Playing", State());
+
+        StartMinigame("maze");
+        for (int i = 0; i < 3; i++)
+        {
+            Click(d => d.Texture == "mazeObject");
+            Click(d => d.Texture == "mazeBackgroundBlack", first: true);
+        }
+        Player.Run(1f);
+        Assert.Equal("Playing", State());
     }
     #endregion
 }
