@@ -181,4 +181,19 @@ public class FrameworkTests
         Assert.Equal("Playing", State());
     }
     #endregion
+
+    #region PlayerCharacter
+    [Fact]
+    public void TheCharacterWalksWhileTheJoystickIsTouched()
+    {
+        BootToLevel();
+        Assert.NotNull(GameObject.Find("Player").GetComponent<SpriteRenderer>().sprite);
+        ScreenItem pad = Player.Drawn.Single(d => d.Texture != null && d.Texture.StartsWith("button"));
+        Player.Tap(pad.Rect.x + pad.Rect.width * 0.8f, pad.Rect.center.y);
+        Player.Run(0.05f);
+        Assert.EndsWith("Walk", CmaManager.GetInstance().GetCurrentDebug());
+        Player.Run(0.2f);
+        Assert.EndsWith("Idle", CmaManager.GetInstance().GetCurrentDebug());
+    }
+    #endregion
 }
