@@ -13,7 +13,7 @@ public class PlayerCharacter : BaseCharacter
     private CameraControl m_camera;
     private static PlayerCharacter m_Instance = null;
     private CmaStateMachine m_stateMachine = null;
-    private string m_strMessage;
+    public string m_strMessage;
 
 	// Use this for initialization
 	public override void Awake ()

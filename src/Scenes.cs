@@ -345,6 +345,7 @@ public static class Scenes
     player.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Characters/Golfer1/01");
     player.GetComponent<Rigidbody2D>().gravityScale = 0;
     player.AddComponent<PlayerCharacter>().Joystick = Anchor(player.GetComponent<PlayerCharacter>(), "Joystick", 0, 0).AddComponent<MyJoystick>();
+    player.GetComponent<PlayerCharacter>().m_strMessage = "welcome";
     GameObject coin = Anchor(camera, "Coin", 3, 0);
     coin.AddComponent<BoxCollider2D>().isTrigger = true;
   }

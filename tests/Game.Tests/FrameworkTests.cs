@@ -182,6 +182,34 @@ public class FrameworkTests
     }
     #endregion
 
+    #region CutscenePlayer
+    [Fact]
+    public void TheLevelsCutsceneSlidesItsPortraitsInShowsItsItemAndUnpausesOnSkip()
+    {
+        BootToLevel();
+        string asserts = "";
+        Application.logMessageReceived += (text, trace, type) => asserts += text;
+        CharacterManager.GetInstance().Get<PlayerCharacter>().ShowMessage();
+        Player.Run(1f);
+        Assert.True(CutscenePlayer.IsPlaying());
+        Assert.True(Shown("Nice day for a round on the hill."));
+        Assert.True(Player.Drawn.Single(d => d.Texture == "cutscene_billy_wonder").Rect.xMax > 0);
+        Click(d => d.Kind == "button" && d.Texture == null, 1f);
+        Assert.True(Shown("Mind the hole, it never stays put."));
+        Assert.True(Player.Drawn.Single(d => d.Texture == "cutscene_suzy_shy").Rect.x < Screen.width);
+        Click(d => d.Kind == "button" && d.Texture == null, 1f);
+        Click(d => d.Kind == "button" && d.Texture == null, 1f);
+        Assert.True(Shown("You found the key to the old chest."));
+        Assert.Contains(Player.Drawn, d => d.Kind == "texture" && d.Texture == "key");
+
+        Click(d => d.Texture == "skip_button");
+        Assert.False(CutscenePlayer.IsPlaying());
+        Assert.DoesNotContain(Player.Drawn, d => d.Texture == "skip_button");
+        Assert.DoesNotContain("Event unpause not contained", asserts);
+        Assert.Equal("Playing", State());
+    }
+    #endregion
+
     #region PlayerCharacter
     [Fact]
     public void TheCharacterWalksWhileTheJoystickIsTouched()
