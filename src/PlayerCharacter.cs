@@ -74,6 +74,8 @@ public class PlayerCharacter : BaseCharacter
 	{
 	    base.Update();	    
 		UpdateJoystick();
+		// The camera follows the character, keeping its own depth.
+		if(m_camera != null) m_camera.Target = new Vector3(transform.position.x, transform.position.y, m_camera.transform.position.z);
 	}
 
 	/// <summary>

@@ -341,13 +341,13 @@ public static class Scenes
     Camera camera = new GameObject("Main Camera", typeof(AudioListener), typeof(CameraControl)) { tag = "MainCamera" }.AddComponent<Camera>();
     camera.orthographic = true;
     camera.transform.position = new Vector3(0, 0, -10);
-    GameObject player = new GameObject("Player", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D));
+    GameObject player = new GameObject("Player", typeof(SpriteRenderer), typeof(BoxCollider));
     player.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Characters/Golfer1/01");
-    player.GetComponent<Rigidbody2D>().gravityScale = 0;
     player.AddComponent<PlayerCharacter>().Joystick = Anchor(player.GetComponent<PlayerCharacter>(), "Joystick", 0, 0).AddComponent<MyJoystick>();
     player.GetComponent<PlayerCharacter>().m_strMessage = "welcome";
-    GameObject coin = Anchor(camera, "Coin", 3, 0);
-    coin.AddComponent<BoxCollider2D>().isTrigger = true;
+    GameObject coin = new GameObject("Coin");
+    coin.transform.position = new Vector3(3, 0, 0);
+    coin.AddComponent<BoxCollider>().isTrigger = true;
   }
   #endregion
 }

@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics, plain: a dynamic Rigidbody2D moves by its velocity and gravity x
 // gravityScale each fixed step; colliders are boxes (Box/Circle/Polygon by their bounds). When two
 // colliders first touch, both get OnCollisionEnter2D (OnTriggerEnter2D for triggers), and a dynamic
-// body stops against a non-trigger collider. Raycast tests the rays against the same boxes.
+// body stops against a non-trigger collider. Raycast tests the rays against the same boxes. 3D box
+// colliders only report triggers (OnTriggerEnter).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -211,5 +212,37 @@ namespace UnityEngine
         internal static void Reset() { s_ignored.Clear(); s_touching.Clear(); }
     }
 
-    public class Collider : Component { public bool isTrigger { get; set; } }
+    // 3D colliders, plain: boxes at their transforms; when one of two is a trigger and they first
+    // overlap, both get OnTriggerEnter(Collider).
+    public class Collider : Component
+    {
+        static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+        public bool isTrigger { get; set; }
+        internal virtual Vector3 LocalSize => Vector3.one;
+        public Bounds bounds => new Bounds(transform.position, Vector3.Scale(LocalSize, transform.lossyScale));
+
+        internal static void Simulate()
+        {
+            var colliders = Player.Live<Collider>().ToList();
+            var touching = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < colliders.Count; i++)
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider a = colliders[i], c = colliders[j];
+                    if (!(a.isTrigger || c.isTrigger) || !a.bounds.Intersects(c.bounds)) continue;
+                    touching.Add((a, c));
+                    if (s_touching.Contains((a, c))) continue;
+                    foreach ((Collider to, Collider other) in new[] { (a, c), (c, a) })
+                        foreach (MonoBehaviour mb in to.GetComponents<MonoBehaviour>())
+                            if (!to.m_destroyed && mb.isActiveAndEnabled) Messages.Call(mb, "OnTriggerEnter", other);
+                }
+            s_touching = touching;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override Vector3 LocalSize => size;
+    }
 }

@@ -52,6 +52,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Messages.Call(mb, "FixedUpdate");
             Physics2D.Simulate(Step);
+            Collider.Simulate();
             foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Messages.Call(mb, "Update");
 
             foreach (MonoBehaviour mb in Behaviours())

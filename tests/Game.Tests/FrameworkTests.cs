@@ -223,5 +223,28 @@ public class FrameworkTests
         Player.Run(0.2f);
         Assert.EndsWith("Idle", CmaManager.GetInstance().GetCurrentDebug());
     }
+
+    [Fact]
+    public void TheLevelOpenedFromTheMenuPlaysPicksUpItsCoinAndTheCameraFollows()
+    {
+        Engine.Boot();
+        Open("Level", 2f);
+        Assert.Equal("Playing", State());
+        Assert.Single(Player.Drawn, d => d.Texture != null && d.Texture.StartsWith("button"));
+        GameObject.Find("Player").transform.position = GameObject.Find("Coin").transform.position;
+        Player.Run(1f);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "pickup");
+        Assert.True(Vector3.Distance(new Vector3(3, 0, -10), Camera.main.transform.position) < 0.01f);
+
+        PlayerCharacter.Talk("Over here!");
+        Player.Run(0.5f);
+        Assert.True(Shown("Over here!"));
+    }
+
+    [Fact]
+    public void TheCmaParserRejectsAStateWithoutANumberForItsDuration()
+    {
+        Assert.Throws<FormatException>(() => new CmaStateMachine(new TextAsset("Player\n{\n  Idle(\"idle\", 0, sixty, true)\n  {\n    Event(\"*\");\n  }\n}\n")));
+    }
     #endregion
 }
