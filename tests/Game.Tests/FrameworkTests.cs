@@ -210,6 +210,59 @@ public class FrameworkTests
     }
     #endregion
 
+    #region Scene components
+    /// <summary>Draws a GUI effect from its OnGUI, as the effect's owner would.</summary>
+    class EffectOwner : MonoBehaviour
+    {
+        public GuiEffect Effect;
+        public void OnGUI() { Effect.Draw(); }
+    }
+
+    [Fact]
+    public void SceneComponentsFollowTheirValuesMoveAndPlayTheirFrames()
+    {
+        Engine.Boot();
+        Open("Level", 0.5f);
+        HealthBehaviour health = new GameObject("Goblin").AddComponent<HealthBehaviour>();
+        health.MaxHealth = 100;
+        health.Health = 25;
+        GameObject bar = new GameObject("EnergyBar");
+        bar.SetActive(false);
+        EnergyBar energy = bar.AddComponent<EnergyBar>();
+        energy.EnergyMaxText = new GameObject("EnergyMax", typeof(MeshRenderer)).AddComponent<TextMesh>();
+        bar.SetActive(true);
+        energy.SetValue(40);
+        GameObject rod = new GameObject("Rod");
+        rod.AddComponent<Projectile>().Direction = Vector3.right;
+        rod.GetComponent<Projectile>().DestroyEffect = Player.Prefab(new GameObject("Splash"));
+        Light lamp = new GameObject("Lamp").AddComponent<Light>();
+        lamp.intensity = 1;
+        FlickeringLight flicker = lamp.gameObject.AddComponent<FlickeringLight>();
+        flicker.PointLight = lamp;
+        flicker.Flicker = 3;
+        MoveUpBehaviour rising = new GameObject("Rising").AddComponent<MoveUpBehaviour>();
+        rising.Speed = 0.1f;
+        GuiEffect effect = new GameObject("Sparkle").AddComponent<GuiEffect>();
+        effect.SpriteName = "sparkle";
+        effect.Size = new Vector2(64, 64);
+        effect.Looping = true;
+        effect.Init();
+        effect.gameObject.AddComponent<EffectOwner>().Effect = effect;
+        Player.Run(0.5f);
+
+        ScreenItem[] bars = Player.Drawn.Where(d => d.Texture == "rect").ToArray();
+        Assert.Equal(bars[0].Rect.width * 0.25f, bars[1].Rect.width, 2);
+        Assert.Equal(60f, bar.GetComponentsInChildren<SpriteRenderer>().Single(r => r.sortingOrder == 40).transform.localScale.x);
+        Assert.NotNull(GameObject.Find("Splash(Clone)"));
+        Assert.True(rod == null);
+        Assert.Equal(3f, rising.transform.position.y, 1);
+        Assert.NotEqual(1f, lamp.intensity);
+        string frame = Player.Drawn.Single(d => d.Texture != null && d.Texture.StartsWith("sparkle")).Texture;
+        Player.Frame();
+        Assert.NotEqual(frame, Player.Drawn.Single(d => d.Texture != null && d.Texture.StartsWith("sparkle")).Texture);
+    }
+    #endregion
+
     #region PlayerCharacter
     [Fact]
     public void TheCharacterWalksWhileTheJoystickIsTouched()
