@@ -164,6 +164,25 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void TheCircuitIsWonByMovingEachSegmentToGreenWithTheArrowKeys()
+    {
+        StartMinigame("circuit");
+        string[] kinds = { "Green", "Yellow", "Red", "Max" };
+        var columns = Player.Drawn.Where(d => d.Kind == "button" && kinds.Contains(d.Text)).GroupBy(d => d.Rect.x).OrderBy(g => g.Key);
+        foreach (var column in columns)
+        {
+            int green = column.OrderBy(d => d.Rect.y).ToList().FindIndex(d => d.Text == "Green");
+            for (int i = green; i != 1; i += green < 1 ? 1 : -1)
+                Player.Key(green < 1 ? KeyCode.DownArrow : KeyCode.UpArrow);
+            Player.Key(KeyCode.RightArrow);
+        }
+        Player.Run(0.5f);
+        Assert.True(Shown("UNLOCKED!"));
+        Player.Run(1f);
+        Assert.Equal("Playing", State());
+    }
+
+    [Fact]
     public void TheMazeIsWonByTheMouseOnItsPathAndLostAfterThreeAttempts()
     {
         StartMinigame("maze");
