@@ -125,6 +125,54 @@ public class FrameworkTests
         Click(d => d.Kind == "button");
         Assert.Equal("MainScreen", State());
     }
+
+    [Fact]
+    public void APressedSkillFillsItsPieTimerAndTheCounterCountsUp()
+    {
+        BootToLevel();
+        SkillOverlay overlay = Overlay<SkillOverlay>();
+        PieTimer pie = UnityEngine.Object.Instantiate(overlay.PieTemplate);
+        pie.Init();
+        pie.Alpha = 1;
+        overlay.PressSkill(new SkillOverlay.SkillButton("skill") { Button = pie });
+        OverlayManager.GetInstance().SetVisible(true, "SkillOverlay");
+        DigitalCounter counter = overlay.gameObject.AddComponent<DigitalCounter>();
+        counter.Init(new Vector2(10, 10), 0, 47, 1, DigitalCounter.Anchor.UpLeft);
+        counter.SetValue(25);
+        counter.Show(true);
+        Player.Run(0.5f);
+        Assert.True(pie.IsRunning());
+        Player.Run(1.5f);
+        Assert.Equal(100f, pie.Value);
+        Assert.Equal(540f, pie.DiskLeft.angle);
+        Assert.Equal(4, Player.Drawn.Count(d => d.Texture == "texture"));
+        Assert.Equal(new[] { "2", "5" }, Player.Drawn.Where(d => d.Rect.y == 10).Select(d => d.Texture));
+    }
+
+    /// <summary>Slides one rect through BaseOverlay's animation every frame, as an overlay with sliding panels would.</summary>
+    class SlidingOverlay : BaseOverlay
+    {
+        public Persistent<Rect>[] Rects = { new Persistent<Rect>(new Rect(0, 100, 50, 50)) };
+        public void Update() { m_fAnimationTarget = 200; UpdateAnimation(Rects, new[] { 100f }); }
+    }
+
+    [Fact]
+    public void AnOverlaySlidesInAndOutAndCallsBackOnce()
+    {
+        Engine.Boot(0.1f);
+        SlidingOverlay overlay = new GameObject("Sliding").AddComponent<SlidingOverlay>();
+        overlay.AnimateIn();
+        Player.Run(0.3f);
+        Assert.InRange(overlay.Rects[0].Value.y, 101f, 299f);
+        Player.Run(0.4f);
+        Assert.Equal(100f, overlay.Rects[0].Value.y);
+        int calls = 0;
+        overlay.AnimateOut(() => calls++);
+        Player.Run(0.4f);
+        Assert.Equal(300f, overlay.Rects[0].Value.y);
+        Assert.Equal(1, calls);
+        Assert.False(overlay.IsVisible());
+    }
     #endregion
 
     #region Minigames
