@@ -4,8 +4,9 @@
  * works out from the ball's physics the launch strength that reaches the hole, spoils that by a
  * small random error, keeps it within the strengths a player can give and throws the way a
  * remote player's throw is replayed: held wind-up sprite, throw animation, ball released at the
- * trigger sprite. A stunned model does not throw. The stopwatch paces the throws; RemoteController
- * stops it to stay idle and starts it again to hand the rod to the AI.
+ * trigger sprite. A stunned model does not throw. The stopwatch says whether the AI plays:
+ * RemoteController stops it to stay idle and starts it again to hand the rod to the AI; the pause
+ * between throws is counted in game time.
  */
 using UnityEngine;
 
@@ -17,7 +18,7 @@ public class AiController : PlayerController
     #region PROTECTED VARIABLES
 
     /// <summary>
-    /// Runs while the AI plays; a throw is due once it passes m_fNextThrow seconds.
+    /// Runs while the AI plays.
     /// </summary>
     protected System.Diagnostics.Stopwatch m_timer;
 
@@ -47,6 +48,10 @@ public class AiController : PlayerController
     /// </summary>
     private float m_fLaunchHeight = -1.910567f;
 
+    /// <summary>
+    /// Game time of the last throw (or of Init); a throw is due m_fNextThrow seconds after it.
+    /// </summary>
+    private float m_fLastThrow;
     private float m_fNextThrow;
 
     #endregion
@@ -62,6 +67,7 @@ public class AiController : PlayerController
 
         base.Init(ballTemplate, playerModel, powerBarTemplate, hatModel);
 
+        m_fLastThrow = Time.time;
         m_fNextThrow = Random.Range(m_fMinThrowDelay, m_fMaxThrowDelay);
         m_timer = new System.Diagnostics.Stopwatch();
         m_timer.Start();
@@ -76,7 +82,7 @@ public class AiController : PlayerController
     /// </summary>
     protected override void UpdateInput()
     {
-        if(m_timer.Elapsed.TotalSeconds < m_fNextThrow)
+        if(Time.time - m_fLastThrow < m_fNextThrow)
         {
             return;
         }
@@ -116,7 +122,7 @@ public class AiController : PlayerController
 
         DebugManager.Print("AiController::UpdateInput()", " THROW ", angle * Mathf.Rad2Deg, intensity);
 
-        m_timer.Restart();
+        m_fLastThrow = Time.time;
         m_fNextThrow = Random.Range(m_fMinThrowDelay, m_fMaxThrowDelay);
 
         // Holding sprite 5 means the following Animate(3,0,7) steps to 6 and releases the ball at

@@ -161,7 +161,7 @@ public class Ball : MonoBehaviour
       m_renderer.sprite = yellow;
     }
 
-    Physics2D.IgnoreCollision(GetComponent<Collider2D>(), m_parent.GetComponent<Collider2D>());
+    Physics2D.IgnoreCollision(GetComponent<Collider2D>(), m_parent.GetComponentInChildren<Collider2D>());
   }
 
   public bool IsReset()

@@ -130,6 +130,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
     private bool m_bIsTutorial;
     private bool m_bIsTimeAttack;
     private bool m_bGoingForNext;
+    private bool m_bMatchOver;
 
     private string m_sLeftPlayerName;
     private string m_sRightPlayerName;
@@ -202,7 +203,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
         m_recRightName = new Rect(
             m_recScoreRight.xMax + (m_recScoreRight.width * 1.5f),
             0.0f,
-            UnityEngine.Screen.width - m_recScoreRight.xMax,
+            UnityEngine.Screen.width - (m_recScoreRight.xMax + (m_recScoreRight.width * 1.5f)),
             m_recScoreRight.yMax);
 
         m_recHome = new Rect(UnityEngine.Screen.width - (ScreenManager.ScreenUnit * 0.6f), ScreenManager.ScreenUnit * 0.1f, ScreenManager.ScreenUnit * 0.4f, ScreenManager.ScreenUnit * 0.4f);
@@ -530,8 +531,9 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
         if (m_bIsTimeAttack)
         {
-            if (m_nTimeAttackTimer == 0)
+            if (m_nTimeAttackTimer == 0 && !m_bMatchOver)
             {
+                m_bMatchOver = true;
                 StorageManager.SetInt("TimeAttackScore", m_leftPlayerController.GetScore());
 
                 if (m_leftPlayerController.GetScore() > StorageManager.GetInt("TimeAttackHighScore", 0))
@@ -788,12 +790,13 @@ public class MainLogic : BaseScreen, IPlayerIoListener
             Invoke("NextTutorialScene", 2);
         }
 
-        if (null != m_leftPlayerController && m_leftPlayerController.GetScore() >= ChallengeManager.WIN_SCORE)
+        if (null != m_leftPlayerController && m_leftPlayerController.GetScore() >= ChallengeManager.WIN_SCORE && !m_bMatchOver)
         {
             switch(NavManager.GetInstance().GetCurrentState().Id)
             {
                 case "Playing1p":
                 {
+                    m_bMatchOver = true;
                     CheckWinQuests();
                     CoinsManager.GetInstance().AddCoins(HatManager.GetInstance().GoldenMultiplier() * SettingsManager.GetInstance().Get("COINS_AI_WIN", 10));
                     AchievementManager.GetInstance().TrackLeaderboard("WINS_VSAI", 1);
@@ -805,6 +808,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
     			case "Playing2p":
     			{
+                    m_bMatchOver = true;
                     StorageManager.SetInt(WHO_WON_KEY, -1);
     				NavManager.GetInstance().SendEvent("to_p1win");
 
@@ -813,6 +817,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
     			case "PlayingOnline":
     			{
+                    m_bMatchOver = true;
                     CheckWinQuests();
                     CoinsManager.GetInstance().AddCoins(HatManager.GetInstance().GoldenMultiplier() * SettingsManager.GetInstance().Get("COINS_MP_WIN", 25));
                     AchievementManager.GetInstance().TrackLeaderboard("WINS_MULTIPLAYER", 1);
@@ -826,12 +831,13 @@ public class MainLogic : BaseScreen, IPlayerIoListener
     		}
         }
 
-        if (null != m_rightPlayerController && m_rightPlayerController.GetScore() >= ChallengeManager.WIN_SCORE)
+        if (null != m_rightPlayerController && m_rightPlayerController.GetScore() >= ChallengeManager.WIN_SCORE && !m_bMatchOver)
         {
             switch(NavManager.GetInstance().GetCurrentState().Id)
             {
                 case "Playing1p":
                 {
+                    m_bMatchOver = true;
                     CoinsManager.GetInstance().AddCoins(HatManager.GetInstance().GoldenMultiplier() * SettingsManager.GetInstance().Get("COINS_AI_LOSE", 5));
                     CheckLoseQuests();
                     
@@ -842,6 +848,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
                 case "Playing2p":
                 {
+                    m_bMatchOver = true;
                     StorageManager.SetInt(WHO_WON_KEY, 1);
                     NavManager.GetInstance().SendEvent("to_p2win");
 
@@ -850,6 +857,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
                 case "PlayingOnline":
                 {
+                    m_bMatchOver = true;
                     CoinsManager.GetInstance().AddCoins(HatManager.GetInstance().GoldenMultiplier() * SettingsManager.GetInstance().Get("COINS_MP_LOSE", 10));
                     CheckLoseQuests();
                     

@@ -2,9 +2,9 @@
  * Plays a character's sprite animation and carries its hat, stun state and win or lose pose.
  * Animate sets a stop sprite, a trigger sprite and a callback. Update then advances a fractional
  * frame counter, moves the hat to that frame's listed position, calls the callback at the trigger
- * sprite, and returns to the first sprite one second after passing the last one. A head hit from
+ * sprite, and returns to the first sprite half a second after passing the last one. A head hit from
  * another controller's ball stuns the model: it shows the Lose sprite and stun stars, ignores
- * Animate, and recovers once the stopwatch's seconds reach 3. Sprites load asynchronously through
+ * Animate, and recovers once the stopwatch passes 2.5 seconds. Sprites load asynchronously through
  * SetData, so the hat and the end pose wait until loading is done.
  */
 using UnityEngine;
@@ -66,13 +66,13 @@ public class PlayerModel : MonoBehaviour
 
     private bool m_bIsStunned = false;
     /// <summary>
-    /// Compared with Elapsed.Seconds, a whole number, so the stun lasts until that value reaches 3.
+    /// Length of the stun, in seconds.
     /// </summary>
     private float m_fStunTimer = 2.5f;
     private Stopwatch m_swStunTimer = new Stopwatch();
 
     /// <summary>
-    /// Also compared with whole seconds, so the reset happens once Elapsed.Seconds reaches 1.
+    /// Idle time, in seconds, after an animation before the model goes back to its first sprite.
     /// </summary>
     private float m_fFinishTimer = 0.5f;
     private Stopwatch m_swFinishTimer = new Stopwatch();
@@ -218,7 +218,7 @@ public class PlayerModel : MonoBehaviour
         if(m_bIsStunned)
         {
             //Duration of stunning animation: 
-            if(m_swStunTimer.Elapsed.Seconds < m_fStunTimer)
+            if(m_swStunTimer.Elapsed.TotalSeconds < m_fStunTimer)
             {
                 //Re-enable collisions after 0.3 seconds
                 if(!m_objHeadCollider.isTrigger)
@@ -237,9 +237,9 @@ public class PlayerModel : MonoBehaviour
         
         if(m_bIsStunned)
         {
-            // Reached when Elapsed.Seconds is 3 or more; the stun ends, the stars are removed, and
-            // the sprite and hat go back to frame 0.
-            if(m_swStunTimer.Elapsed.Seconds > m_fStunTimer)
+            // Reached once the stun time has passed; the stun ends, the stars are removed, and the
+            // sprite and hat go back to frame 0.
+            if(m_swStunTimer.Elapsed.TotalSeconds > m_fStunTimer)
             {
                 m_swStunTimer.Reset();
                 Destroy(m_objStunStars);
@@ -259,7 +259,7 @@ public class PlayerModel : MonoBehaviour
         }
         
         //CALLED BEFORE THE FINISH!
-        if(m_swFinishTimer.Elapsed.Seconds > m_fFinishTimer)
+        if(m_swFinishTimer.Elapsed.TotalSeconds > m_fFinishTimer)
         {
             ResetSprite();
             UpdateHatPosition();

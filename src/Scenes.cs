@@ -16,6 +16,7 @@ public static class Scenes
     {
       case "Intro": Intro(); return true;
       case "MainScreen": MainScreen(); return true;
+      case "MainLogic": MainLogic(); return true;
       default: return false;
     }
   }
@@ -47,7 +48,7 @@ public static class Scenes
     Add<HatManager>(managers).Hats = Hats();
     Add<CoinsManager>(managers);
     Add<PlayerManager>(managers).PlayerModelTemplate = PlayerModelTemplate();
-    Add<ChallengeManager>(managers);
+    Levels(Add<ChallengeManager>(managers));
     Add<AppleManager>(managers);
     Add<GoogleManager>(managers);
     Add<MarketingManager>(managers);
@@ -149,6 +150,95 @@ public static class Scenes
     go.transform.SetParent(owner.transform, false);
     go.transform.position = new Vector3(x, y, 0);
     return go;
+  }
+  #endregion
+
+  #region MainLogic
+  /// <summary>The match: the countdown, the tutorial's instructions, the time attack's texts, and the prefabs of a ball, a power bar, a cloud and the seconds a score adds.</summary>
+  static void MainLogic()
+  {
+    MainLogic logic = new GameObject("MainLogic").AddComponent<MainLogic>();
+    logic.ShootPowerMultiplier = 350f;
+    logic.CountdownTimer = Text(logic, "CountdownTimer", "", 0, 2, true);
+    logic.FirstTo5Wins = Text(logic, "FirstTo5Wins", "First to " + ChallengeManager.WIN_SCORE + " wins!", 0, 3.5f, false).gameObject;
+    logic.Instructions = new GameObject[] { Text(logic, "Instruction0", "Tap to stop the aim", 0, 3, false).gameObject,
+                                            Text(logic, "Instruction1", "Tap again to set the power and throw", 0, 3, false).gameObject };
+
+    logic.TimeAttackStuffContainer = new GameObject("TimeAttackStuffContainer");
+    logic.TimeAttackStuffContainer.transform.SetParent(logic.transform, false);
+    logic.TimeAttackStuffContainer.SetActive(false);
+    logic.TimeAttackTimer = UiText(logic.TimeAttackStuffContainer, "TimeAttackTimer");
+    logic.TimeAttackScore = UiText(logic.TimeAttackStuffContainer, "TimeAttackScore");
+    logic.TimeAttackBestScore = UiText(logic.TimeAttackStuffContainer, "TimeAttackBestScore");
+    GameObject plus = new GameObject("PlusSeconds", typeof(TextMesh));
+    plus.GetComponent<TextMesh>().text = "+5";
+    plus.AddComponent<MoveUpBehaviour>().Speed = 0.02f;
+    logic.PlusSecondsPrefab = Player.Prefab(plus);
+
+    GameObject ball = new GameObject("Ball", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(TrailRenderer));
+    ball.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ball");
+    ball.GetComponent<CircleCollider2D>().radius = 0.15f;
+    ball.AddComponent<Ball>();
+    logic.BallTemplate = Player.Prefab(ball);
+
+    GameObject bar = new GameObject("PowerBar", typeof(SpriteRenderer));
+    bar.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/power_bar");
+    PowerBar powerBar = bar.AddComponent<PowerBar>();
+    powerBar.Arrows = new GameObject("Arrows", typeof(SpriteRenderer));
+    powerBar.Arrows.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/power_arrows");
+    powerBar.Arrows.transform.SetParent(bar.transform, false);
+    logic.PowerBarTemplate = Player.Prefab(bar).GetComponent<PowerBar>();
+
+    logic.CloudTemplate = Player.Prefab(new GameObject("Cloud", typeof(SpriteRenderer), typeof(Cloud))).GetComponent<Cloud>();
+    logic.CloudTemplate.Sprites = Resources.LoadAll<Sprite>("clouds");
+  }
+
+  static TextMesh Text(Component owner, string name, string text, float x, float y, bool active)
+  {
+    GameObject go = Anchor(owner, name, x, y);
+    go.SetActive(active);
+    TextMesh mesh = go.AddComponent<TextMesh>();
+    mesh.text = text;
+    return mesh;
+  }
+
+  static UnityEngine.UI.Text UiText(GameObject parent, string name)
+  {
+    GameObject go = new GameObject(name);
+    go.transform.SetParent(parent.transform, false);
+    return go.AddComponent<UnityEngine.UI.Text>();
+  }
+
+  /// <summary>ChallengeManager's prefabs: the middle levels, which rise and sink on their kinematic body, and the players' platform, its pad under the player.</summary>
+  static void Levels(ChallengeManager challenges)
+  {
+    challenges.LevelPrefabs = new GameObject[] { Level("Level0", 4f, 0f, false), Level("Level1", 2.5f, 0.5f, true), Level("Level2", 5f, -1f, false) };
+    GameObject platform = new GameObject("PlayerPlatform");
+    Box(platform, "PlatformSprite", 0.7f, -0.56f, 2f, 1f);
+    challenges.PlatformPrefabs = new GameObject[] { Player.Prefab(platform) };
+  }
+
+  /// <summary>A level: its top at its origin, the hole on it, water on both sides when asked.</summary>
+  static GameObject Level(string name, float width, float holeX, bool water)
+  {
+    GameObject level = new GameObject(name);
+    level.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+    Box(level, "Platform", 0, -0.25f, width, 0.5f);
+    Box(level, "Hole", holeX, 0.05f, 0.6f, 0.1f);
+    if (water)
+    {
+      Box(level, "Water", -width / 2 - 1f, -0.6f, 2f, 0.3f);
+      Box(level, "Water", width / 2 + 1f, -0.6f, 2f, 0.3f);
+    }
+    return Player.Prefab(level);
+  }
+
+  static void Box(GameObject parent, string name, float x, float y, float width, float height)
+  {
+    GameObject go = new GameObject(name, typeof(BoxCollider2D));
+    go.transform.SetParent(parent.transform, false);
+    go.transform.localPosition = new Vector3(x, y, 0);
+    go.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
   }
   #endregion
 }

@@ -51,7 +51,7 @@ public class UnityTimer : MonoBehaviour {
             else
                 Debug.LogError("Elapsed was null");
 
-            m_fTimer = 0;
+            m_fTimer -= m_fMiliseconds;
             if (!AutoReset)
                 m_bStarted = false;
         }
