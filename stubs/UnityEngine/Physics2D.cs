@@ -1,7 +1,8 @@
 // Stand-in for Unity's 2D physics, plain: a dynamic Rigidbody2D moves by its velocity and gravity x
 // gravityScale each fixed step; colliders are boxes (Box/Circle/Polygon by their bounds). When two
 // colliders first touch, both get OnCollisionEnter2D (OnTriggerEnter2D for triggers), and a dynamic
-// body stops against a non-trigger collider. Raycast tests the rays against the same boxes.
+// body stops against a non-trigger collider that isn't another dynamic body's. Raycast tests the
+// rays against the same boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -181,17 +182,19 @@ namespace UnityEngine
                     }
                     Vector2 va = ra != null ? ra.velocity : Vector2.zero, vc = rc != null ? rc.velocity : Vector2.zero;
                     foreach (Rigidbody2D r in new[] { ra, rc })
-                        if (Dynamic(r) && Overlap(a.bounds, c.bounds)) { r.transform.position = before[r]; r.velocity = Vector2.zero; r.angularVelocity = 0; }
+                        if (Dynamic(r) && Stops(ra, rc) && Overlap(a.bounds, c.bounds)) { r.transform.position = before[r]; r.velocity = Vector2.zero; r.angularVelocity = 0; }
                     Send(a, "OnCollisionEnter2D", new Collision2D { collider = c, otherCollider = a, relativeVelocity = vc - va });
                     Send(c, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = c, relativeVelocity = va - vc });
                 }
             // a body resting on a collider stays against it
             foreach ((Collider2D a, Collider2D c) in touching.Where(p => !p.Item1.isTrigger && !p.Item2.isTrigger))
                 foreach (Rigidbody2D r in new[] { a.attachedRigidbody, c.attachedRigidbody })
-                    if (Dynamic(r) && before.ContainsKey(r) && Overlap(a.bounds, c.bounds)) { r.transform.position = before[r]; r.velocity = Vector2.zero; }
+                    if (Dynamic(r) && Stops(a.attachedRigidbody, c.attachedRigidbody) && before.ContainsKey(r) && Overlap(a.bounds, c.bounds)) { r.transform.position = before[r]; r.velocity = Vector2.zero; }
             s_touching = touching;
         }
 
+        /// <summary>Two dynamic bodies only report their contact: with no pushing apart, stopping both would stack them for good.</summary>
+        static bool Stops(Rigidbody2D a, Rigidbody2D b) => !(Dynamic(a) && Dynamic(b));
         static bool Dynamic(Rigidbody2D r) => r != null && r.simulated && r.bodyType == RigidbodyType2D.Dynamic;
         static bool Moves(Rigidbody2D r) => r != null && r.simulated && r.bodyType != RigidbodyType2D.Static;
         static bool Overlap(Bounds a, Bounds b) => Touch(a, b, 0);

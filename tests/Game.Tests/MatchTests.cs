@@ -41,4 +41,73 @@ public class MatchTests
     Assert.True(State() == "Win" ? earned == 10 : State() == "Lose" && earned == 5, State() + " " + earned);
     Assert.Equal(1, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0));
   }
+
+  /// <summary>Drops the player's resting ball onto the hole once the level has risen.</summary>
+  static void Sink(PlayerController player)
+  {
+    Player.Run(4f);
+    Ball ball = Object.FindObjectsOfType<Ball>().First(b => b.transform.parent == player.transform && !b.IsShot());
+    ball.transform.position = GameObject.Find("Hole").transform.position + Vector3.up * 0.5f;
+    Player.Run(1f);
+  }
+
+  static PlayerController Side(bool right) { return Object.FindObjectsOfType<PlayerController>().First(p => p.IsReverse() == right); }
+
+  [Fact]
+  public void ALocalMatchGoesToTheWinnerWithNoCoins()
+  {
+    StartMatch("to_localMultiplayer");
+    int coins = CoinsManager.GetInstance().GetCoinAmmount();
+
+    Player.Tap(300, 360);
+    Player.Run(0.2f);
+    Assert.True(Side(false).GetComponentInChildren<PowerBar>() != null, "a tap on the left half starts the left player's power");
+    Assert.Null(Side(true).GetComponentInChildren<PowerBar>());
+
+    for (int i = 0; i < ChallengeManager.WIN_SCORE; i++)
+      Sink(Side(true));
+    Player.Run(2f);
+
+    Assert.Equal("Player2win", State());
+    Assert.Equal(coins, CoinsManager.GetInstance().GetCoinAmmount());
+  }
+
+  [Fact]
+  public void TimeAttackEndsByItsTimerWithItsScoresStored()
+  {
+    StartMatch("to_hatselect_timeattack");
+    UnityEngine.UI.Text timer = Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.name == "TimeAttackTimer");
+    Player.Run(20f);
+    int left = int.Parse(timer.text);
+
+    Sink(Side(false));
+    Assert.InRange(int.Parse(timer.text), left - 1, left);
+    Player.Run(left - 2);
+    Assert.Equal("PlayingTimeAttack", State());
+    Player.Run(4f);
+
+    Assert.Equal("TimeAttack", State());
+    Assert.Equal(1, StorageManager.GetInt("TimeAttackScore", 0));
+    Assert.Equal(1, StorageManager.GetInt("TimeAttackHighScore", 0));
+  }
+
+  [Fact]
+  public void TheHomeButtonLeavesOnOkOnly()
+  {
+    StartMatch("to_hatselect_VsAI");
+    float unit = ScreenManager.ScreenUnit;
+
+    Player.Click(Screen.width - unit * 0.4f, unit * 0.3f);
+    Player.Run(0.5f);
+    Assert.True(Player.Press("Cancel"));
+    Player.Run(1f);
+    Assert.False(PopupManager.GetInstance().IsShowing());
+    Assert.Equal("Playing1p", State());
+
+    Player.Click(Screen.width - unit * 0.4f, unit * 0.3f);
+    Player.Run(0.5f);
+    Assert.True(Player.Press("OK"));
+    Player.Run(3f);
+    Assert.Equal("MainScreen", State());
+  }
 }
