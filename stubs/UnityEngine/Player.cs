@@ -134,7 +134,7 @@ namespace UnityEngine
             s_objects.Clear(); s_destroyQueue.Clear(); s_timers.Clear(); s_inputSteps.Clear();
             while (s_mainThread.TryDequeue(out _)) { }
             s_pendingScene = null; ActiveSceneName = ""; QuitRequested = false; Errors.Clear();
-            Time.Reset(); Input.Reset(); GUI.BeginFrame(); PlayerPrefs.Reload();
+            Time.Reset(); Input.Reset(); GUI.BeginFrame(); PlayerPrefs.Reload(); SceneManagement.SceneManager.Reset();
         }
 
         #region Objects

@@ -23,5 +23,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Scenes load singly here, so there is nothing else to unload; done at once.</summary>
         public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
         internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(new Scene(name), LoadSceneMode.Single);
+        internal static void Reset() { sceneLoaded = null; }
     }
 }

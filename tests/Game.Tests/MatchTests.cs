@@ -110,4 +110,38 @@ public class MatchTests
     Player.Run(3f);
     Assert.Equal("MainScreen", State());
   }
+
+  [Fact]
+  public void AHeadHitStunsAndAStunnedAiDoesNotThrow()
+  {
+    StartMatch("to_hatselect_VsAI");
+    Player.Run(4f);
+    PlayerController ai = Side(true);
+    PlayerModel model = ai.GetComponentInChildren<PlayerModel>();
+
+    Ball ball = Object.FindObjectsOfType<Ball>().First(b => b.transform.parent == Side(false).transform && !b.IsShot());
+    ball.transform.position = model.transform.position + Vector3.up * 0.3f;
+    Player.Run(0.1f);
+    Assert.True(model.IsStunned());
+
+    Player.Run(4f);
+    Assert.True(model.IsStunned());
+    Assert.DoesNotContain(Object.FindObjectsOfType<Ball>(), b => b.transform.parent == ai.transform && b.IsShot());
+  }
+
+  [Fact]
+  public void TheFirstPlayIsTheTutorialWhichCountsItsShotsAndLeadsToTheHats()
+  {
+    Engine.Boot();
+    Assert.True(Player.Press("VsAi"));
+    Player.Run(5f);
+    Assert.Equal("Tutorial", State());
+
+    Player.Tap(640, 360); Player.Run(0.5f); Player.Tap(640, 360); Player.Run(2f);
+    Assert.Equal(1, StorageManager.GetInt("TUTORIAL_SHOTS_FIRED", 0));
+    Sink(Side(false));
+    Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
+    Player.Run(3f);
+    Assert.Equal("HatSelectVsAI", State());
+  }
 }
