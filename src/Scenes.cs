@@ -224,7 +224,7 @@ public static class Scenes
     GameObject level = new GameObject(name);
     level.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
     Box(level, "Platform", 0, -0.25f, width, 0.5f);
-    Box(level, "Hole", holeX, 0.05f, 0.6f, 0.1f);
+    Box(level, "Hole", holeX, 0.05f, 0.6f, 0.1f).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("hole");
     if (water)
     {
       Box(level, "Water", -width / 2 - 1f, -0.6f, 2f, 0.3f);
@@ -233,12 +233,13 @@ public static class Scenes
     return Player.Prefab(level);
   }
 
-  static void Box(GameObject parent, string name, float x, float y, float width, float height)
+  static GameObject Box(GameObject parent, string name, float x, float y, float width, float height)
   {
     GameObject go = new GameObject(name, typeof(BoxCollider2D));
     go.transform.SetParent(parent.transform, false);
     go.transform.localPosition = new Vector3(x, y, 0);
     go.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
+    return go;
   }
   #endregion
 }

@@ -116,6 +116,11 @@ namespace UnityEngine
         {
             s_frame = new List<ScreenItem>();
             s_scroll.Clear();
+            BeginScript();
+        }
+        /// <summary>Each script's OnGUI starts from the default state, as in the engine: a tint set by one doesn't carry into the next.</summary>
+        internal static void BeginScript()
+        {
             matrix = Matrix4x4.identity; color = Color.white; depth = 0; enabled = true;
         }
         internal static void EndFrame()

@@ -61,7 +61,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
 
             GUI.BeginFrame();
-            foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) Messages.Call(mb, "OnGUI");
+            foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled && Messages.Has(mb, "OnGUI")) { GUI.BeginScript(); Messages.Call(mb, "OnGUI"); }
             GUI.EndFrame();
 
             foreach (Object o in s_destroyQueue.ToList()) DestroyNow(o);

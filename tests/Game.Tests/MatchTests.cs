@@ -63,6 +63,7 @@ public class MatchTests
     Player.Run(0.2f);
     Assert.True(Side(false).GetComponentInChildren<PowerBar>() != null, "a tap on the left half starts the left player's power");
     Assert.Null(Side(true).GetComponentInChildren<PowerBar>());
+    Assert.Equal(2, Player.Drawn.Count(d => d.Text == "0"));
 
     for (int i = 0; i < ChallengeManager.WIN_SCORE; i++)
       Sink(Side(true));
