@@ -13,7 +13,7 @@ public class PlayerCharacter : BaseCharacter
     private CameraControl m_camera;
     private static PlayerCharacter m_Instance = null;
     private CmaStateMachine m_stateMachine = null;
-    private string m_strMessage;
+    public string m_strMessage;
 
 	// Use this for initialization
 	public override void Awake ()
@@ -74,6 +74,8 @@ public class PlayerCharacter : BaseCharacter
 	{
 	    base.Update();	    
 		UpdateJoystick();
+		// The camera follows the character, keeping its own depth.
+		if(m_camera != null) m_camera.Target = new Vector3(transform.position.x, transform.position.y, m_camera.transform.position.z);
 	}
 
 	/// <summary>

@@ -22,6 +22,8 @@ public static class Scenes
       case "SettingsScreen": SettingsScreen(); return true;
       case "StatsScreen": StatsScreen(); return true;
       case "LobbyScreen": LobbyScreen(); return true;
+      case "Level": Level(); return true;
+      case "MainLogic": MainLogic(); return true;
       default: return false;
     }
   }
@@ -37,9 +39,11 @@ public static class Scenes
     Add<ConstantManager>(managers);
     Add<NavManager>(managers);
     Add<ScreenManager>(managers);
-    Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Player.Prefab(new GameObject("PurchaseOverlay", typeof(PurchaseOverlay))).GetComponent<PurchaseOverlay>() };
+    Add<OverlayManager>(managers).m_arrOverlays = new BaseOverlay[] { Overlay<PurchaseOverlay>(), Overlay<SettingsOverlay>(), Overlay<CreditsOverlay>(),
+                                                                      Overlay<GameplayOverlay>(), Overlay<InteractionOverlay>(), Overlay<SkillOverlay>() };
     Add<PopupManager>(managers).PopupObject = new GameObject[] { PopupPrefab(false), PopupPrefab(false, true), PopupPrefab(true) };
     Add<TextManager>(managers).Fonts = new Font[] { new Font("Default") };
+    Add<TauntManager>(managers);
     Add<SoundManager>(managers);
     Add<InputManager>(managers);
     Add<SpriteManager>(managers);
@@ -53,7 +57,7 @@ public static class Scenes
     Add<HatManager>(managers).Hats = Hats();
     Add<CoinsManager>(managers);
     Add<PlayerManager>(managers).PlayerModelTemplate = PlayerModelTemplate();
-    Add<ChallengeManager>(managers);
+    Levels(Add<ChallengeManager>(managers));
     Add<AppleManager>(managers);
     Add<GoogleManager>(managers);
     Add<MarketingManager>(managers);
@@ -63,8 +67,17 @@ public static class Scenes
     Add<Wyvern>(managers).UseServerPath = true;
     Add<PlayFabManager>(managers);
     Add<MiniclipManager>(managers);
+    Add<MinigameManager>(managers);
+    Add<CmaManager>(managers);
+    Add<CharacterManager>(managers);
 
     new GameObject("IntroScreen").AddComponent<IntroScreen>();
+  }
+
+  /// <summary>An overlay prefab, named like its class as OverlayManager looks it up.</summary>
+  static BaseOverlay Overlay<T>() where T : BaseOverlay
+  {
+    return Player.Prefab(new GameObject(typeof(T).Name, typeof(T))).GetComponent<T>();
   }
 
   static T Add<T>(GameObject parent) where T : Component
@@ -254,14 +267,14 @@ public static class Scenes
     screen.Confetti = Hidden(Anchor(screen, "Confetti", 0, 3));
     screen.CoinContainer = Hidden(Anchor(screen, "CoinContainer", 5, 1));
     screen.GainedCoins = Text(screen.CoinContainer.transform, "GainedCoins", 5, 1);
-    screen.DoubleCoinsLabel = Hidden(Label(screen.CoinContainer.transform, "DoubleCoinsLabel", 5, 0, "x2").gameObject);
+    screen.DoubleCoinsLabel = Text(screen.CoinContainer.transform, "DoubleCoinsLabel", "x2", 5, 0, false).gameObject;
     screen.StatisticsContainer = Hidden(Anchor(screen, "StatisticsContainer", -5, 1));
     screen.StatOnlineWins = Text(screen.StatisticsContainer.transform, "StatOnlineWins", -5, 1);
     screen.StatOnlineLosses = Text(screen.StatisticsContainer.transform, "StatOnlineLosses", -5, 0);
     screen.TimeAttackStuffContainer = Hidden(Anchor(screen, "TimeAttackStuffContainer", 0, 3));
     screen.Score = Text(screen.TimeAttackStuffContainer.transform, "Score", -2, 3);
     screen.HighScore = Text(screen.TimeAttackStuffContainer.transform, "HighScore", 2, 3);
-    screen.NewHighScoreFlag = Hidden(Label(screen.TimeAttackStuffContainer.transform, "NewHighScoreFlag", 2, 4, "New high score!").gameObject);
+    screen.NewHighScoreFlag = Text(screen.TimeAttackStuffContainer.transform, "NewHighScoreFlag", "New high score!", 2, 4, false).gameObject;
     screen.DoubleButton = Button(screen, "DoubleButton", 0, -4);
     screen.ContinueButton = Button(screen, "ContinueButton", 5, -4);
   }
@@ -272,12 +285,6 @@ public static class Scenes
     return go;
   }
 
-  static TextMesh Label(Component owner, string name, float x, float y, string text)
-  {
-    TextMesh label = Text(owner, name, x, y);
-    label.text = text;
-    return label;
-  }
   #endregion
 
   #region SettingsScreen
@@ -321,6 +328,114 @@ public static class Scenes
   }
   #endregion
 
+  #region Level
+  /// <summary>A level, the root one: the player character with its joystick, the camera that follows it, a coin to pick up.</summary>
+  static void Level()
+  {
+    global::Level.CurrentLevelId = "root";
+    new GameObject("Level").AddComponent<Level>();
+    Camera camera = new GameObject("Main Camera", typeof(AudioListener), typeof(CameraControl)) { tag = "MainCamera" }.AddComponent<Camera>();
+    camera.orthographic = true;
+    camera.transform.position = new Vector3(0, 0, -10);
+    GameObject player = new GameObject("Player", typeof(SpriteRenderer), typeof(BoxCollider));
+    player.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Characters/Golfer1/01");
+    player.AddComponent<PlayerCharacter>().Joystick = Anchor(player.GetComponent<PlayerCharacter>(), "Joystick", 0, 0).AddComponent<MyJoystick>();
+    player.GetComponent<PlayerCharacter>().m_strMessage = "welcome";
+    GameObject coin = new GameObject("Coin");
+    coin.transform.position = new Vector3(3, 0, 0);
+    coin.AddComponent<BoxCollider>().isTrigger = true;
+  }
+  #endregion
+
+  #region MainLogic
+  /// <summary>The match: the countdown, the tutorial's instructions, the time attack's texts, and the prefabs of a ball, a power bar, a cloud and the seconds a score adds.</summary>
+  static void MainLogic()
+  {
+    MainLogic logic = new GameObject("MainLogic").AddComponent<MainLogic>();
+    logic.ShootPowerMultiplier = 350f;
+    logic.CountdownTimer = Text(logic, "CountdownTimer", "", 0, 2, true);
+    logic.FirstTo5Wins = Text(logic, "FirstTo5Wins", "First to " + ChallengeManager.WIN_SCORE + " wins!", 0, 3.5f, false).gameObject;
+    logic.Instructions = new GameObject[] { Text(logic, "Instruction0", "Tap to stop the aim", 0, 3, false).gameObject,
+                                            Text(logic, "Instruction1", "Tap again to set the power and throw", 0, 3, false).gameObject };
+
+    logic.TimeAttackStuffContainer = new GameObject("TimeAttackStuffContainer");
+    logic.TimeAttackStuffContainer.transform.SetParent(logic.transform, false);
+    logic.TimeAttackStuffContainer.SetActive(false);
+    logic.TimeAttackTimer = UiText(logic.TimeAttackStuffContainer, "TimeAttackTimer");
+    logic.TimeAttackScore = UiText(logic.TimeAttackStuffContainer, "TimeAttackScore");
+    logic.TimeAttackBestScore = UiText(logic.TimeAttackStuffContainer, "TimeAttackBestScore");
+    GameObject plus = new GameObject("PlusSeconds", typeof(TextMesh));
+    plus.GetComponent<TextMesh>().text = "+5";
+    plus.AddComponent<MoveUpBehaviour>().Speed = 0.02f;
+    logic.PlusSecondsPrefab = Player.Prefab(plus);
+
+    GameObject ball = new GameObject("Ball", typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(TrailRenderer));
+    ball.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ball");
+    ball.GetComponent<CircleCollider2D>().radius = 0.15f;
+    ball.AddComponent<Ball>();
+    logic.BallTemplate = Player.Prefab(ball);
+
+    GameObject bar = new GameObject("PowerBar", typeof(SpriteRenderer));
+    bar.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/power_bar");
+    PowerBar powerBar = bar.AddComponent<PowerBar>();
+    powerBar.Arrows = new GameObject("Arrows", typeof(SpriteRenderer));
+    powerBar.Arrows.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ui/power_arrows");
+    powerBar.Arrows.transform.SetParent(bar.transform, false);
+    logic.PowerBarTemplate = Player.Prefab(bar).GetComponent<PowerBar>();
+
+    logic.CloudTemplate = Player.Prefab(new GameObject("Cloud", typeof(SpriteRenderer), typeof(Cloud))).GetComponent<Cloud>();
+    logic.CloudTemplate.Sprites = Resources.LoadAll<Sprite>("clouds");
+  }
+
+  static TextMesh Text(Component owner, string name, string text, float x, float y, bool active)
+  {
+    TextMesh mesh = Text(owner, name, x, y);
+    mesh.text = text;
+    mesh.gameObject.SetActive(active);
+    return mesh;
+  }
+
+  static UnityEngine.UI.Text UiText(GameObject parent, string name)
+  {
+    GameObject go = new GameObject(name);
+    go.transform.SetParent(parent.transform, false);
+    return go.AddComponent<UnityEngine.UI.Text>();
+  }
+
+  /// <summary>ChallengeManager's prefabs: the middle levels, which rise and sink on their kinematic body, and the players' platform, its pad under the player.</summary>
+  static void Levels(ChallengeManager challenges)
+  {
+    challenges.LevelPrefabs = new GameObject[] { LevelPrefab("Level0", 4f, 0f, false), LevelPrefab("Level1", 2.5f, 0.5f, true), LevelPrefab("Level2", 5f, -1f, false) };
+    GameObject platform = new GameObject("PlayerPlatform");
+    Box(platform, "PlatformSprite", 0.7f, -0.56f, 2f, 1f);
+    challenges.PlatformPrefabs = new GameObject[] { Player.Prefab(platform) };
+  }
+
+  /// <summary>A level: its top at its origin, the hole on it, water on both sides when asked.</summary>
+  static GameObject LevelPrefab(string name, float width, float holeX, bool water)
+  {
+    GameObject level = new GameObject(name);
+    level.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+    Box(level, "Platform", 0, -0.25f, width, 0.5f);
+    Box(level, "Hole", holeX, 0.05f, 0.6f, 0.1f).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("hole");
+    if (water)
+    {
+      Box(level, "Water", -width / 2 - 1f, -0.6f, 2f, 0.3f);
+      Box(level, "Water", width / 2 + 1f, -0.6f, 2f, 0.3f);
+    }
+    return Player.Prefab(level);
+  }
+
+  static GameObject Box(GameObject parent, string name, float x, float y, float width, float height)
+  {
+    GameObject go = new GameObject(name, typeof(BoxCollider2D));
+    go.transform.SetParent(parent.transform, false);
+    go.transform.localPosition = new Vector3(x, y, 0);
+    go.GetComponent<BoxCollider2D>().size = new Vector2(width, height);
+    return go;
+  }
+  #endregion
+
   #region LobbyScreen
   /// <summary>The lobby: the two platforms off screen at the sides (each slides in when its character arrives),
   /// the spinning ball and the searching text between them, the home button as Cancel; a minute's search at most.</summary>
@@ -330,7 +445,7 @@ public static class Scenes
     screen.LeftPlatform = Anchor(screen, "LeftPlatform", -12, -1);
     screen.RightPlatform = Anchor(screen, "RightPlatform", 12, -1);
     screen.SpinningBall = Anchor(screen, "SpinningBall", 0, 0);
-    screen.SearchingText = Label(screen, "SearchingText", 0, 2, "Searching for an opponent...");
+    screen.SearchingText = Text(screen, "SearchingText", "Searching for an opponent...", 0, 2, true);
     screen.CancelButton = Button(screen, "CancelButton", 8.5f, 4.5f);
     screen.Timeout = 60;
   }

@@ -77,15 +77,15 @@ public class EndGameTests
   {
     Engine.Boot();
     Go("to_localMultiplayer", "MainLogic");
-    StorageManager.SetInt(MainLogic.RIGHT_RANDOM_MODEL_INDEX, 1);
-    StorageManager.SetInt(MainLogic.RIGHT_RANDOM_HAT_INDEX, 3);
+    Player.Run(1f);
+    int model = StorageManager.GetInt(MainLogic.RIGHT_RANDOM_MODEL_INDEX), hat = StorageManager.GetInt(MainLogic.RIGHT_RANDOM_HAT_INDEX);
     StorageManager.SetInt(MainLogic.WHO_WON_KEY, 1);
     Go("to_p2win", "EndGameScreen");
 
     PlayerModel winner = Object.FindObjectOfType<PlayerModel>();
     Assert.Equal("Player2Win", Screen().Banner.sprite.name);
-    Assert.Equal("Characters/Golfer2/Win", winner.Renderer.sprite.name);
-    Assert.Equal(3, winner.GetComponentInChildren<Hat>().Id);
+    Assert.Equal("Characters/Golfer" + (model + 1) + "/Win", winner.Renderer.sprite.name);
+    Assert.Equal(hat, winner.GetComponentInChildren<Hat>().Id);
     Assert.False(StorageManager.HasKey(MainLogic.WHO_WON_KEY));
     Press("ContinueButton");
     Assert.Equal("MainScreen", State());
