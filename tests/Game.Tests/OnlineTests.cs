@@ -23,9 +23,12 @@ public class OnlineTests : IDisposable
     Engine.Boot(0f, server ?? m_server.Address);
     StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
     Player.Run(5f);
+    // signed in, as the menu's minutes give it time to
+    Assert.True(server != null || Engine.RunUntil(() => SettingsManager.GetInstance().Get("COINS_MP_WIN", 0) == 25));
     Press("OnlineMultiplayer", 2f);
-    Press("PlayButton", 0.5f);
+    Press("PlayButton", 0.1f);
     Assert.Equal("LobbyScreen", State());
+    Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyScreen>() != null));
   }
 
   static void Press(string name, float seconds = 1f)
