@@ -51,7 +51,11 @@ public class OnlineTests : IDisposable
       PlayerIO.Authenticate("game", "public", new Dictionary<string, string> { { "userId", "Opponent" } }, null,
         client => client.Multiplayer.CreateJoinRoom("$service-room$", "Battlegolf", true, null, null, connection =>
         {
-          connection.OnMessage += (sender, m) => Received.Add(m);
+          connection.OnMessage += (sender, m) =>
+          {
+            Received.Add(m);
+            if (m.Type == "Heartbeat") connection.Send("Heartbeat", "nothing ");
+          };
           connection.Send("Init", hat, character, DateTime.UtcNow.Ticks, version, "Opponent");
           Connection = connection;
         }, null), null);
@@ -59,6 +63,7 @@ public class OnlineTests : IDisposable
     }
 
     public Message Get(string type) { return Received.LastOrDefault(m => m.Type == type); }
+    public IEnumerable<Message> All(string type) { return Received.Where(m => m.Type == type); }
   }
 
   Opponent Join(int hat = 3, int character = 1)
@@ -165,5 +170,84 @@ public class OnlineTests : IDisposable
     Player.Run(1f);
     Assert.Equal("PreparingOnlineMultiplayer", State());
     Assert.False(PlayerIoManager.GetInstance().IsInRoom());
+  }
+
+  /// <summary>The lobby pairs the game with an opponent, both say Ready and the server counts down to the start.</summary>
+  Opponent StartOnlineMatch()
+  {
+    BootToLobby();
+    Opponent opponent = Join();
+    Assert.True(Engine.RunUntil(() => State() == "PlayingOnline" && MainLogic.GetInstance() != null));
+    opponent.Connection.Send("Ready", "nothing ");
+    Assert.True(Engine.RunUntil(() => MainLogic.GetInstance().CountdownTimer.text == "GOLF!"));
+    return opponent;
+  }
+
+  /// <summary>Runs frames a little slower than the engine can, so that the opponent's answers keep up.</summary>
+  static void Run(float seconds)
+  {
+    for (float t = 0; t < seconds; t += Player.Step)
+    {
+      Player.Frame();
+      System.Threading.Thread.Sleep(1);
+    }
+  }
+
+  static PlayerController Side(bool right) { return UnityEngine.Object.FindObjectsOfType<PlayerController>().First(p => p.IsReverse() == right); }
+  static Ball BallOf(PlayerController player) { return player.GetComponentsInChildren<Ball>().LastOrDefault(); }
+
+  /// <summary>Drops the player's resting ball onto the hole once the level has risen.</summary>
+  static void Sink(PlayerController player)
+  {
+    Run(4f);
+    BallOf(player).transform.position = GameObject.Find("Hole").transform.position + Vector3.up * 0.5f;
+    Run(1f);
+  }
+
+  [Fact]
+  public void TheOnlineMatchCountsDownThrowsAndEndsInStepWithTheOpponent()
+  {
+    Opponent opponent = StartOnlineMatch();
+    Assert.Equal(new[] { 3, 2, 1, 0 }, opponent.All("Countdown").Select(m => m.GetInt(0)));
+    Assert.True(Engine.RunUntil(() => opponent.All("CountdownReceived").Count() == 4));
+    int coins = CoinsManager.GetInstance().GetCoinAmmount();
+
+    Player.Tap(640, 360);
+    Run(0.5f);
+    Player.Tap(640, 360);
+    Assert.True(Engine.RunUntil(() => opponent.Get("Fire") != null && BallOf(Side(false)).IsShot()));
+    Assert.False(opponent.Get("Fire").GetBoolean(2));
+
+    opponent.Connection.Send("InitFire", 0.6f, 500f);
+    Assert.True(Engine.RunUntil(() => BallOf(Side(true)).IsShot()));
+    Assert.Equal(0.6f, opponent.Get("Fire").GetFloat(0));
+
+    PlayerIoManager.GetInstance().SendMessage("OnApplicationFocus", false);
+    PlayerIoManager.GetInstance().SendMessage("OnApplicationFocus", true);
+    Assert.True(Engine.RunUntil(() => opponent.Get("RegainedFocus") != null && opponent.Get("LostFocus") != null));
+
+    for (int i = 0; i < ChallengeManager.WIN_SCORE; i++)
+      Sink(Side(false));
+    Assert.True(Engine.RunUntil(() => State() == "WinOnline"));
+    Assert.Equal(coins + 25, CoinsManager.GetInstance().GetCoinAmmount());
+    Assert.True(Engine.RunUntil(() => opponent.Get("Disconnect") != null));
+    Assert.NotNull(opponent.Get("Heartbeat"));
+    Assert.Equal(0, StorageManager.GetInt(MainLogic.WAS_AGAINST_AI_KEY));
+  }
+
+  [Fact]
+  public void AnOpponentLeavingMidMatchHandsItsSideToTheAi()
+  {
+    Opponent opponent = StartOnlineMatch();
+    int coins = CoinsManager.GetInstance().GetCoinAmmount();
+    opponent.Connection.Disconnect();
+
+    Assert.True(Engine.RunUntil(() => StorageManager.GetInt(MainLogic.WAS_AGAINST_AI_KEY) == 1));
+    Assert.True(PlayerIoManager.GetInstance().IsOnlineButPlayingWithAI);
+    Assert.True(Engine.RunUntil(() => BallOf(Side(true)) != null && BallOf(Side(true)).IsShot()));
+
+    Assert.True(Engine.RunUntil(() => State() == "LoseOnline"));
+    Assert.Equal(coins + 10, CoinsManager.GetInstance().GetCoinAmmount());
+    Assert.False(PopupManager.GetInstance().IsShowing());
   }
 }
