@@ -23,7 +23,7 @@ public class OnlineTests : IDisposable
     Engine.Boot(0f, server ?? m_server.Address);
     StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
     Player.Run(5f);
-    // signed in, as the menu's minutes give it time to
+    // Play once the start's sign-in is done, as a player reaches it
     Assert.True(server != null || Engine.RunUntil(() => SettingsManager.GetInstance().Get("COINS_MP_WIN", 0) == 25));
     Press("OnlineMultiplayer", 2f);
     Press("PlayButton", 0.1f);
@@ -46,7 +46,7 @@ public class OnlineTests : IDisposable
     public Connection Connection;
     public readonly List<Message> Received = new List<Message>();
 
-    public Opponent(int hat, int character, string version = "rc2")
+    public Opponent(int hat, int character)
     {
       PlayerIO.Authenticate("game", "public", new Dictionary<string, string> { { "userId", "Opponent" } }, null,
         client => client.Multiplayer.CreateJoinRoom("$service-room$", "Battlegolf", true, null, null, connection =>
@@ -56,7 +56,7 @@ public class OnlineTests : IDisposable
             Received.Add(m);
             if (m.Type == "Heartbeat") connection.Send("Heartbeat", "nothing ");
           };
-          connection.Send("Init", hat, character, DateTime.UtcNow.Ticks, version, "Opponent");
+          connection.Send("Init", hat, character, DateTime.UtcNow.Ticks, "rc2", "Opponent");
           Connection = connection;
         }, null), null);
       Assert.True(Engine.RunUntil(() => Connection != null));
