@@ -208,6 +208,7 @@ public class OnlineTests : IDisposable
   public void TheOnlineMatchCountsDownThrowsAndEndsInStepWithTheOpponent()
   {
     Opponent opponent = StartOnlineMatch();
+    Assert.True(Engine.RunUntil(() => opponent.All("Countdown").Count() == 4));
     Assert.Equal(new[] { 3, 2, 1, 0 }, opponent.All("Countdown").Select(m => m.GetInt(0)));
     Assert.True(Engine.RunUntil(() => opponent.All("CountdownReceived").Count() == 4));
     int coins = CoinsManager.GetInstance().GetCoinAmmount();
@@ -226,7 +227,7 @@ public class OnlineTests : IDisposable
     PlayerIoManager.GetInstance().SendMessage("OnApplicationFocus", true);
     Assert.True(Engine.RunUntil(() => opponent.Get("RegainedFocus") != null && opponent.Get("LostFocus") != null));
 
-    for (int i = 0; i < ChallengeManager.WIN_SCORE; i++)
+    for (int i = 0; i < ChallengeManager.WIN_SCORE && State() == "PlayingOnline"; i++)
       Sink(Side(false));
     Assert.True(Engine.RunUntil(() => State() == "WinOnline"));
     Assert.Equal(coins + 25, CoinsManager.GetInstance().GetCoinAmmount());
