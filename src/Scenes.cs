@@ -284,7 +284,6 @@ public static class Scenes
     go.SetActive(false);
     return go;
   }
-
   #endregion
 
   #region SettingsScreen
