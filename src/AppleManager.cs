@@ -91,6 +91,7 @@ public class AppleManager : MonoBehaviour
 		#endif
 		
 		ISN_LocalNotificationsController.OnLocalNotificationReceived += HandleOnLocalNotificationReceived;
+		StorageManager.SetInt("SHOWN_NOTIFICATION_PERMISSION_POPUP", 1);
 	}
 
 	public static AppleManager GetInstance ()

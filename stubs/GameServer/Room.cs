@@ -10,7 +10,8 @@
 //   Ready from both -> Countdown(n, long serverTicks) to both for n = 3, 2, 1, 0, one second apart
 //       (MainLogic:1024-1046 shows n; at 0 the match starts).
 //   InitFire(angle, intensity) -> Fire(angle, intensity, true) to the thrower (its LocalController
-//       throws) and Fire(angle, intensity, false) to the opponent (its RemoteController throws).
+//       throws), also once its opponent has left (the AI plays that side), and
+//       Fire(angle, intensity, false) to the opponent while there is one (its RemoteController throws).
 //   a player leaving -> PlayerLeft to the other (MainLogic hands the opponent to the AI).
 //   anything else (Heartbeat, Score, Platform, LostFocus, ...) -> relayed unchanged to the opponent.
 using System;
@@ -207,13 +208,13 @@ namespace GameServer
 		private void InitFire(Session player, object[] values)
 		{
 			Match match = m_seats[player].Match;
-			if (match == null || values.Length < 2 || !(values[0] is float) || !(values[1] is float))
+			if (values.Length < 2 || !(values[0] is float) || !(values[1] is float))
 			{
-				Log.Write("room " + m_name + ": InitFire from " + player + " ignored (no match or not two floats)");
+				Log.Write("room " + m_name + ": InitFire from " + player + " ignored (not two floats)");
 				return;
 			}
 			Send(player, "Fire", values[0], values[1], true);
-			Send(match.Other(player), "Fire", values[0], values[1], false);
+			if (match != null) { Send(match.Other(player), "Fire", values[0], values[1], false); }
 		}
 
 		private void Relay(Session player, string type, object[] values)

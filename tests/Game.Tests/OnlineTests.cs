@@ -247,6 +247,13 @@ public class OnlineTests : IDisposable
     Assert.True(PlayerIoManager.GetInstance().IsOnlineButPlayingWithAI);
     Assert.True(Engine.RunUntil(() => BallOf(Side(true)) != null && BallOf(Side(true)).IsShot()));
 
+    // The remaining player's tap still throws: the server answers its InitFire with its own Fire.
+    Assert.False(BallOf(Side(false)).IsShot());
+    Player.Tap(640, 360);
+    Run(0.5f);
+    Player.Tap(640, 360);
+    Assert.True(Engine.RunUntil(() => BallOf(Side(false)).IsShot()));
+
     Assert.True(Engine.RunUntil(() => State() == "LoseOnline"));
     Assert.Equal(coins + 10, CoinsManager.GetInstance().GetCoinAmmount());
     Assert.False(PopupManager.GetInstance().IsShowing());

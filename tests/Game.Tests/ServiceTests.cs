@@ -279,14 +279,16 @@ public class ServiceTests : IDisposable
     Boot(online: false);
     Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "notificationIcon.png")));
 
-    // A returning player who has been asked for notifications.
+    // A player past the tutorial: the start schedules them 20 s in, and the next schedule replaces them.
     StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
-    StorageManager.SetInt("SHOWN_NOTIFICATION_PERMISSION_POPUP", 1);
-    AppleManager.GetInstance().ScheduleAllNotifications();
-
+    Assert.Empty(ISN_LocalNotificationsController.Scheduled);
+    Player.Run(20f);
     ISN_LocalNotification hat = ISN_LocalNotificationsController.Scheduled.Single(n => n.Message == "Oops! You forgot to unlock a hat!");
     Assert.InRange((hat.Date - DateTime.Now).TotalMinutes, 9.9, 10);
     Assert.Contains(ISN_LocalNotificationsController.Scheduled, n => n.Date.Date == DateTime.Today.AddDays(1));
+    int count = ISN_LocalNotificationsController.Scheduled.Count;
+    AppleManager.GetInstance().ScheduleAllNotifications();
+    Assert.Equal(count, ISN_LocalNotificationsController.Scheduled.Count);
 
     AppleManager.GetInstance().ClearNotifications();
     Assert.Empty(ISN_LocalNotificationsController.Scheduled);
