@@ -9,9 +9,6 @@ using System.Linq;
 public class CmaAction {
   public enum ActionType { Switch, SwitchExternal, Custom, Debug, Print }
 
-  public string Id;
-  public string InnerText;
-
   public ActionType Type;
   public List<string> Parameters = new List<string>();
 
@@ -23,7 +20,6 @@ public class CmaAction {
     try {
       Type = (ActionType)Enum.Parse(typeof(ActionType), array[0]);
     } catch {
-      Id = array[0];
       Type = ActionType.Custom;
     }
     Parameters = array.ToList();

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 /// </summary>
 public class CmaEvent {
   public string Id;
-  public string InnerText;
   public List<CmaAction> Actions = new List<CmaAction>();
 
   public CmaEvent(string _id, List<CmaAction> _actions) {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Purchasing.Security;
 using UnityEngine.SceneManagement;
 
 public class EndGameScreen : BaseScreen
@@ -61,7 +62,7 @@ public class EndGameScreen : BaseScreen
     {
         base.Awake();
 
-        bool request = StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9 && StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1;
+        bool request = StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9 && StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1;
         if (HatManager.GetInstance().IsGoldenHatLocked() && !request)
         {
             MarketingManager.GetInstance().CountAndShowAds();
@@ -127,7 +128,7 @@ public class EndGameScreen : BaseScreen
             case "Win":
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_PLAYED, 1);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_WON, 1);
-                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9)
+                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9)
                 {
                     if (StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1)
                     {
@@ -156,7 +157,7 @@ public class EndGameScreen : BaseScreen
                 this.StatisticsContainer.SetActive(true);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_PLAYED, 1);
                 TrackingManager.GetInstance().TrackStatistic(TrackingManager.STAT_BATTLES_WON, 1);
-                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) >= 9)
+                if (StorageManager.GetInt("RATE_POPUP_COUNTER_KEY", 0) > 9)
                 {
                     if (StorageManager.GetInt("RATE_POPUP_NEVER_SHOW_AGAIN", 0) != 1)
                     {

@@ -514,11 +514,6 @@ public class MainLogic : BaseScreen, IPlayerIoListener
                 cbAnimateOut();
             };
         }
-        else
-        {
-            // No dimmer yet (Start didn't get that far): leave at once, as BaseScreen does.
-            base.AnimateOut(cbAnimateOut);
-        }
     }
 
     public void WinGame()

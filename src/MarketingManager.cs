@@ -204,8 +204,7 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 	
     public void CountAndShowAds()
     {
-        // The counter holds the end screens since the last interstitial, this one not yet counted.
-        if (StorageManager.GetInt(ADS_COUNTER_TAG) + 1 >= SettingsManager.GetInstance().Get("ADS_FREQUENCY", 2) &&
+        if (StorageManager.GetInt(ADS_COUNTER_TAG) >= SettingsManager.GetInstance().Get("ADS_FREQUENCY", 2) &&
             IsInterstitialAvailable())
         {
             Debug.Log("MarketingManager::CountAndShowAds - Showing Interstitial");

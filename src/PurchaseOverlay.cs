@@ -1,6 +1,7 @@
 #define DEBUGMODE
 
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 //-----------------------------------------

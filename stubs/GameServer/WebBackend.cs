@@ -9,7 +9,6 @@
 //   /grantcoins?userid=&coins=               the stand-in's own: grants coins to a user id
 //   /config/pathfinder/getachievements.php   the achievement list: the file web/achievements.json
 //   /config/pathfinder/achievements/achievements.zip   the list's images, one blank PNG each
-//   /config/pathfinder/generator/<name>.php?id=        the share image (blank PNG); logs its message
 //   /collect?...                             an analytics hit: recorded and logged
 //   /hits                                    the stand-in's own: the hits recorded, one a line
 //   /xsolla/payment_golf.php?action=get_xsolla_token&user_id=   a new payment token for that user
@@ -70,11 +69,6 @@ namespace GameServer
 				}
 				else if (path.EndsWith("/getachievements.php")) { Send(context, "application/json", File.ReadAllBytes(Path.Combine(m_folder, "achievements.json"))); }
 				else if (path.EndsWith("/achievements.zip")) { Send(context, "application/zip", AchievementImages()); }
-				else if (path.Contains("/generator/"))
-				{
-					Log.Write("web: share image for \"" + Decode(query["id"] ?? "") + "\"");
-					Send(context, "image/png", File.ReadAllBytes(Path.Combine(m_folder, "blank.png")));
-				}
 				else if (path == "/collect")
 				{
 					m_hits.Add(context.Request.Url.Query.TrimStart('?'));
@@ -125,14 +119,6 @@ namespace GameServer
 				}
 			}
 			return zip.ToArray();
-		}
-
-		/// <summary>The share message: the game shifts each character up by one.</summary>
-		private static string Decode(string id)
-		{
-			StringBuilder text = new StringBuilder();
-			foreach (char c in id) { text.Append((char)(c - 1)); }
-			return text.ToString();
 		}
 
 		private static void Send(HttpListenerContext context, string type, string body)

@@ -31,11 +31,9 @@ namespace Heyzap
 			MALE
 		}
 
-		private static Gender s_gender;
-
+		// No ad here is targeted, so the gender goes nowhere.
 		public static void SetUserGender(Gender gender)
 		{
-			s_gender = gender;
 		}
 	}
 

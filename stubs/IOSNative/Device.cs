@@ -79,17 +79,14 @@ public class ISN_LocalNotification
 	{
 		Date = date;
 		Message = message;
-		UseSound = useSound;
 	}
 
 	public DateTime Date { get; }
 	public string Message { get; }
-	public bool UseSound { get; }
-	public string Data { get; private set; }
 
+	// Sound and custom data mean nothing to a device that shows no notification.
 	public void SetData(string data)
 	{
-		Data = data;
 	}
 
 	public void Schedule()

@@ -89,7 +89,9 @@ namespace PlayerIOClient
 			if (colon <= 0 || !int.TryParse(text.Substring(colon + 1), out port) || port <= 0 || port >= 65535)
 			{
 				Console.WriteLine("PlayerIO: GAME_SERVER=\"" + text + "\" is not host:port, using " + DEFAULT);
-				return new ServerAddress("127.0.0.1", 8184);
+				text = DEFAULT;
+				colon = text.LastIndexOf(':');
+				port = int.Parse(text.Substring(colon + 1));
 			}
 			return new ServerAddress(text.Substring(0, colon).Trim(), port);
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine
             if (typeof(T) == typeof(bool[])) return (T)(object)new bool[0];
             return default;
         }
-        public T Get<T>(string fieldName) => default;
         public T GetStatic<T>(string fieldName)
         {
             if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(m_className + "." + fieldName);
@@ -25,7 +24,6 @@ namespace UnityEngine
             if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(m_className + "." + methodName + "()");
             return default;
         }
-        public void CallStatic(string methodName, params object[] args) => Console.WriteLine("[Android] " + m_className + "." + methodName);
         public void Dispose() { }
     }
 

@@ -12,16 +12,12 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { Alpha8 = 1, RGB24, RGBA32, ARGB32, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -38,7 +34,6 @@ namespace UnityEngine
         public Color[] GetPixels(int miplevel) => GetPixels();
         public void SetPixels(Color[] colors) { if (colors.Length == m_pixels.Length) m_pixels = (Color[])colors.Clone(); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         /// <summary>Takes the size from a PNG header; the pixels stay blank (nothing is drawn here).</summary>
         public bool LoadImage(byte[] data)
@@ -92,7 +87,6 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public Sprite() { }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
             new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
@@ -112,27 +106,12 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
-        public Material material { get; set; }
-        public int fontSize { get; set; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
     {
         public Material(string name) { this.name = name; }
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; shader = source.shader; }
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
-        public void SetColor(string property, Color c) { if (property == "_Color") color = c; }
-        public Color GetColor(string property) => color;
     }
 
     public class AudioClip : Object
@@ -143,7 +122,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] m_bytes;
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; m_bytes = bytes; }
         public byte[] bytes => m_bytes;
         public string text => Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
@@ -175,8 +153,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
         public static Object[] LoadAll(string path, Type type)
         {
@@ -187,7 +163,6 @@ namespace UnityEngine
         }
 
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object asset) { }
 
         static Object FromFile(string f, Type type)
         {

@@ -5,23 +5,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+    public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter }
+    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum TextClipping { Overflow, Clip }
 
     public class GUIContent
     {
         public string text = "";
         public Texture image;
-        public string tooltip = "";
-        public static GUIContent none => new GUIContent("");
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public GUIContent(Texture image) { this.image = image; }
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-        public GUIContent(GUIContent src) { text = src.text; image = src.image; tooltip = src.tooltip; }
     }
 
     public class GUIStyleState
@@ -34,7 +28,6 @@ namespace UnityEngine
     {
         public int left, right, top, bottom;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
         public int vertical => top + bottom;
     }
@@ -43,33 +36,22 @@ namespace UnityEngine
     {
         public Font font;
         public int fontSize;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool wordWrap, richText;
-        public TextClipping clipping;
+        public bool wordWrap;
         public ImagePosition imagePosition;
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(),
-                             focused = new GUIStyleState(), onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState();
-        public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset(), overflow = new RectOffset();
-        public Vector2 contentOffset;
-        public float fixedWidth, fixedHeight;
-        public bool stretchWidth = true, stretchHeight;
-        public string name = "";
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+        public RectOffset padding = new RectOffset();
 
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
         {
             if (other == null) return;
-            font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-            wordWrap = other.wordWrap; richText = other.richText; clipping = other.clipping; imagePosition = other.imagePosition;
-            normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active); focused = Copy(other.focused);
-            onNormal = Copy(other.onNormal); onHover = Copy(other.onHover); onActive = Copy(other.onActive);
-            padding = other.padding; margin = other.margin; border = other.border; overflow = other.overflow;
-            contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight; name = other.name;
+            font = other.font; fontSize = other.fontSize; alignment = other.alignment;
+            wordWrap = other.wordWrap; imagePosition = other.imagePosition;
+            normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active);
+            padding = other.padding;
         }
         static GUIStyleState Copy(GUIStyleState s) => new GUIStyleState { textColor = s.textColor, background = s.background };
-        public static GUIStyle none => new GUIStyle();
-        public static implicit operator GUIStyle(string name) => new GUIStyle { name = name };
 
         /// <summary>Text size from a fixed advance of 0.55 em a character and 1.2 em a line.</summary>
         public float lineHeight => Size * 1.2f;
@@ -93,9 +75,6 @@ namespace UnityEngine
 
     public class GUISkin : Object
     {
-        public Font font;
-        public GUIStyle label = new GUIStyle(), button = new GUIStyle { alignment = TextAnchor.MiddleCenter },
-                        box = new GUIStyle { alignment = TextAnchor.UpperCenter }, toggle = new GUIStyle(), textField = new GUIStyle();
     }
 
     public static class GUI
@@ -106,11 +85,10 @@ namespace UnityEngine
         static Vector2? s_click;
         static bool s_clickDown;
 
-        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+        public static Color color = Color.white;
         public static int depth;
-        public static bool enabled = true, changed;
+        public static bool enabled = true;
         public static Matrix4x4 matrix = Matrix4x4.identity;
-        public static GUISkin skin = new GUISkin();
 
         internal static void BeginFrame()
         {
@@ -147,29 +125,17 @@ namespace UnityEngine
 
         public static void Label(Rect r, string text) => Record("label", r, text, null);
         public static void Label(Rect r, string text, GUIStyle style) => Record("label", r, text, null);
-        public static void Label(Rect r, GUIContent content) => Record("label", r, content?.text, content?.image);
         public static void Label(Rect r, GUIContent content, GUIStyle style) => Record("label", r, content?.text, content?.image);
-        public static void Label(Rect r, Texture image) => Record("label", r, null, image);
         public static void Label(Rect r, Texture image, GUIStyle style) => Record("label", r, null, image);
         public static void Box(Rect r, string text) => Record("box", r, text, null);
         public static void Box(Rect r, string text, GUIStyle style) => Record("box", r, text, null);
-        public static void Box(Rect r, GUIContent content) => Record("box", r, content?.text, content?.image);
-        public static void Box(Rect r, GUIContent content, GUIStyle style) => Record("box", r, content?.text, content?.image);
-        public static void Box(Rect r, Texture image) => Record("box", r, null, image);
-        public static void Box(Rect r, Texture image, GUIStyle style) => Record("box", r, null, image);
         public static bool Button(Rect r, string text) => Clicked(Record("button", r, text, null));
         public static bool Button(Rect r, string text, GUIStyle style) => Clicked(Record("button", r, text, null));
-        public static bool Button(Rect r, GUIContent content) => Clicked(Record("button", r, content?.text, content?.image));
         public static bool Button(Rect r, GUIContent content, GUIStyle style) => Clicked(Record("button", r, content?.text, content?.image));
-        public static bool Button(Rect r, Texture image) => Clicked(Record("button", r, null, image));
         public static bool Button(Rect r, Texture image, GUIStyle style) => Clicked(Record("button", r, null, image));
-        public static bool Toggle(Rect r, bool value, string text) => Clicked(Record("toggle", r, text, null)) ? !value : value;
-        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) => Clicked(Record("toggle", r, text, null)) ? !value : value;
         public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style) => Clicked(Record("toggle", r, content?.text, content?.image)) ? !value : value;
-        public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) => Clicked(Record("toggle", r, null, image)) ? !value : value;
         public static void DrawTexture(Rect r, Texture image) => Record("texture", r, null, image);
         public static void DrawTexture(Rect r, Texture image, ScaleMode scaleMode, bool alphaBlend = true, float imageAspect = 0) => Record("texture", r, null, image);
-        public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Record("texture", r, null, image);
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
             Vector2 off = s_scroll.Count > 0 ? s_scroll.Peek() : Vector2.zero;
@@ -183,18 +149,5 @@ namespace UnityEngine
     {
         public static void RotateAroundPivot(float angle, Vector2 pivot) =>
             GUI.matrix = Matrix4x4.Translate(pivot) * Matrix4x4.Rotate(Quaternion.Euler(0, 0, angle)) * Matrix4x4.Translate(-(Vector3)pivot) * GUI.matrix;
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot) =>
-            GUI.matrix = Matrix4x4.Translate(pivot) * Matrix4x4.Scale(new Vector3(scale.x, scale.y, 1)) * Matrix4x4.Translate(-(Vector3)pivot) * GUI.matrix;
-    }
-
-    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, Used }
-
-    public class Event
-    {
-        public EventType type = EventType.Repaint;
-        public Vector2 mousePosition;
-        public KeyCode keyCode;
-        public static Event current { get; } = new Event();
-        public void Use() { type = EventType.Used; }
     }
 }

@@ -12,10 +12,8 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -25,38 +23,25 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
         static bool s_mouseHeld, s_mouseDown, s_mouseUp;
         static GameObject s_forced, s_mouseTarget;
-
-        public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
         public static Vector3 mousePosition { get; private set; }
-        public static Vector3 acceleration => Vector3.zero;
         public static int touchCount => s_touches.Count;
         public static Touch[] touches => s_touches.ToArray();
         public static Touch GetTouch(int index) => s_touches[index];
-        public static bool anyKey => s_held.Count > 0 || s_mouseHeld;
-        public static bool anyKeyDown => s_down.Count > 0 || s_mouseDown;
-
-        public static bool GetMouseButton(int button) => button == 0 && s_mouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_mouseDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_mouseUp;
         public static bool GetKey(KeyCode key) => s_held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-        public static bool GetKey(string name) => s_held.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
-        public static bool GetKeyDown(string name) => s_down.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
-        public static bool GetKeyUp(string name) => s_up.Any(k => k.ToString().ToLowerInvariant() == name.ToLowerInvariant());
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
         public static float GetAxisRaw(string axisName) =>
             axisName == "Horizontal" ? Axis(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D)
             : axisName == "Vertical" ? Axis(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W) : 0f;
         public static bool GetButton(string buttonName) => ButtonKeys(buttonName).Any(s_held.Contains);
         public static bool GetButtonDown(string buttonName) => ButtonKeys(buttonName).Any(s_down.Contains);
-        public static bool GetButtonUp(string buttonName) => ButtonKeys(buttonName).Any(s_up.Contains);
         static float Axis(KeyCode neg, KeyCode altNeg, KeyCode pos, KeyCode altPos) =>
             (s_held.Contains(pos) || s_held.Contains(altPos) ? 1f : 0f) - (s_held.Contains(neg) || s_held.Contains(altNeg) ? 1f : 0f);
         static KeyCode[] ButtonKeys(string name) =>
             name == "Fire3" ? new[] { KeyCode.LeftShift, KeyCode.Mouse2, KeyCode.JoystickButton2 } : new KeyCode[0];
-        public static void ResetInputAxes() { }
 
         internal static void BeginFrame()
         {
@@ -76,7 +61,7 @@ namespace UnityEngine
         {
             var p = new Vector2(x, Screen.height - y);
             s_touches.RemoveAll(t => t.fingerId == 0);
-            s_touches.Add(new Touch { fingerId = 0, position = p, rawPosition = p, phase = phase, tapCount = 1, deltaTime = Player.Step });
+            s_touches.Add(new Touch { fingerId = 0, position = p, phase = phase, deltaTime = Player.Step });
             if (mouseToo && simulateMouseWithTouches) Mouse(x, y, phase == TouchPhase.Began, null);
         }
 

@@ -13,9 +13,6 @@ namespace UnityEngine
         internal bool m_awoken, m_started;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
         internal readonly List<Player.Timer> m_invokes = new List<Player.Timer>();
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -24,23 +21,9 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName);
-            object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
-            return StartCoroutine((IEnumerator)m.Invoke(this, args));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.m_done = true; m_coroutines.Remove(routine); } }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_coroutines.Where(c => c.m_root == routine).ToList()) StopCoroutine(c); }
-        public void StopCoroutine(string methodName) { foreach (Coroutine c in m_coroutines.Where(c => c.m_root.GetType().Name.Contains("<" + methodName + ">")).ToList()) StopCoroutine(c); }
-        public void StopAllCoroutines() { foreach (Coroutine c in m_coroutines.ToList()) StopCoroutine(c); }
 
         public void Invoke(string methodName, float time) => m_invokes.Add(new Player.Timer { Owner = this, Method = methodName, Due = Time.time + time, Repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => m_invokes.Add(new Player.Timer { Owner = this, Method = methodName, Due = Time.time + time, Repeat = repeatRate });
-        public void CancelInvoke() => m_invokes.Clear();
-        public void CancelInvoke(string methodName) => m_invokes.RemoveAll(t => t.Method == methodName);
-        public bool IsInvoking(string methodName) => m_invokes.Any(t => t.Method == methodName);
-        public bool IsInvoking() => m_invokes.Count > 0;
     }
 
     public class YieldInstruction { }
@@ -49,8 +32,6 @@ namespace UnityEngine
         internal float m_seconds;
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -61,9 +42,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }

@@ -18,9 +18,7 @@ namespace UnityEngine
         public readonly Type[] Types;
         public RequireComponent(params Type[] types) { Types = types; }
     }
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Object
     {
@@ -30,8 +28,6 @@ namespace UnityEngine
         string m_name = "";
 
         public virtual string name { get => m_name; set => m_name = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => m_id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && m_destroyed);
         public override int GetHashCode() => m_id;
@@ -40,14 +36,8 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => IsNull(a) ? IsNull(b) : !IsNull(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
-
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, null, null);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, null);
 
         /// <summary>Destroys at the end of the frame (or after t seconds).</summary>
         public static void Destroy(Object obj, float t = 0f)
@@ -118,8 +108,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => new SceneManagement.Scene(m_kept ? "DontDestroyOnLoad" : m_scene);
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -145,11 +133,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_destroyed);
-        public Component GetComponent(string type) => m_components.FirstOrDefault(c => c.GetType().Name == type && !c.m_destroyed);
         public T[] GetComponents<T>() => m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -169,8 +155,6 @@ namespace UnityEngine
             return default;
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
@@ -178,12 +162,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !mb.m_destroyed) received |= Messages.Send(mb, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transform.m_children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
         }
 
         /// <summary>The active object with that name, or a path "a/b" below a root.</summary>
@@ -202,10 +180,6 @@ namespace UnityEngine
             }
             return Player.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Player.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Player.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
     public class Component : Object
@@ -215,17 +189,13 @@ namespace UnityEngine
         public virtual Transform transform => m_gameObject.transform;
         public override string name { get => m_gameObject != null ? m_gameObject.name : base.name; set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
         public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        public bool CompareTag(string t) => m_gameObject.tag == t;
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_gameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -245,7 +215,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled => m_enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -258,8 +228,6 @@ namespace UnityEngine
         public override Transform transform => this;
         public Transform parent { get => m_parent; set => SetParent(value, true); }
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount => m_children.Count;
-        public Transform GetChild(int i) => m_children[i];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -280,10 +248,6 @@ namespace UnityEngine
             if (was != now) Player.ActivationChanged(gameObject, now);
         }
         static float Div(float a, float b) => b == 0 ? a : a / b;
-        public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.SetParent(null); }
-        public void SetAsLastSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Add(this); } }
-        public void SetAsFirstSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Insert(0, this); } }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
         /// <summary>A child by name, or a path "a/b".</summary>
         public Transform Find(string n)
@@ -296,7 +260,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
 
         public Vector3 lossyScale { get { Vector3 ps = m_parent != null ? m_parent.lossyScale : Vector3.one; return Vector3.Scale(ps, localScale); } }
         public Quaternion rotation
@@ -309,11 +272,7 @@ namespace UnityEngine
             get => m_parent != null ? m_parent.TransformPoint(localPosition) : localPosition;
             set => localPosition = m_parent != null ? m_parent.InverseTransformPoint(value) : value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.Euler(0, 0, Mathf.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.Euler(0, 0, Mathf.Atan2(-value.x, value.y) * Mathf.Rad2Deg); }
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -321,7 +280,6 @@ namespace UnityEngine
             Vector3 l = Quaternion.Inverse(rotation) * (p - position); Vector3 s = lossyScale;
             return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public void Rotate(Vector3 euler, Space relativeTo = Space.Self) => Rotate(euler.x, euler.y, euler.z, relativeTo);
         public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
@@ -329,15 +287,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.Euler(x, y, z);
             if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-        }
-        public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 target) { Vector3 d = target - position; rotation = Quaternion.Euler(0, 0, Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg); }
     }
 
     /// <summary>Deep copy of a GameObject hierarchy, as Instantiate does.</summary>

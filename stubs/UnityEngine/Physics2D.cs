@@ -12,7 +12,7 @@ namespace UnityEngine
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
     public enum ForceMode2D { Force, Impulse }
     [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+    public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
     public class Rigidbody2D : Component
     {
@@ -34,8 +34,6 @@ namespace UnityEngine
             if (mode == ForceMode2D.Impulse) velocity += force / mass; else m_force += force;
         }
         public void MovePosition(Vector2 p) { m_moveTo = p; }
-        public void Sleep() { velocity = Vector2.zero; }
-        public void WakeUp() { }
     }
 
     public class Collider2D : Behaviour
@@ -54,7 +52,6 @@ namespace UnityEngine
                 return new Bounds(new Vector3(c.x, c.y, 0), new Vector3(Mathf.Abs(LocalSize.x * s.x), Mathf.Abs(LocalSize.y * s.y), 0));
             }
         }
-        public bool OverlapPoint(Vector2 p) => bounds.Contains(p);
     }
 
     public class BoxCollider2D : Collider2D
@@ -79,9 +76,7 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
         public Vector2 relativeVelocity { get; internal set; }
     }
 
@@ -90,9 +85,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -102,14 +94,12 @@ namespace UnityEngine
         static HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
 
         public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
-        public static bool queriesStartInColliders { get; set; } = true;
 
         public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true)
         {
             if (a == null || b == null) throw new ArgumentNullException(a == null ? "collider1" : "collider2");
             if (ignore) { s_ignored.Add((a, b)); s_ignored.Add((b, a)); } else { s_ignored.Remove((a, b)); s_ignored.Remove((b, a)); }
         }
-        public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => s_ignored.Contains((a, b));
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
         {
@@ -211,7 +201,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                     if (mb.isActiveAndEnabled) Messages.Call(mb, message, arg);
         }
-        internal static void Reset() { s_ignored.Clear(); s_touching.Clear(); }
     }
 
     // 3D colliders, plain: boxes at their transforms; when one of two is a trigger and they first

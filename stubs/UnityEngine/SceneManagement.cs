@@ -4,14 +4,12 @@ using UnityEngine;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; }
         internal Scene(string name) { this.name = name; }
-        public bool IsValid() => !string.IsNullOrEmpty(name);
-        public bool isLoaded => name == Player.ActiveSceneName;
     }
 
     public static class SceneManager

@@ -7,20 +7,15 @@ namespace UnityEngine.SocialPlatforms
     public interface IAchievement
     {
         string id { get; set; }
-        double percentCompleted { get; set; }
         bool completed { get; }
     }
     public interface ILocalUser
     {
         bool authenticated { get; }
-        string userName { get; }
-        void Authenticate(Action<bool> callback);
     }
     class LocalUser : ILocalUser
     {
         public bool authenticated => false;
-        public string userName => "";
-        public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
     }
 }
 

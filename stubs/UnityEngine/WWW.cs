@@ -18,8 +18,6 @@ namespace UnityEngine
         bool Multipart => m_fields.Any(f => f.file != null);
         /// <summary>The body's content type: url-encoded, or multipart once binary data is added.</summary>
         public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = Multipart ? "multipart/form-data; boundary=" + Boundary : "application/x-www-form-urlencoded" };
-        public void AddField(string fieldName, string value) => m_fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = "file.dat", string mimeType = "application/octet-stream") =>
             m_fields.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
         public byte[] data
@@ -48,11 +46,9 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
         public string error { get; private set; }
         public byte[] bytes => m_bytes;
         public string text => Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
-        public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public Texture2D texture
         {
             get
@@ -64,7 +60,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, (byte[])null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -93,7 +88,6 @@ namespace UnityEngine
                 if (headers != null) foreach (var h in headers.Where(h => h.Key != "Content-Type")) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 HttpResponseMessage res = await s_client.SendAsync(req);
                 m_bytes = await res.Content.ReadAsByteArrayAsync();
-                foreach (var h in res.Headers.Concat(res.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
                 if (!res.IsSuccessStatusCode) error = (int)res.StatusCode + " " + res.ReasonPhrase;
             }
             catch (Exception e) { error = e.Message; }
@@ -114,7 +108,6 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace("+", " "));
         public void Dispose() { }
     }
 }

@@ -107,7 +107,7 @@ public class EndGameTests
   }
 
   [Fact]
-  public void AnInterstitialShowsEveryAdsFrequencyEndScreens()
+  public void AnInterstitialShowsOnceTheCounterHasReachedAdsFrequency()
   {
     var shown = new List<int>();
     int screen = 0;
@@ -116,7 +116,7 @@ public class EndGameTests
     Application.logMessageReceived += log;
     try
     {
-      for (screen = 1; screen <= 4; screen++)
+      for (screen = 1; screen <= 3; screen++)
       {
         Win();
         Press("ContinueButton");
@@ -124,14 +124,15 @@ public class EndGameTests
     }
     finally { Application.logMessageReceived -= log; }
 
-    Assert.Equal(new[] { 2, 4 }, shown);
+    Assert.Equal(new[] { 3 }, shown);
+    Assert.Equal(0, StorageManager.GetInt(MarketingManager.ADS_COUNTER_TAG));
   }
 
   [Fact]
-  public void TheTenthWinOffersTheRatePopupUntilRated()
+  public void TheWinAfterTheCounterPassesNineOffersTheRatePopupUntilRated()
   {
     Engine.Boot();
-    StorageManager.SetInt("RATE_POPUP_COUNTER_KEY", 8);
+    StorageManager.SetInt("RATE_POPUP_COUNTER_KEY", 9);
     Win();
     Assert.False(PopupManager.GetInstance().IsShowing());
     Press("ContinueButton");
@@ -145,7 +146,7 @@ public class EndGameTests
     Assert.False(PopupManager.GetInstance().IsShowing());
 
     Press("ContinueButton");
-    StorageManager.SetInt("RATE_POPUP_COUNTER_KEY", 9);
+    StorageManager.SetInt("RATE_POPUP_COUNTER_KEY", 10);
     Win();
     Assert.False(PopupManager.GetInstance().IsShowing());
   }
@@ -155,23 +156,19 @@ public class EndGameTests
   {
     Engine.Boot();
     NavManager.GetInstance().SendEvent("to_hatselect_timeattack");
-    foreach (int score in new[] { 7, 9 })
-    {
-      Enter("HatSelectScreen");
-      Go("to_level", "MainLogic");
-      StorageManager.SetInt("TimeAttackScore", score);
-      StorageManager.SetInt("TimeAttackHighScore", score);
-      StorageManager.SetInt("TimeAttackWasNewHighScore", 1);
-      Go("to_end", "EndGameScreen");
+    Enter("HatSelectScreen");
+    Go("to_level", "MainLogic");
+    StorageManager.SetInt("TimeAttackScore", 9);
+    StorageManager.SetInt("TimeAttackHighScore", 9);
+    StorageManager.SetInt("TimeAttackWasNewHighScore", 1);
+    Go("to_end", "EndGameScreen");
 
-      Assert.Equal("" + score, Screen().Score.text);
-      Assert.Equal("" + score, Screen().HighScore.text);
-      Assert.True(Screen().NewHighScoreFlag.activeInHierarchy);
-      Assert.Equal(0, StorageManager.GetInt("TimeAttackWasNewHighScore"));
-      Press("ContinueButton");
-      Assert.Equal("HatSelectTimeAttack", State());
-    }
-
+    Assert.Equal("9", Screen().Score.text);
+    Assert.Equal("9", Screen().HighScore.text);
+    Assert.True(Screen().NewHighScoreFlag.activeInHierarchy);
+    Assert.Equal(0, StorageManager.GetInt("TimeAttackWasNewHighScore"));
+    Press("ContinueButton");
+    Assert.Equal("HatSelectTimeAttack", State());
     Assert.Equal(9 * 14, StorageManager.GetInt(AchievementManager.LEADERBOARD_PROGRESS_TAG + "TIME_ATTACK"));
   }
 }

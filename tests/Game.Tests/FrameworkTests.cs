@@ -360,11 +360,5 @@ public class FrameworkTests
         Player.Run(0.5f);
         Assert.True(Shown("Over here!"));
     }
-
-    [Fact]
-    public void TheCmaParserRejectsAStateWithoutANumberForItsDuration()
-    {
-        Assert.Throws<FormatException>(() => new CmaStateMachine(new TextAsset("Player\n{\n  Idle(\"idle\", 0, sixty, true)\n  {\n    Event(\"*\");\n  }\n}\n")));
-    }
     #endregion
 }

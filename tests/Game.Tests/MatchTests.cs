@@ -125,7 +125,10 @@ public class MatchTests
     Player.Run(0.1f);
     Assert.True(model.IsStunned());
 
-    Player.Run(4f);
+    // The stun lasts 2.5 s on PlayerModel's wall-clock stopwatch: up to 4 game seconds (past any AI
+    // throw delay) run inside 2 s of it.
+    var wall = System.Diagnostics.Stopwatch.StartNew();
+    for (float t = 0; t < 4f && wall.Elapsed.TotalSeconds < 2; t += Player.Step) Player.Frame();
     Assert.True(model.IsStunned());
     Assert.DoesNotContain(Object.FindObjectsOfType<Ball>(), b => b.transform.parent == ai.transform && b.IsShot());
   }

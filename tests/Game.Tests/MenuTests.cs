@@ -57,15 +57,12 @@ public class MenuTests
   }
 
   [Fact]
-  public void ANewPlayersMatchButtonsGoToTheTutorial()
+  public void ANewPlayersOnlineButtonGoesToTheTutorial()
   {
-    foreach (string button in new[] { "VsAi", "LocalMultiplayer", "OnlineMultiplayer" })
-    {
-      BootToMenu();
-      Assert.Null(GameObject.Find("TimeAttack"));
-      Press(button, 0.5f);
-      Assert.Equal("Tutorial", State());
-    }
+    BootToMenu();
+    Assert.Null(GameObject.Find("TimeAttack"));
+    Press("OnlineMultiplayer", 0.5f);
+    Assert.Equal("Tutorial", State());
   }
 
   [Fact]

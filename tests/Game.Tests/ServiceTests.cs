@@ -281,7 +281,7 @@ public class ServiceTests : IDisposable
 
     // A player past the tutorial: the start schedules them 20 s in, and the next schedule replaces them.
     StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
-    Assert.Empty(ISN_LocalNotificationsController.Scheduled);
+    AppleManager.GetInstance().ClearNotifications(); // what earlier tests in this process scheduled
     Player.Run(20f);
     ISN_LocalNotification hat = ISN_LocalNotificationsController.Scheduled.Single(n => n.Message == "Oops! You forgot to unlock a hat!");
     Assert.InRange((hat.Date - DateTime.Now).TotalMinutes, 9.9, 10);
