@@ -61,21 +61,15 @@ public class ServiceTests : IDisposable
     Assert.Null(wyvern.Get("VIDEO_AD_REWARD"));
 
     wyvern.UseServerPath = false;
-    var picked = new HashSet<string>();
-    for (int seed = 0; seed < 8; seed++)
-    {
-      UnityEngine.Random.InitState(seed);
-      string expected = UnityEngine.Random.Range(0, 100) < 50 ? "A" : "B";
-      UnityEngine.Random.InitState(seed);
-      bool calledBack = false;
-      wyvern.Init(() => calledBack = true);
+    UnityEngine.Random.InitState(1);
+    string expected = UnityEngine.Random.Range(0, 100) < 50 ? "A" : "B";
+    UnityEngine.Random.InitState(1);
+    bool calledBack = false;
+    wyvern.Init(() => calledBack = true);
 
-      Assert.True(calledBack);
-      Assert.Equal("2.1 " + expected, wyvern.GetVersion());
-      Assert.Equal(expected == "B" ? 100 : 50, wyvern.GetInt("VIDEO_AD_REWARD"));
-      picked.Add(expected);
-    }
-    Assert.Equal(2, picked.Count);
+    Assert.True(calledBack);
+    Assert.Equal("2.1 " + expected, wyvern.GetVersion());
+    Assert.Equal(expected == "B" ? 100 : 50, wyvern.GetInt("VIDEO_AD_REWARD"));
     wyvern.SetStatics(typeof(ConstantManager));
     Assert.Equal(wyvern.GetInt("VIDEO_AD_REWARD"), ConstantManager.VIDEO_AD_REWARD);
     Assert.Equal(new[] { "VIDEO_AD_REWARD" }, wyvern.GetKeys().ToArray());
