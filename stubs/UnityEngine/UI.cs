@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI, UnityEngine.Events and UnityEngine.EventSystems: plain components
-// that hold what is set on them; a Button's onClick runs its listeners when invoked. UnityEngine.EventSystems
-// only holds its namespace.
+// that hold what is set on them; a Button's onClick runs its listeners when invoked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
