@@ -61,7 +61,7 @@ public class BaseOverlay : MonoBehaviour
 				float fNewY				= m_bAnimatingIn ? 
 				                            	Util.EaseInOut(m_fElapsedTime, initialOffsets[i] + m_fAnimationTarget, -m_fAnimationTarget, m_fAnimationDuration)
 				                            	:
-				                            	Util.EaseInOut(m_fElapsedTime, initialOffsets[i], m_fAnimationTarget, m_fAnimationDuration);
+				                            	Util.EaseInOut(m_fElapsedTime, initialOffsets[i], m_fAnimationTarget, m_fAnimationDuration * 0.5f);
 				
 				rects[i].Value				= new Rect(rects[i].Value.x, 
 				                               	fNewY, 

@@ -4,7 +4,7 @@
  * Dec all read the nullable step. StartTimer derives the interval from a total duration, while
  * StartFixed takes the interval directly. Both schedule UpdateSlider, which reschedules itself
  * until the value is within one step of the target, then snaps to it, stops and fires the callback
- * once. Stop only clears the flag, so the call already queued ends the chain.
+ * once. Stop clears the flag and cancels the call already queued, ending the chain.
  */
 using UnityEngine;
 
@@ -67,16 +67,16 @@ public class BaseSlider : MonoBehaviour
 	public void Inc(float? inc = null)
 	{
 		inc					= inc != null ? inc : m_fnStep;
-		// Steps only while the value is more than one step below the max; e.g. with max 100 and
-		// step 1, 98.5 becomes 99.5 but 99 stays.
-		if (m_fValue < m_fMaxValue - inc.Value)
+		// Steps only while the value is at least one step below the max; e.g. with max 100 and
+		// step 1, 99 becomes 100 but 99.5 stays.
+		if (m_fValue <= m_fMaxValue - inc.Value)
 			Value		   += inc.Value;
 	}
 	
 	public void Dec(float? dec = null)
 	{
 		dec					= dec != null ? dec : m_fnStep;
-		if (m_fValue - dec.Value > m_fMinValue)
+		if (m_fValue - dec.Value >= m_fMinValue)
 			Value		   -= dec.Value;
 	}
 
@@ -120,6 +120,7 @@ public class BaseSlider : MonoBehaviour
 	public void Stop()
 	{
 		m_bRunning			= false;
+		CancelInvoke("UpdateSlider");
 	}
 
 	public bool IsRunning()

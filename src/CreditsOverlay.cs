@@ -130,7 +130,7 @@ public class CreditsOverlay : BaseOverlay
 
     public void Update()
     {
-        if (!m_bVisible && !m_bVisibleQuick) return;
+        if (!m_bVisible && !m_bVisibleQuick && !m_bPopupShow) return;
 
         if (m_bVisibleQuick)
         {

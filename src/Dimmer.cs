@@ -64,10 +64,10 @@ public class Dimmer : MonoBehaviour
 
 		if(animateIn)
 		{
-			// With animateIn, alpha starts at 1.2 and falls, lifting the black overlay; otherwise
+			// With animateIn, alpha starts at 1.1 and falls, lifting the black overlay; otherwise
 			// it starts at 0 and rises to cover the screen. The step comes from m_fSpeed, so
 			// calling SetTexture before Init changes the speed used here.
-			m_fAlpha									= 1.2f;
+			m_fAlpha									= 1.1f;
 			m_fAlphaInc									= -m_fSpeed;
 		}
 		else
@@ -108,8 +108,8 @@ public class Dimmer : MonoBehaviour
         }
 
         // The limits 1.1 and -0.1 lie beyond the visible range, so the fully black or fully clear
-        // state is drawn a few times first; e.g. starting at 1.2 with steps of 0.04, alpha drops
-        // below -0.1 after 33 calls.
+        // state is drawn a few times first; e.g. starting at 1.1 with steps of 0.04, alpha drops
+        // below -0.1 after 30 calls.
         if(m_fAlpha > 1.1f || m_fAlpha < -0.1f)
         {   
             if(Callback != null)

@@ -362,7 +362,7 @@ public class InteractionOverlay : BaseOverlay
 
 				int nY = 0;
 
-				Rect recScroll = new Rect(0, 0, m_recText.width * 0.9f, m_nTotalHeight / 4); 
+				Rect recScroll = new Rect(0, 0, m_recText.width * 0.9f, m_nTotalHeight); 
 
 				m_vecScroll = GUI.BeginScrollView(m_recText, m_vecScroll, recScroll);
 

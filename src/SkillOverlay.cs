@@ -271,7 +271,7 @@ public class SkillOverlay : BaseOverlay
 			touched = true;
 		}
 
-		if ( !CurrentSkill.Pressed && m_bPressedBefore )
+		if ( CurrentSkill != null && !CurrentSkill.Pressed && m_bPressedBefore )
 		{
 			m_bPressedBefore = false;
 		}

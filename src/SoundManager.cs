@@ -113,7 +113,7 @@ public class SoundManager : UnityEngine.MonoBehaviour
 
     public bool IsSoundsMuted()
     {
-        return false;
+        return m_bSoundsMuted;
     }
 
     public void SetMute(bool _muted)
@@ -124,7 +124,7 @@ public class SoundManager : UnityEngine.MonoBehaviour
 
         StorageManager.SetInt(MUTED_TAG, m_bMuted ? 1 : 0);
 
-        m_musicSource.volume = m_bMuted ? 0 : MAX_MUSIC_VOLUME;
+        m_musicSource.volume = (m_bMuted || m_bMusicMuted) ? 0 : MAX_MUSIC_VOLUME;
     }
 
     public void SetMusicMuted(bool muted)
@@ -135,7 +135,7 @@ public class SoundManager : UnityEngine.MonoBehaviour
 
         StorageManager.SetInt(MUSIC_MUTED_TAG, m_bMusicMuted ? 1 : 0);
 
-        m_musicSource.volume = m_bMusicMuted ? 0 : MAX_MUSIC_VOLUME;
+        m_musicSource.volume = (m_bMuted || m_bMusicMuted) ? 0 : MAX_MUSIC_VOLUME;
     }
 
     public void SetSoundsMuted(bool muted)
@@ -187,7 +187,8 @@ public class SoundManager : UnityEngine.MonoBehaviour
 
                 m_musicSource.clip = m_arrClips[music];
                 m_musicSource.loop = true;
-                m_musicSource.volume = (MAX_MUSIC_VOLUME = volume);
+                MAX_MUSIC_VOLUME = volume;
+                m_musicSource.volume = m_bMuted ? 0 : volume;
                 m_musicSource.Play();
             }
         }
@@ -260,8 +261,11 @@ public class SoundManager : UnityEngine.MonoBehaviour
 
     public void PlayCyclic( string start, string middle, string end )
     {
+        if( m_bMuted || m_bSoundsMuted )
+            return;
+
         CyclicSound cs = new CyclicSound(start, middle, end);
-        m_arrCyclicSounds.Add( middle, cs );
+        m_arrCyclicSounds[middle] = cs;
         cs.Source = PlaySound( start, false );
     }
 

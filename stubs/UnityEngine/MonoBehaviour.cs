@@ -24,6 +24,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.m_done = true; m_coroutines.Remove(routine); } }
 
         public void Invoke(string methodName, float time) => m_invokes.Add(new Player.Timer { Owner = this, Method = methodName, Due = Time.time + time, Repeat = -1 });
+        public void CancelInvoke(string methodName) => m_invokes.RemoveAll(t => t.Method == methodName);
     }
 
     public class YieldInstruction { }

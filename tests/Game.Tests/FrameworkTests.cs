@@ -127,6 +127,21 @@ public class FrameworkTests
     }
 
     [Fact]
+    public void TheCreditsGiveWayToAPopupAndComeBackOnceItCloses()
+    {
+        BootToLevel();
+        OverlayManager.GetInstance().SetVisible(true, "CreditsOverlay");
+        Player.Run(1f);
+        PopupManager.GetInstance().Show(PopupManager.GetInstance().CreatePopup());
+        Player.Run(1f);
+        Assert.False(Overlay<CreditsOverlay>().IsVisible());
+        Assert.True(Player.Press("Close"));
+        Player.Run(1f);
+        Assert.True(Overlay<CreditsOverlay>().IsVisible());
+        Assert.True(Shown("Credits"));
+    }
+
+    [Fact]
     public void APressedSkillFillsItsPieTimerAndTheCounterCountsUp()
     {
         BootToLevel();
@@ -147,6 +162,26 @@ public class FrameworkTests
         Assert.Equal(540f, pie.DiskLeft.angle);
         Assert.Equal(4, Player.Drawn.Count(d => d.Texture == "texture"));
         Assert.Equal(new[] { "2", "5" }, Player.Drawn.Where(d => d.Rect.y == 10).Select(d => d.Texture));
+    }
+
+    [Fact]
+    public void TheSkillOverlayShowsBeforeAnyPressAndADiscreteSkillStepsToItsEnds()
+    {
+        BootToLevel();
+        SkillOverlay overlay = Overlay<SkillOverlay>();
+        OverlayManager.GetInstance().SetVisible(true, "SkillOverlay");
+        Player.Run(0.5f);
+        Assert.DoesNotContain(Player.Errors, e => e.Contains("SkillOverlay.Update"));
+
+        PieTimer pie = UnityEngine.Object.Instantiate(overlay.PieTemplate);
+        pie.Init();
+        pie.Type = PieTimer.TimerType.Discrete;
+        pie.Value = 99;
+        overlay.PressSkill(new SkillOverlay.SkillButton("skill") { Button = pie });
+        Assert.Equal(100f, pie.Value);
+        pie.Value = 1;
+        pie.Dec();
+        Assert.Equal(0f, pie.Value);
     }
 
     /// <summary>Slides one rect through BaseOverlay's animation every frame, as an overlay with sliding panels would.</summary>

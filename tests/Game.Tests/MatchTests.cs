@@ -42,6 +42,19 @@ public class MatchTests
     Assert.Equal(1, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0));
   }
 
+  [Fact]
+  public void FirstTo5WinsShowsOnceTheFadeInHasEnded()
+  {
+    Engine.Boot();
+    StorageManager.SetInt(MainLogic.FIRST_TIME_PLAYING_TAG, 1);
+    NavManager.GetInstance().SendEvent("to_localMultiplayer");
+    Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<MainLogic>() != null));
+    Player.Frame();
+    Assert.False(Object.FindObjectOfType<MainLogic>().FirstTo5Wins.activeSelf);
+    Player.Run(1f);
+    Assert.True(Object.FindObjectOfType<MainLogic>().FirstTo5Wins.activeSelf);
+  }
+
   /// <summary>Drops the player's resting ball onto the hole once the level has risen.</summary>
   static void Sink(PlayerController player)
   {

@@ -139,6 +139,26 @@ public class UtilityTests
   }
 
   [Fact]
+  public void TheMuteKeepsMusicSilentThroughUnmutingMusicAndARestartAndStartsNoCyclicSound()
+  {
+    Engine.Boot(5f);
+    SoundManager sound = SoundManager.GetInstance();
+    sound.SetMute(true);
+    sound.SetMusicMuted(true);
+    sound.SetMusicMuted(false);
+    Assert.Equal(0f, sound.GetComponent<AudioSource>().volume);
+
+    sound.PlayCyclic("snd_buttonclick", "snd_buttonclick", "snd_buttonclick");
+    Player.Run(0.5f);
+    sound.StopCyclic("snd_buttonclick");
+    Assert.DoesNotContain(Player.Errors, e => e.Contains("SoundManager"));
+
+    Engine.Boot(5f, sameData: true);
+    Assert.True(SoundManager.GetInstance().IsMusicPlaying());
+    Assert.Equal(0f, SoundManager.GetInstance().GetComponent<AudioSource>().volume);
+  }
+
+  [Fact]
   public void DownloadsComeFromTheServerAndStoredCopiesServeOffline()
   {
     string files = Path.Combine(Path.GetTempPath(), "game-files-" + Guid.NewGuid().ToString("N"));
