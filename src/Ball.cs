@@ -258,12 +258,15 @@ public class Ball : MonoBehaviour
               main.startSizeMultiplier *= 0.5f;
 
               // Change all the values for the sizeOverLifetime curve as well.
-              for (int i = 0; i < ps.sizeOverLifetime.size.curveMax.keys.Length; i++)
+              var sizeOverLifetime = ps.sizeOverLifetime;
+              ParticleSystem.MinMaxCurve size = sizeOverLifetime.size;
+              Keyframe[] keys = size.curveMax.keys;
+              for (int i = 0; i < keys.Length; i++)
               {
-                Keyframe keyframe = ps.sizeOverLifetime.size.curveMax.keys[i];
-
-                keyframe.value *= 0.5f;
+                keys[i].value *= 0.5f;
               }
+              size.curveMax = new AnimationCurve(keys);
+              sizeOverLifetime.size = size;
             }
           }
         } break;

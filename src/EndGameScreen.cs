@@ -332,6 +332,7 @@ public class EndGameScreen : BaseScreen
     {
         base.OnDestroy();
         SoundManager.GetInstance().StopSound(this.m_sSound);
+        Destroy(this.m_texMask);
     }
 
 

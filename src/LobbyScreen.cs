@@ -33,7 +33,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
     m_swTimeoutTimer.Start();
 
     // Set up left player model
-    SetPlayerModel(m_objLeftModel, LeftPlatform, -1, -1);
+    SetPlayerModel(ref m_objLeftModel, LeftPlatform, -1, -1);
 
     CancelButton.OnClick += delegate (int id)
     {
@@ -65,7 +65,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
 
   #endregion
 
-  private void SetPlayerModel(PlayerModel model, GameObject platform, int playerId = -1, int hatId = -1)
+  private void SetPlayerModel(ref PlayerModel model, GameObject platform, int playerId = -1, int hatId = -1)
   {
     if (model != null)
     {
@@ -93,7 +93,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
       CancelButton.gameObject.SetActive(false);
       int hatId = message.GetInt(0);
       int playerId = message.GetInt(1);
-      SetPlayerModel(m_objRightModel, RightPlatform, playerId, hatId);
+      SetPlayerModel(ref m_objRightModel, RightPlatform, playerId, hatId);
       SpinningBall.SetActive(false);
       SearchingText.gameObject.SetActive(false);
     }

@@ -536,6 +536,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
             if (m_nTimeAttackTimer == 0 && !m_bMatchOver)
             {
                 m_bMatchOver = true;
+                m_timeAttackTimer.Stop();
                 StorageManager.SetInt("TimeAttackScore", m_leftPlayerController.GetScore());
 
                 if (m_leftPlayerController.GetScore() > StorageManager.GetInt("TimeAttackHighScore", 0))
@@ -894,7 +895,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
     private void CheckWinQuests()
     {
-        StorageManager.SetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) > 2 ? 2 : StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) + 1);
+        StorageManager.SetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) >= 2 ? 2 : StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) + 1);
 
         QuestManager.GetInstance().TrackQuest("BATTLES_WON");
         QuestManager.GetInstance().TrackQuest("BATTLES_WON_CONSECUTIVELY");
@@ -932,7 +933,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
     private void CheckLoseQuests()
     {
-        StorageManager.SetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) > 2 ? 2 : StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) + 1);
+        StorageManager.SetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) >= 2 ? 2 : StorageManager.GetInt(HatSelectScreen.PLAYED_AT_LEAST_TWO_GAMES_TAG, 0) + 1);
 
         QuestManager.GetInstance().ResetQuest("BATTLES_WON_CONSECUTIVELY");
 

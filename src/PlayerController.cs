@@ -97,6 +97,7 @@ public class PlayerController : MonoBehaviour, IPlayerIoListener
     public virtual void OnDestroy()
     {
         PlayerIoManager.GetInstance().UnregisterListener(this);
+        Destroy(m_texScore);
     }
 
     /// <summary>

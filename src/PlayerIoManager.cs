@@ -592,7 +592,7 @@ public class PlayerIoManager : MonoBehaviour
 			
 				byte[] levelIndices = m.GetByteArray(4);
 				
-				if( m.Count > 4 ) {
+				if( m.Count > 5 ) {
 					m_strOtherPlayerName = m.GetString(5);					
 				}
 			

@@ -125,16 +125,16 @@ public class SettingsOverlay : BaseOverlay
 		
 		Setting.DescriptionStyle = new GUIStyle();
 		Setting.DescriptionStyle.alignment = TextAnchor.UpperLeft;
-		Setting.DescriptionStyle.normal.background = Setting.TitleStyle.hover.background = Setting.TitleStyle.active.background = null;
-		Setting.DescriptionStyle.normal.textColor = Setting.TitleStyle.hover.textColor = Setting.TitleStyle.active.textColor = Color.white;
+		Setting.DescriptionStyle.normal.background = Setting.DescriptionStyle.hover.background = Setting.DescriptionStyle.active.background = null;
+		Setting.DescriptionStyle.normal.textColor = Setting.DescriptionStyle.hover.textColor = Setting.DescriptionStyle.active.textColor = Color.white;
 		Setting.DescriptionStyle.font = DescriptionFont;
 		Setting.DescriptionStyle.fontSize = TextManager.ResizeText( 20 );
 
 		Setting.ButtonLabelStyle = new GUIStyle();
 		Setting.ButtonLabelStyle.imagePosition = ImagePosition.ImageOnly;
 		Setting.ButtonLabelStyle.alignment = TextAnchor.MiddleRight;
-		Setting.ButtonLabelStyle.normal.background = Setting.TitleStyle.hover.background = Setting.TitleStyle.active.background = null;
-		Setting.ButtonLabelStyle.normal.textColor = Setting.TitleStyle.hover.textColor = Setting.TitleStyle.active.textColor = Color.white;
+		Setting.ButtonLabelStyle.normal.background = Setting.ButtonLabelStyle.hover.background = Setting.ButtonLabelStyle.active.background = null;
+		Setting.ButtonLabelStyle.normal.textColor = Setting.ButtonLabelStyle.hover.textColor = Setting.ButtonLabelStyle.active.textColor = Color.white;
 		Setting.ButtonLabelStyle.font = ButtonLabelFont;
 		Setting.ButtonLabelStyle.fontSize = TextManager.ResizeText( 30 );
 		

@@ -62,6 +62,12 @@ public class StatsScreen : BaseScreen
         dimmer.Callback = () => cbAnimateOut.Invoke();
     }
 
+    public override void OnDestroy()
+    {
+        base.OnDestroy();
+        Destroy(m_texHome);
+    }
+
 #endregion
 
     private void OnGUI()

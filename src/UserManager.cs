@@ -49,7 +49,10 @@ public class UserManager : MonoBehaviour
 
     public static int GetDistance()
     {
-        s_nTotalDistance = StorageManager.GetInt("TOTALDISTANCE", 0);
+        if (s_nTotalDistance < 0)
+        {
+            s_nTotalDistance = StorageManager.GetInt("TOTALDISTANCE", 0);
+        }
         return s_nTotalDistance;
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using PlayerIOClient;
 using UnityEngine;
 using Xunit;
@@ -110,6 +111,22 @@ public class OnlineTests : IDisposable
   }
 
   [Fact]
+  public void AMatchWithoutANameStillPlays()
+  {
+    BootToLobby();
+    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    // Hat, character, server flag, level count and level data (nine levels 0 at x 0, y 0): no name.
+    object[] values = { 3, 1, true, 9, new byte[9 * 12] };
+    Message match = (Message)Activator.CreateInstance(typeof(Message), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Match", values }, null);
+    PlayerIoManager.GetInstance().HandleMessage(null, match);
+    Player.Run(2.5f);
+
+    Assert.DoesNotContain(Player.Errors, e => e.Contains("Exception"));
+    Assert.Equal("N/A", PlayerIoManager.GetInstance().GetOtherPlayerName());
+    Assert.Equal("PlayingOnline", State());
+  }
+
+  [Fact]
   public void CancelAndTheSearchTimeoutLeaveTheRoom()
   {
     BootToLobby();
@@ -118,8 +135,18 @@ public class OnlineTests : IDisposable
     Assert.Equal("PreparingOnlineMultiplayer", State());
     Assert.True(Engine.RunUntil(() => !PlayerIoManager.GetInstance().IsInRoom()));
 
-    Press("PlayButton", 0.5f);
-    Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    // Leaving dropped the client, so the rejoin signs in first: once.
+    int signIns = 0;
+    Application.LogCallback log = (message, stack, type) => { if (message.Contains("Connected to Player.IO")) signIns++; };
+    Application.logMessageReceived += log;
+    try
+    {
+      Press("PlayButton", 0.5f);
+      Assert.True(Engine.RunUntil(() => PlayerIoManager.GetInstance().IsInRoom()));
+    }
+    finally { Application.logMessageReceived -= log; }
+    Assert.Equal(1, signIns);
+
     LobbyScreen lobby = UnityEngine.Object.FindObjectOfType<LobbyScreen>();
     Assert.Equal(60, lobby.Timeout);
     lobby.Timeout = 1;
