@@ -84,7 +84,7 @@ public class BaseScreen : MonoBehaviour
 
 	//We get here after actual destruction. Do not use this method to provide further dependency in other destructors
 	//To execute something before ScreenManager, use OnEnable() from functions that need particular order
-	public virtual void OnDestroy()			{ ScreenManager.GetInstance().UnregisterScreen(this);}
+	public virtual void OnDestroy()			{ if (ScreenManager.GetInstance() != null) ScreenManager.GetInstance().UnregisterScreen(this);}
 
     public bool IsSkippable()				{ return m_bSkipNavigation;					}
     public virtual float GetSwipeSensitivity() { return ConstantManager.EPS;             }

@@ -81,6 +81,7 @@ public class DebugManager : MonoBehaviour {
 	void Awake () {
 		if(instance != null){
 			DestroyImmediate(gameObject);
+			return;
 		}
 		else
 			instance = this;
@@ -118,6 +119,8 @@ public class DebugManager : MonoBehaviour {
 	}
 	
 	public void OnDestroy () {
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded -= LevelWasLoaded;
+		if(instance == this) Application.RegisterLogCallback(null);
 		if(m_logFileStream != null){
 			m_logFileStream.Close();
 			m_logFileStream = null;
@@ -232,7 +235,7 @@ public class DebugManager : MonoBehaviour {
 				GUI.Label(line, m_arrStaticTexts[key], m_debugStyle);
 				i++;
 			}
-			for(int j=i; j<m_arrTexts.Count; j++){
+			for(int j=0; j<m_arrTexts.Count; j++){
 				Rect line = new Rect(3,3+i*ROW_HEIGHT,Screen.width, 100);
 				GUI.Label(line, m_arrTexts[j], m_debugStyle);
 				i++;
@@ -404,7 +407,7 @@ public class DebugManager : MonoBehaviour {
 	}
 	
 	public void LevelWasLoaded(UnityEngine.SceneManagement.Scene level, UnityEngine.SceneManagement.LoadSceneMode mode){
-		TotalTimeInSeconds += (DateTime.Now-m_oldTime).Seconds;
+		TotalTimeInSeconds += (int)(DateTime.Now-m_oldTime).TotalSeconds;
 		m_oldTime = DateTime.Now;
 	}
 	//====================================================//

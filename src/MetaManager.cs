@@ -23,6 +23,7 @@ public class MetaManager : MonoBehaviour {
       DontDestroyOnLoad(this);
     } else {
       DestroyImmediate(this);
+      return;
     }
     m_arrManagers = new Dictionary<Type, ISingletonManager>();
     CreateManagers();

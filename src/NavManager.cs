@@ -19,6 +19,7 @@ public class NavManager : MonoBehaviour {
       DontDestroyOnLoad(this);
     } else {
       DestroyImmediate(this);
+      return;
     }
     m_arrStates = new Dictionary<string, NavState>();
     LoadNav("main");
@@ -128,7 +129,7 @@ public class NavManager : MonoBehaviour {
     int i = index;
     for(i = index; i < lines.Length; i++) {
       string line = lines[i];
-      if(string.IsNullOrEmpty(line))
+      if(string.IsNullOrWhiteSpace(line))
         continue;
       bool and = line.Contains("{");
       bool flag2 = line.Contains("}");

@@ -170,6 +170,7 @@ public class ScreenManager : MonoBehaviour
 
         if (m_currentScreen != null)
         {
+            m_bAnimatingOut = true;
             m_currentScreen.AnimateOut(delegate { AnimateOutFinished(scene); });
         }
         else
@@ -384,7 +385,7 @@ public class ScreenManager : MonoBehaviour
             if (info.CurrentPhase == TouchPhase.Stationary)
             {
                 m_vecStartTouchPosition = info.CurrentPosition;
-                return;
+                continue;
             }
             else
             {
@@ -399,6 +400,7 @@ public class ScreenManager : MonoBehaviour
                     if (info.Used)
                     {
                         UnityEngine.Debug.LogError("ScreenManager::Update() - ABORTED - already used - " + info.Used);
+                        continue;
                     }
                     Vector2 direction = info.CurrentPosition - m_vecStartTouchPosition;
                     

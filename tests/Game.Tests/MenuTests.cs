@@ -57,6 +57,39 @@ public class MenuTests
   }
 
   [Fact]
+  public void ABlankIndentedLineInANavEventIsSkipped()
+  {
+    string resources = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources");
+    string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+    foreach (string file in System.IO.Directory.GetFiles(resources, "*", System.IO.SearchOption.AllDirectories))
+    {
+      string copy = System.IO.Path.Combine(dir, System.IO.Path.GetRelativePath(resources, file));
+      System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy));
+      System.IO.File.Copy(file, copy);
+    }
+    string nav = System.IO.Path.Combine(dir, "nav", "main.txt");
+    System.IO.File.WriteAllText(nav, System.IO.File.ReadAllText(nav).Replace("      ChangeScreen(HatSelectScreen);", "      \n      ChangeScreen(HatSelectScreen);"));
+    System.Environment.SetEnvironmentVariable("GAME_RESOURCES", dir);
+    try { BootToMenu(stored: s_tutorialDone); }
+    finally { System.Environment.SetEnvironmentVariable("GAME_RESOURCES", null); }
+
+    Press("VsAi");
+    Assert.Equal("HatSelectScreen", SceneManager.GetActiveScene().name);
+  }
+
+  [Fact]
+  public void ReloadingTheIntroKeepsTheNavigationAndMakesNoSecondManagers()
+  {
+    BootToMenu();
+    Press("Settings");
+    SceneManager.LoadScene("Intro");
+    Player.Run(1f);
+
+    Assert.Equal("SettingsScreen", State());
+    Assert.Single(Object.FindObjectsOfType<SkinManager>());
+  }
+
+  [Fact]
   public void ANewPlayersOnlineButtonGoesToTheTutorial()
   {
     BootToMenu();
@@ -146,6 +179,32 @@ public class MenuTests
     Player.Run(0.5f);
     Assert.Single(quits);
     Assert.True(Player.QuitRequested);
+  }
+
+  [Fact]
+  public void GoingTwiceWhileTheScreenFadesOutLoadsOnce()
+  {
+    BootToMenu();
+    List<string> loads = Log("ScreenManager::LoadLevel()");
+    ScreenManager.GetInstance().Go("StatsScreen");
+    ScreenManager.GetInstance().Go("StatsScreen");
+    Player.Run(2f);
+
+    Assert.Single(loads);
+    Assert.Equal("StatsScreen", SceneManager.GetActiveScene().name);
+  }
+
+  [Fact]
+  public void AFingerMovingOnAfterItsSwipeSwipesOnce()
+  {
+    BootToMenu();
+    List<string> swipes = Log("BaseScreen::HandleSwipe()");
+    var finger = new ScreenManager.TouchInformation(new Touch { position = new Vector2(400, 300), phase = TouchPhase.Began });
+    finger.Update(new Touch { position = new Vector2(800, 300), phase = TouchPhase.Moved });
+    ScreenManager.GetInstance().GetTouches().Add(1, finger);
+    Player.Run(0.5f);
+
+    Assert.Single(swipes);
   }
 
   [Fact]
