@@ -63,9 +63,12 @@ public class AchievementManagerOLD : MonoBehaviour
     {
         DebugManager.Print("AchievementManager::RequestAchievementsCallback()",webRequest);
 
-        // catch empty returns
+        // catch empty returns; a later request fetches again
         if(webRequest == null)
+        {
+            m_bLoadingInProgress = false;
             return;
+        }
 
         string jsonString = webRequest.text;
         JSONNode root = JSON.Parse(jsonString);
@@ -203,7 +206,8 @@ public class AchievementManagerOLD : MonoBehaviour
     public void OnDestroy()
     {
         DebugManager.Print("AchievementManager::OnDestroy()");
-        SaveAchievements();
+        if(m_arrAchievements != null)
+            SaveAchievements();
     }
 
     public void NewGame()
@@ -385,6 +389,7 @@ public class AchievementManagerOLD : MonoBehaviour
             else
             {
                 // fetch from REMOTE
+                instance.m_bLoadingInProgress = true;
 
                 // first, load texture package container
                 instance.m_arrStoredTextures.Clear();

@@ -110,7 +110,7 @@ public class ConnectionManager:MonoBehaviour{
 		List<ConnectionData> timeouted = new List<ConnectionData>();
 		foreach( ConnectionData data in m_arrConnections){
 			DebugManager.GetInstance().StaticPrint(i+"", data.Url);
-			if (( DateTime.Now - data.Started ).Seconds > data.Timeout) {
+			if (( DateTime.Now - data.Started ).TotalSeconds > data.Timeout) {
 				DebugManager.Print("ConnectionManager::Update()", "TIMEOUT", data);
 				timeouted.Add(data);
 			}
@@ -266,7 +266,7 @@ public class ConnectionManager:MonoBehaviour{
 		foreach (ZipEntry entry in file){
 			Stream readStream = file.GetInputStream(entry);
 			byte[] readBytes = new byte[entry.Size];
-			readStream.Read(readBytes, 0, readBytes.Length);
+			ICSharpCode.SharpZipLib.Core.StreamUtils.ReadFully(readStream, readBytes);
 			
 			Texture2D texture = new Texture2D(4,4);
 			texture.LoadImage(readBytes);

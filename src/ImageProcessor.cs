@@ -81,8 +81,8 @@ public class ImageProcessor
 			g *= 1.3f;
 			b *= 1.3f;
 
-			int x = step/width;
-			int y = step%height;
+			int x = step%width;
+			int y = step/width;
 			Vector2 pos = new Vector2(x, y);
 			float dist = Vector2.Distance(pos, center);
 			
@@ -144,8 +144,8 @@ public class ImageProcessor
 			
 			if (pFilterMode == ImageFilterMode.Nearest){
 				//*** Nearest neighbour
-				vCenter.x = Mathf.Round(vCenter.x);
-				vCenter.y = Mathf.Round(vCenter.y);
+				vCenter.x = Mathf.Min(Mathf.Round(vCenter.x), vSourceSize.x - 1);
+				vCenter.y = Mathf.Min(Mathf.Round(vCenter.y), vSourceSize.y - 1);
 				
 				//*** Calculate source index
 				int xSourceIndex = (int)((vCenter.y * vSourceSize.x) + vCenter.x);
@@ -163,9 +163,9 @@ public class ImageProcessor
 				
 				//*** Get Pixel index's
 				int xIndexTL = (int)((Mathf.Floor(vCenter.y) * vSourceSize.x) + Mathf.Floor(vCenter.x));
-				int xIndexTR = (int)((Mathf.Floor(vCenter.y) * vSourceSize.x) + Mathf.Ceil(vCenter.x));
-				int xIndexBL = (int)((Mathf.Ceil(vCenter.y) * vSourceSize.x) + Mathf.Floor(vCenter.x));
-				int xIndexBR = (int)((Mathf.Ceil(vCenter.y) * vSourceSize.x) + Mathf.Ceil(vCenter.x));
+				int xIndexTR = (int)((Mathf.Floor(vCenter.y) * vSourceSize.x) + Mathf.Min(Mathf.Ceil(vCenter.x), vSourceSize.x - 1));
+				int xIndexBL = (int)((Mathf.Min(Mathf.Ceil(vCenter.y), vSourceSize.y - 1) * vSourceSize.x) + Mathf.Floor(vCenter.x));
+				int xIndexBR = (int)((Mathf.Min(Mathf.Ceil(vCenter.y), vSourceSize.y - 1) * vSourceSize.x) + Mathf.Min(Mathf.Ceil(vCenter.x), vSourceSize.x - 1));
 				
 				//*** Calculate Color
 				aColor[(int)i] = Color.Lerp(

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -76,12 +77,12 @@ public static class LocalizationExtension {
 		
 		if (split.Length > 0)
 		{			
-			x = float.Parse(split[0]);
+			x = float.Parse(split[0], CultureInfo.InvariantCulture);
 		}
 		
 		if (split.Length > 1)
 		{	
-			y = float.Parse(split[1]);
+			y = float.Parse(split[1], CultureInfo.InvariantCulture);
 		}
 		
 		return new Vector2(x, y);
@@ -99,17 +100,17 @@ public static class LocalizationExtension {
 		if (split.Length > 0)
 		{
 			
-			x = float.Parse(split[0]);
+			x = float.Parse(split[0], CultureInfo.InvariantCulture);
 		}
 		
 		if (split.Length > 1)
 		{	
-			y = float.Parse(split[1]);
+			y = float.Parse(split[1], CultureInfo.InvariantCulture);
 		}
 		
 		if (split.Length > 2)
 		{	
-			z = float.Parse(split[2]);
+			z = float.Parse(split[2], CultureInfo.InvariantCulture);
 		}
 		
 		return new Vector3(x, y, z);

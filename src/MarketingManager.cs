@@ -184,6 +184,8 @@ public class MarketingManager : MonoBehaviour, ISingletonManager
 	
 	public void ShowInterstitial()
     {
+		// hide puts the music back as it was, also for an ad that sends no audio events
+		m_bMuted = SoundManager.GetInstance().IsMusicMuted();
 		Heyzap.HZInterstitialAd.SetDisplayListener(m_cbInterstitialAdListener);
 		Heyzap.HZInterstitialAd.Show();
     }

@@ -84,8 +84,8 @@ public class NotificationManager : MonoBehaviour, ISingletonManager
 	private static NotificationManager	instance        = null;
 	
 	/// <summary>
-	/// Member names must match the payload's "type" strings exactly, because HandleNotification
-	/// uses a case-sensitive Enum.Parse; "Coins" maps to Coins, while "coins" throws.
+	/// Member names match the payload's "type" strings in any case; "Coins" and "coins" both map
+	/// to Coins, and an unknown string to None.
 	/// </summary>
 	public enum NotificationType
     {
@@ -188,8 +188,9 @@ public class NotificationManager : MonoBehaviour, ISingletonManager
 		{
 			string notificationType = (string) additionalData["type"];
 						
-			// Enum.Parse throws on an unknown name, and nothing here catches it.
-			NotificationType type = (NotificationType)System.Enum.Parse(typeof(NotificationType), notificationType);
+			// Any case is accepted; an unknown name leaves None, which shows no popup.
+			NotificationType type;
+			System.Enum.TryParse(notificationType, true, out type);
 			// The notification text is the default message; an Info payload's own "message" field
 			// replaces it below.
 			instance.m_strMessage = message;

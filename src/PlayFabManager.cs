@@ -46,7 +46,7 @@ public class PlayFabManager: MonoBehaviour
 	/// </summary>
 	private List<string>					m_arrKeysToRemove = new List<string>();
 	/// <summary>
-	/// Keys whose values changed since the last send, each listed at most once.
+	/// Keys whose values changed since the last send, or whose send failed, each listed at most once.
 	/// </summary>
 	private List<string>					m_arrDirtyKeys = new List<string>();
 
@@ -208,7 +208,7 @@ public class PlayFabManager: MonoBehaviour
 		{
 			Data		= data,
 			KeysToRemove = ( keysToRemove == null? null: keysToRemove )
-		}, OnDataUpdated, OnUpdateFailure);
+		}, OnDataUpdated, error => OnUpdateFailure( error, data, keysToRemove ));
 	}
 	
 	//--------------------------------------------------------
@@ -364,10 +364,19 @@ public class PlayFabManager: MonoBehaviour
 	/// Couldn't update server data
 	/// @param error Contains information about the error
 	//--------------------------------------------------------
-	private void OnUpdateFailure( PlayFabError error )
+	private void OnUpdateFailure( PlayFabError error, Dictionary<string, string> data, List<string> keysToRemove )
 	{		
-		// Keys from the failed batch are not queued again; the lists were already replaced when it
-		// was sent.
+		// Keys from the failed batch are queued again, so the next batch sends their current
+		// values and the removals of keys not saved again since.
+		foreach( string key in data.Keys ) {
+			if( !m_arrDirtyKeys.Contains( key ) ) {
+				m_arrDirtyKeys.Add( key );
+			}
+		}
+		if( keysToRemove != null ) {
+			keysToRemove.RemoveAll( key => m_data.ContainsKey( key ) );
+		}
+		SyncData( keysToRemove );
 		Debug.LogError("PlayFab::OnUpdateFailure: " + error.GenerateErrorReport());
 	}
 }

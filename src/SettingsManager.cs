@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class SettingsManager : MonoBehaviour {
 	private static SettingsManager instance = null;
@@ -46,6 +47,7 @@ public class SettingsManager : MonoBehaviour {
 		WWW www = new WWW (url);
 		yield return www;
 		QuestManager.GetInstance ().LoadFromText (www.text);
+		www.Dispose ();
 	}
 
 	IEnumerator<WWW> LoadSettingsFile(string url) {		
@@ -53,11 +55,12 @@ public class SettingsManager : MonoBehaviour {
 		yield return www;
 		m_arrSettings.Clear ();
 		string file = www.text;
+		www.Dispose ();
 		foreach (string setting in file.Split('\n')) {			
-			string[] tokens = setting.Split ('=');
+			string[] tokens = setting.Split (new char[] { '=' }, 2);
 			if (tokens.Length == 2) {
 				string key = tokens [0].Trim ();
-				m_arrSettings.Add (key, tokens[1].Trim());
+				m_arrSettings [key] = tokens[1].Trim();
 				if (m_arrSubscribers.ContainsKey(key)) {
 					List<Action> subscribers = m_arrSubscribers [key];
 					m_arrSubscribers.Remove (key);
@@ -113,7 +116,7 @@ public class SettingsManager : MonoBehaviour {
 	public float Get(string key, float defaultValue) {
 		if (m_arrSettings.ContainsKey (key)) {
 			float value = defaultValue;
-			if (Single.TryParse (m_arrSettings [key], out value))
+			if (Single.TryParse (m_arrSettings [key], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
 				return value;
 			else {
 				return defaultValue;
@@ -125,7 +128,7 @@ public class SettingsManager : MonoBehaviour {
 	public T Get<T>(string key, T defaultValue) {
 		if (m_arrSettings.ContainsKey (key)) {						
 			try {
-				T returnValue = (T) System.ComponentModel.TypeDescriptor.GetConverter (typeof(T)).ConvertFromString (m_arrSettings [key]);			
+				T returnValue = (T) System.ComponentModel.TypeDescriptor.GetConverter (typeof(T)).ConvertFromInvariantString (m_arrSettings [key]);			
 				return returnValue;
 			} catch {
 				return defaultValue;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public static class Vector2Extension
@@ -5,7 +6,7 @@ public static class Vector2Extension
     public static Vector2 FromString(string s)
     {
         s = s.Trim();
-        string[] arr = s.Split('.', ',', '|', ';');
-        return (arr.Length == 2 ? new Vector2(float.Parse(arr[0]), float.Parse(arr[1])) : Vector2.zero);
+        string[] arr = s.Split(',', '|', ';');
+        return (arr.Length == 2 ? new Vector2(float.Parse(arr[0], CultureInfo.InvariantCulture), float.Parse(arr[1], CultureInfo.InvariantCulture)) : Vector2.zero);
     }
 }

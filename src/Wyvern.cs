@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using UnityEngine;
@@ -28,6 +29,20 @@ public class Wyvern : MonoBehaviour
     private string m_strCurrentScenario = string.Empty;
     private Dictionary<string, string> m_arrValues;
     private BuildType m_currentBuild = BuildType.ANYTHING;
+    // the build this runs as, whose platform blocks apply beside the ANYTHING ones
+#if UNITY_EDITOR
+    private const BuildType DEVICE_BUILD = BuildType.UNITY_EDITOR;
+#elif UNITY_ANDROID
+    private const BuildType DEVICE_BUILD = BuildType.ANDROID;
+#elif UNITY_IOS
+    private const BuildType DEVICE_BUILD = BuildType.IOS;
+#elif UNITY_WP8
+    private const BuildType DEVICE_BUILD = BuildType.WP8;
+#elif UNITY_WEBPLAYER
+    private const BuildType DEVICE_BUILD = BuildType.WEB_PLAYER;
+#else
+    private const BuildType DEVICE_BUILD = BuildType.ANYTHING;
+#endif
     private XmlDocument m_xmlDoc;
     private Util.GenericCallback m_cbInit;
 
@@ -133,7 +148,7 @@ public class Wyvern : MonoBehaviour
     private void ParseXml()
     {
         DebugManager.Print("Wyvern::ParseXml()");
-        XmlNode xmlNodes = m_xmlDoc.ChildNodes[0];
+        XmlNode xmlNodes = m_xmlDoc.DocumentElement;
         if (xmlNodes.Name != RootElementName)
         {
             Debug.LogError("XMLERROR: Wrong format! Expected " + RootElementName + ", received " + xmlNodes.Name);
@@ -209,7 +224,7 @@ public class Wyvern : MonoBehaviour
     private void ProcessVariable(XmlNode childNode)
     {
         DebugManager.Print("Wyvern::ProcessScenario()", childNode.Name);
-        if (m_currentBuild != BuildType.ANYTHING && m_currentBuild != BuildType.ANDROID)
+        if (m_currentBuild != BuildType.ANYTHING && m_currentBuild != DEVICE_BUILD)
             return;
 
         string key = childNode.Attributes["NAME"].Value;
@@ -278,7 +293,7 @@ public class Wyvern : MonoBehaviour
             return null;
 
         float var;
-        return float.TryParse(m_arrValues[name], out var) ? var : (float?)null;
+        return float.TryParse(m_arrValues[name], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var) ? var : (float?)null;
     }
 
     public int? GetInt(string name)

@@ -113,6 +113,7 @@ public class EndGameTests
     int screen = 0;
     Application.LogCallback log = (message, stack, type) => { if (message == "Heyzap: showing interstitial") shown.Add(screen); };
     Engine.Boot();
+    SoundManager.GetInstance().SetMusicMuted(true);
     Application.logMessageReceived += log;
     try
     {
@@ -126,6 +127,7 @@ public class EndGameTests
 
     Assert.Equal(new[] { 3 }, shown);
     Assert.Equal(0, StorageManager.GetInt(MarketingManager.ADS_COUNTER_TAG));
+    Assert.True(SoundManager.GetInstance().IsMusicMuted());
   }
 
   [Fact]

@@ -18,7 +18,7 @@ public class FrameworkTests
     static bool Shown(string text) { return Player.Drawn.Any(d => d.Text == text); }
 
     /// <summary>Writes a text asset for one test beside the game's own.</summary>
-    static void Asset(string path, string text)
+    internal static void Asset(string path, string text)
     {
         string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
         Directory.CreateDirectory(Path.GetDirectoryName(file));

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -73,6 +75,19 @@ public class ServiceTests : IDisposable
     wyvern.SetStatics(typeof(ConstantManager));
     Assert.Equal(wyvern.GetInt("VIDEO_AD_REWARD"), ConstantManager.VIDEO_AD_REWARD);
     Assert.Equal(new[] { "VIDEO_AD_REWARD" }, wyvern.GetKeys().ToArray());
+
+    // Another platform's block is skipped, and decimals read as written whatever the device's culture.
+    FrameworkTests.Asset("config-platforms", "<scroller VER=\"1\"><scenario NAME=\"default\"><var NAME=\"GUI_SCALE\" VALUE=\"1.5\" />" +
+                         "<platform NAME=\"ANDROID\" /><var NAME=\"GUI_SCALE\" VALUE=\"2\" /></scenario></scroller>");
+    wyvern.LocalPath = "config-platforms";
+    CultureInfo culture = CultureInfo.CurrentCulture;
+    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+    try
+    {
+      wyvern.Init(null);
+      Assert.Equal(1.5f, wyvern.GetFloat("GUI_SCALE"));
+    }
+    finally { CultureInfo.CurrentCulture = culture; }
   }
 
   [Fact]
@@ -131,8 +146,11 @@ public class ServiceTests : IDisposable
   public void InHouseAchievementsLoadFromTheBackEndAndCompleteOnCoinsAndRate()
   {
     Boot(online: true);
+    var clock = System.Diagnostics.Stopwatch.StartNew();
     AchievementManagerOLD.AchievementScreenCallback();
+    AchievementManagerOLD.AchievementScreenCallback(); // opened again while the first download runs
     Assert.True(Engine.RunUntil(() => AchievementManagerOLD.GetInstance().IsLoaded()));
+    Engine.RunUntil(() => clock.Elapsed.TotalSeconds > 7); // past the 6 s timeout a second fetch would wait on
     Assert.Equal(new[] { "coins_1000", "rate" }, AchievementManagerOLD.GetInstance().GetAchievements().Select(a => a.Sku).OrderBy(s => s));
 
     UserManager.AddCoins(900);
@@ -231,6 +249,19 @@ public class ServiceTests : IDisposable
     Dictionary<string, UserDataRecord> data = ServerData();
     Assert.Equal("1", data["a"].Value);
     Assert.False(data.ContainsKey("b"));
+
+    // A batch that fails (here the session drops) is sent again with the next one.
+    FieldInfo session = typeof(PlayFabClientAPI).GetField("s_loggedInId", BindingFlags.NonPublic | BindingFlags.Static);
+    object id = session.GetValue(null);
+    session.SetValue(null, null);
+    playFab.Save("c", "3");
+    playFab.Delete("a");
+    Player.Run(21f);
+    session.SetValue(null, id);
+    Player.Run(21f);
+    data = ServerData();
+    Assert.Equal("3", data["c"].Value);
+    Assert.False(data.ContainsKey("a"));
   }
 
   static Dictionary<string, UserDataRecord> ServerData()

@@ -22,6 +22,9 @@ public class UtilityTests
     Assert.Equal(new Color(1f, 0.5f, 0.2f), half.GetPixel(1, 0));
     Assert.Equal(new Color(0f, 0f, 0.2f), ImageProcessor.ResizeTexture(source, ImageProcessor.ImageFilterMode.Nearest, 2, 2).GetPixel(0, 1));
     Assert.Equal(new Color(0f, 0f, 0.2f), ImageProcessor.ResizeTexture(source, ImageProcessor.ImageFilterMode.Biliner, 2, 2).GetPixel(1, 1));
+    // Larger than the source: the last row and column stay on the source's edge.
+    Assert.Equal(new Color(0f, 0f, 0.2f), ImageProcessor.ResizeTexture(source, ImageProcessor.ImageFilterMode.Biliner, 8, 8).GetPixel(7, 7));
+    Assert.Equal(new Color(0f, 0f, 0.2f), ImageProcessor.ResizeTexture(source, ImageProcessor.ImageFilterMode.Nearest, 8, 8).GetPixel(7, 7));
   }
 
   [Fact]
@@ -68,6 +71,7 @@ public class UtilityTests
     Assert.Equal(new Rect(9, 19, 32, 42), new Rect(10, 20, 30, 40).Push(2));
     Assert.Equal(new Rect(11, 18, 30, 40), new Rect(10, 20, 30, 40).Move(new Vector2(1, -2)));
     Assert.Equal(new Vector2(3, 4), Vector2Extension.FromString(" 3;4 "));
+    Assert.Equal(new Vector2(1.5f, -2.25f), Vector2Extension.FromString("1.5,-2.25"));
     Assert.Equal(new Vector3(1, 0, 5), new Vector3(2, -1, 9).Clamp(Vector3.zero, new Vector3(1, 1, 5)));
     Assert.Equal(new Vector3(2, -3, 8), new Vector3(2, 1, 4).ScalarProduct(new Vector3(1, -3, 2)));
     Assert.True(new Vector3(1, 1, 1).IsAlmost(new Vector3(1.005f, 1, 1)));
