@@ -63,7 +63,10 @@ public class CameraControl : MonoBehaviour
       yield return null;
     }
 
-    Camera.main.transform.position = Target.Value;
+    if (Target.HasValue)
+    {
+      Camera.main.transform.position = Target.Value;
+    }
 
     m_bShaking = false;
   }

@@ -85,7 +85,7 @@ public class CharacterManager : MonoBehaviour
 			m_arrCharacters.Add(type, new Dictionary<string, BaseCharacter>());
 		}
 
-		m_arrCharacters[type].Add(baseCharacter.name, baseCharacter);
+		m_arrCharacters[type][baseCharacter.name] = baseCharacter;
 	}
 	
 	public void Unregister(object character)
@@ -95,7 +95,7 @@ public class CharacterManager : MonoBehaviour
 			
 			BaseCharacter baseCharacter = character as BaseCharacter;
 			if (m_arrCharacters.ContainsKey(type)) {
-				if (m_arrCharacters[type].ContainsKey(baseCharacter.name)) {
+				if (m_arrCharacters[type].ContainsKey(baseCharacter.name) && m_arrCharacters[type][baseCharacter.name] == baseCharacter) {
 					m_arrCharacters[type].Remove(baseCharacter.name);
 				}
 			}

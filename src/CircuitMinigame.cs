@@ -89,11 +89,11 @@ public class CircuitMinigame : BaseMinigame
 
 	public override void OnGUI(float alpha)
 	{
-		GUI.Label(new Rect(Screen.width / 2 + SegmentSize * m_arrSegments.Count, Screen.height / 2, Screen.width, Screen.height), string.Empty + m_nCounter);
 		if (m_arrSegments == null)
 		{
 			return;
 		}
+		GUI.Label(new Rect(Screen.width / 2 + SegmentSize * m_arrSegments.Count, Screen.height / 2, Screen.width, Screen.height), string.Empty + m_nCounter);
 		if (m_currentNodeType != CircuitNode.NodeType.None)
 		{
 			GUI.Label(m_fullScreen, " TYPE MATCH " + m_currentNodeType);

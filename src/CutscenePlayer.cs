@@ -266,6 +266,11 @@ public class CutscenePlayer : MonoBehaviour
 
   private void Stop()
   {
+    if (m_bFinished)
+    {
+      return;
+    }
+
     if (m_Instance == this)
     {
       m_Instance = null;
@@ -378,7 +383,7 @@ public class CutscenePlayer : MonoBehaviour
 
     foreach (string line in lines)
     {
-      if (line.Length > 0)
+      if (Regex.IsMatch(line, @"\[\w+\]."))
       {
         m_arrScript.Add(ParseLine(line));
       }

@@ -82,7 +82,7 @@ public class MazeMinigame : BaseMinigame
 		m_hintsStyle.alignment = TextAnchor.MiddleCenter;
 		m_hintsStyle.fontSize = TextManager.ResizeText(30);
 		m_hintsStyle.font = TextManager.GetInstance().GetFont("Default");
-		m_hintsStyle.normal.textColor = (m_leftAttemptsStyle.active.textColor = (m_leftAttemptsStyle.hover.textColor = Color.cyan));
+		m_hintsStyle.normal.textColor = (m_hintsStyle.active.textColor = (m_hintsStyle.hover.textColor = Color.cyan));
 		m_iAttemptsCount = 3;
 		base.Init(winCallback, loseCallback);
 	}
@@ -177,10 +177,10 @@ public class MazeMinigame : BaseMinigame
 			m_tryedOptionsList.Add(1);
 			m_tryedOptionsList.Add(2);
 			m_tryedOptionsList.Add(3);
-			while (m_tryedOptionsList.Count - 1 != 0)
+			while (m_tryedOptionsList.Count != 0)
 			{
 				int index2;
-				int index = Random.Range(0, m_tryedOptionsList.Count - 1);
+				int index = Random.Range(0, m_tryedOptionsList.Count);
 				index2 = m_tryedOptionsList[index];
 				if (list[index2] != null && !m_visitedDictionary.ContainsKey(list[index2]))
 				{
@@ -189,7 +189,7 @@ public class MazeMinigame : BaseMinigame
 				}
 				if (list[index2] == null || m_visitedDictionary.ContainsKey(list[index2]))
 				{
-					m_tryedOptionsList.Remove(index);
+					m_tryedOptionsList.RemoveAt(index);
 				}
 			}
 		}

@@ -3,6 +3,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class MovieScreen : BaseScreen
 {
@@ -96,7 +97,7 @@ public class MovieScreen : BaseScreen
             // determine the frame
             int index = 0;
             float count = 0f;
-            for (int i = 0; i < Dialogs.Count; i++)
+            for (int i = 0; Dialogs != null && i < Dialogs.Count; i++)
             {
                 index = i;
                 count += Dialogs[i].Duration;
@@ -115,8 +116,11 @@ public class MovieScreen : BaseScreen
                 MovieScreen.Instance.TransitionGrow = false;
             }
             // set the current subtitle and the corresponding speaker
-            MovieScreen.Instance.Subtitles = Dialogs[index].Text;
-            MovieScreen.Instance.SpeakerName = Dialogs[index].Name;
+            if (Dialogs != null && Dialogs.Count > 0)
+            {
+                MovieScreen.Instance.Subtitles = Dialogs[index].Text;
+                MovieScreen.Instance.SpeakerName = Dialogs[index].Name;
+            }
         }
 
         // turn the colleciton of textures into individual layers
@@ -469,19 +473,19 @@ public class MovieScreen : BaseScreen
                 m_currentFrame = new MovieFrame(); 
                 if (frameObjects.Length > 1)
                 {
-                    m_currentFrame.Duration = float.Parse(frameObjects[1]);
+                    m_currentFrame.Duration = float.Parse(frameObjects[1], CultureInfo.InvariantCulture);
                     if(frameObjects.Length > 2)
                     {
-                        m_currentFrame.LayerOffset = float.Parse(frameObjects[2]);
+                        m_currentFrame.LayerOffset = float.Parse(frameObjects[2], CultureInfo.InvariantCulture);
                         if (frameObjects.Length > 3)
                         {
-                            m_currentFrame.CameraOffset = float.Parse(frameObjects[3]);
+                            m_currentFrame.CameraOffset = float.Parse(frameObjects[3], CultureInfo.InvariantCulture);
                             if (frameObjects.Length > 4)
                             {
                                 m_currentFrame.EffectType = (FrameEffect)System.Enum.Parse(typeof(FrameEffect), frameObjects[4]);
                                 if (frameObjects.Length > 5)
                                 {
-                                    m_currentFrame.EffectMagnitude = float.Parse(frameObjects[5]);
+                                    m_currentFrame.EffectMagnitude = float.Parse(frameObjects[5], CultureInfo.InvariantCulture);
                                     if (frameObjects.Length > 6)
                                     {
                                         for (int j = 6; j < frameObjects.Length; j++)
@@ -521,7 +525,7 @@ public class MovieScreen : BaseScreen
                         m_currentFrame.InColor = Util.ColorFromString(inObjects[0]);
                         if (inObjects.Length > 1)
                         {
-                            m_currentFrame.InDuration = float.Parse(inObjects[1]);
+                            m_currentFrame.InDuration = float.Parse(inObjects[1], CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -541,7 +545,7 @@ public class MovieScreen : BaseScreen
                         m_currentFrame.OutColor = Util.ColorFromString(outObjects[0]);
                         if (outObjects.Length > 1)
                         {
-                            m_currentFrame.OutDuration = float.Parse(outObjects[1]);
+                            m_currentFrame.OutDuration = float.Parse(outObjects[1], CultureInfo.InvariantCulture);
                         }
                     }
                 }
@@ -567,15 +571,17 @@ public class MovieScreen : BaseScreen
                         texture = Resources.Load<Texture2D>("movies/" + textureObj[0]);
                         if (textureObj.Length > 2)
                         {
-                            var pos = new Vector2(float.Parse(textureObj[1]), float.Parse(textureObj[2]));
+                            var pos = new Vector2(float.Parse(textureObj[1], CultureInfo.InvariantCulture), float.Parse(textureObj[2], CultureInfo.InvariantCulture));
                             m_currentFrame.Positions.Add(pos);
                             if (textureObj.Length > 3)
                             {
-                                m_currentFrame.Scales.Add(float.Parse(textureObj[3]));
+                                m_currentFrame.Scales.Add(float.Parse(textureObj[3], CultureInfo.InvariantCulture));
                             }
                         }
                     }
                     m_currentFrame.Textures.Add(texture);
+                    if (m_currentFrame.Positions.Count < m_currentFrame.Textures.Count) m_currentFrame.Positions.Add(Vector2.zero);
+                    if (m_currentFrame.Scales.Count < m_currentFrame.Textures.Count) m_currentFrame.Scales.Add(1f);
                 }
 
                 if (trimmedLine.Contains("*dialog"))
@@ -593,7 +599,7 @@ public class MovieScreen : BaseScreen
                     var dialog = new FrameDialog();
                     if(diagObjs.Length > 0)
                     {
-                        dialog.Duration = float.Parse(diagObjs[0]);
+                        dialog.Duration = float.Parse(diagObjs[0], CultureInfo.InvariantCulture);
                         if(diagObjs.Length > 1)
                         {
                             dialog.Name = (Speaker)System.Enum.Parse(typeof(Speaker), diagObjs[1]);

@@ -21,7 +21,7 @@ public class Projectile : MonoBehaviour
     #region PRIVATE VARIABLES
 
     private bool m_bTriggered;
-    private int m_nRodLevel;
+    private int m_nRodLevel = 1;
     private Vector3 m_vecSpawnPosition;
 
     #endregion

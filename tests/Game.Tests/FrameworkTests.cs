@@ -71,6 +71,20 @@ public class FrameworkTests
         Assert.DoesNotContain(Player.Drawn, d => d.Kind == "label");
         Assert.Equal("MainScreen", State());
     }
+
+    [Fact]
+    public void TheMovieReadsItsDecimalsUnderACommaLocale()
+    {
+        Engine.Boot();
+        Asset("movies/Decimal", "*frame 60 0.5 10\r\n*texture\r\nintro_1 0.5 0 1\r\n#texture\r\n*dialog\r\n60 BILLY Hello\r\n#dialog\r\n#frame\r\n");
+        MovieScreen.CurrentMoviePath = "Decimal";
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        Open("MovieScreen", 0.5f);
+        System.Globalization.CultureInfo.CurrentCulture = culture;
+        MovieScreen.CurrentMoviePath = "Intro";
+        Assert.Equal(0.5f, GameObject.Find("intro_1").transform.position.x);
+    }
     #endregion
 
     /// <summary>The movie's first play takes the nav into the framework's first level; its root sends tutorial_started.</summary>
@@ -247,6 +261,22 @@ public class FrameworkTests
         Player.Run(1f);
         Assert.Equal("Playing", State());
     }
+
+    [Fact]
+    public void EveryMazeIsGeneratedWhateverDirectionsAreBlocked()
+    {
+        Engine.Boot();
+        // on a thread of its own, so that a generation that never ends fails the test
+        var generate = System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int seed = 0; seed < 50; seed++)
+            {
+                UnityEngine.Random.InitState(seed);
+                MinigameManager.GetInstance().GetNew("maze").Init(null, null);
+            }
+        });
+        Assert.True(generate.Wait(TimeSpan.FromSeconds(10)));
+    }
     #endregion
 
     #region CutscenePlayer
@@ -274,6 +304,18 @@ public class FrameworkTests
         Assert.DoesNotContain(Player.Drawn, d => d.Texture == "skip_button");
         Assert.DoesNotContain("Event unpause not contained", asserts);
         Assert.Equal("Playing", State());
+    }
+
+    [Fact]
+    public void ACutsceneWithABlankSpacedLinePlays()
+    {
+        BootToLevel();
+        Asset("cutscenes/spaced", "[billy]Nice day for a round on the hill.\n \n[suzie]Mind the hole, it never stays put.\n");
+        PlayerCharacter player = CharacterManager.GetInstance().Get<PlayerCharacter>();
+        player.m_strMessage = "spaced";
+        player.ShowMessage();
+        Player.Run(1f);
+        Assert.True(Shown("Nice day for a round on the hill."));
     }
     #endregion
 
@@ -315,7 +357,9 @@ public class FrameworkTests
         effect.Looping = true;
         effect.Init();
         effect.gameObject.AddComponent<EffectOwner>().Effect = effect;
-        Player.Run(0.5f);
+        Player.Run(0.25f);
+        Assert.Equal(1.5f, rod.transform.position.x, 1);
+        Player.Run(0.25f);
 
         ScreenItem[] bars = Player.Drawn.Where(d => d.Texture == "rect").ToArray();
         Assert.Equal(bars[0].Rect.width * 0.25f, bars[1].Rect.width, 2);
@@ -342,6 +386,35 @@ public class FrameworkTests
         Assert.EndsWith("Walk", CmaManager.GetInstance().GetCurrentDebug());
         Player.Run(0.2f);
         Assert.EndsWith("Idle", CmaManager.GetInstance().GetCurrentDebug());
+    }
+
+    [Fact]
+    public void TheCameraShakenWithoutATargetFollowsTheNextOne()
+    {
+        Engine.Boot();
+        Open("Level", 0.5f);
+        GameObject.Find("Player").SetActive(false);
+        CameraControl camera = Camera.main.GetComponent<CameraControl>();
+        camera.Target = null;
+        camera.Shake();
+        Player.Run(1.5f);
+        camera.Target = new Vector3(3, 0, -10);
+        Player.Run(1f);
+        Assert.True(Vector3.Distance(new Vector3(3, 0, -10), camera.transform.position) < 0.01f);
+    }
+
+    [Fact]
+    public void ASecondCloneOfTheCharacterIsRegisteredAndOutlivesTheFirst()
+    {
+        Engine.Boot();
+        Open("Level", 0.5f);
+        GameObject player = GameObject.Find("Player");
+        PlayerCharacter first = UnityEngine.Object.Instantiate(player).GetComponent<PlayerCharacter>();
+        PlayerCharacter second = UnityEngine.Object.Instantiate(player).GetComponent<PlayerCharacter>();
+        Assert.Same(second, CharacterManager.GetInstance().Get<PlayerCharacter>("Player(Clone)"));
+        UnityEngine.Object.Destroy(first.gameObject);
+        Player.Frame();
+        Assert.Same(second, CharacterManager.GetInstance().Get<PlayerCharacter>("Player(Clone)"));
     }
 
     [Fact]
