@@ -134,7 +134,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
     private string m_sLeftPlayerName;
     private string m_sRightPlayerName;
-    private float m_nTimeSinceLastMessage = 0.0f;
+    private float m_fTimeSinceLastMessage = 0.0f;
     private bool m_bForcedOnlineStart = false;
 
     private System.Diagnostics.Stopwatch m_stopWatch = new System.Diagnostics.Stopwatch();
@@ -236,7 +236,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
     {
         DebugManager.Print("MainLogic::Start()");
 
-        UnityEngine.Camera.main.orthographicSize = OrthographicSize * ((float)UnityEngine.Screen.height / (float)UnityEngine.Screen.width);
+        UnityEngine.Camera.main.orthographicSize = OrthographicSize * ((float)UnityEngine.Screen.height / UnityEngine.Screen.width);
 
         PopupManager.GetInstance().Hide();
 
@@ -392,11 +392,11 @@ public class MainLogic : BaseScreen, IPlayerIoListener
         Vector3 position = (mirror) ? new Vector3(9, -2, 0.5f) : new Vector3(-9, -2, 0.5f);
         GameObject platform = GameObject.Instantiate(ChallengeManager.GetInstance().PlatformPrefabs[0]) as GameObject;
         platform.transform.position = position;
-        platform.transform.localScale = (mirror == true) ? new Vector3(-1, 1, 1) : Vector3.one;
+        platform.transform.localScale = mirror ? new Vector3(-1, 1, 1) : Vector3.one;
         platform.transform.parent = this.transform;
 
         GameObject player = new GameObject("Player " + position.x);
-        player.transform.position = platform.transform.position + new Vector3((mirror == true) ? -0.7f : 0.7f, 0, 0);
+        player.transform.position = platform.transform.position + new Vector3(mirror ? -0.7f : 0.7f, 0, 0);
         player.transform.parent = platform.transform;
 
         PlayerModel model = null;
@@ -552,7 +552,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
             TimeAttackScore.text = "" + m_leftPlayerController.GetScore();
         }
 
-        if (m_bIsOnlineGame && m_nTimeSinceLastMessage > 10 && m_bWaitingForSync && !m_bForcedOnlineStart)
+        if (m_bIsOnlineGame && m_fTimeSinceLastMessage > 10 && m_bWaitingForSync && !m_bForcedOnlineStart)
         {
             StartCoroutine(UpdateTimer());
             m_bForcedOnlineStart = true;
@@ -560,7 +560,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
         }
         else
         {
-            m_nTimeSinceLastMessage += UnityEngine.Time.deltaTime;
+            m_fTimeSinceLastMessage += UnityEngine.Time.deltaTime;
         }
 
         if (!m_bWaitingForSync && (!m_leftPlayerController.gameObject.activeInHierarchy || !m_rightPlayerController.gameObject.activeInHierarchy))
@@ -1034,7 +1034,7 @@ public class MainLogic : BaseScreen, IPlayerIoListener
 
             case "Countdown":
             {
-                m_nTimeSinceLastMessage = 0;
+                m_fTimeSinceLastMessage = 0;
 
                 if (m_bForcedOnlineStart)
                 {
