@@ -21,10 +21,10 @@ public class Ball : MonoBehaviour
   private TrailRenderer m_trailRenderer;
   private Rigidbody2D m_rigidBody;
 
-  private bool m_mocReachedPeak;
+  private bool m_bReachedPeak;
   private bool m_noTouch;
 
-  private float y;
+  private float m_fLastY;
 
   private bool m_firedOnce;
 
@@ -67,23 +67,23 @@ public class Ball : MonoBehaviour
   {
     if (!m_parent.IsReverse())
     {
-      if (!m_mocReachedPeak)
+      if (!m_bReachedPeak)
       {
-        if (this.y > this.transform.position.y)
+        if (m_fLastY > this.transform.position.y)
         {
-          m_mocReachedPeak = true;
+          m_bReachedPeak = true;
         }
       }
       else if (m_noTouch)
       {
-        if (this.y < this.transform.position.y)
+        if (m_fLastY < this.transform.position.y)
         {
           m_noTouch = false;
         }
       }
     }
 
-    this.y = this.transform.position.y;
+    m_fLastY = this.transform.position.y;
 
     if (this.transform.position.x > 20.0f || this.transform.position.x < -20.0f || this.transform.position.y > 20.0f || this.transform.position.y < -5.0f)
     {
@@ -129,7 +129,7 @@ public class Ball : MonoBehaviour
   {
     m_firedOnce = true;
     m_noTouch = true;
-    m_mocReachedPeak = false;
+    m_bReachedPeak = false;
 
     // Set it to the cup's position
     this.transform.position = new Vector3( this.transform.position.x,  -1.910567f, this.transform.position.z );
@@ -137,7 +137,7 @@ public class Ball : MonoBehaviour
     // Set velocity to zero.
     this.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 
-    this.y = this.transform.position.y;
+    m_fLastY = this.transform.position.y;
 
     m_bIsReset = false;
 
@@ -231,7 +231,7 @@ public class Ball : MonoBehaviour
 
   public void DestroyWithEffect(DestroyEffect effect, bool destroy = true)
   {
-    GameObject gameObject = null;
+    GameObject effectObject = null;
 
     switch (effect)
     {
@@ -239,7 +239,7 @@ public class Ball : MonoBehaviour
         {
           if (null != PoofPrefab)
           {
-            gameObject = Instantiate(PoofPrefab);
+            effectObject = Instantiate(PoofPrefab);
           }
         } break;
 
@@ -247,10 +247,10 @@ public class Ball : MonoBehaviour
         {
           if (null != SplashPrefab)
           {
-            gameObject = Instantiate(SplashPrefab);
+            effectObject = Instantiate(SplashPrefab);
 
             // Resize it.
-            ParticleSystem[] particleSystems = gameObject.GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] particleSystems = effectObject.GetComponentsInChildren<ParticleSystem>();
 
             foreach (ParticleSystem ps in particleSystems)
             {
@@ -275,7 +275,7 @@ public class Ball : MonoBehaviour
         {
           if (null != HolePrefab)
           {
-            gameObject = Instantiate(HolePrefab);
+            effectObject = Instantiate(HolePrefab);
           }
         } break;
 
@@ -283,20 +283,20 @@ public class Ball : MonoBehaviour
         {
           if (null != BoomPrefab)
           {
-            gameObject = Instantiate(BoomPrefab);
+            effectObject = Instantiate(BoomPrefab);
           }
         } break;
 
       case DestroyEffect.NONE:
         {
-          gameObject = null; // No effect.
+          effectObject = null; // No effect.
         } break;
     }
 
     // If there's an effect then position it at the current position but in a Z position such that it will be in front of everything.
-    if (null != gameObject)
+    if (null != effectObject)
     {
-      gameObject.transform.position = this.transform.position + Vector3.back * 2.0f;
+      effectObject.transform.position = this.transform.position + Vector3.back * 2.0f;
     }
 
     // Destroy the game object.
