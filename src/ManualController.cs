@@ -19,7 +19,7 @@ public class ManualController : PlayerController
     /// is not Fire.
     /// </summary>
     private bool m_bFired;
-    private bool m_bWasPlayerStunndeLastFrame;
+    private bool m_bWasPlayerStunnedLastFrame;
 
     #region PUBLIC METHODS
 
@@ -49,10 +49,10 @@ public class ManualController : PlayerController
                 {
                     // True only in the Playing2p state, where a tap counts only on the same screen
                     // half as this player; in every other state any tap counts.
-                    bool isOnePlayer = NavManager.GetInstance().GetCurrentState().Id == "Playing2p";
+                    bool isTwoPlayer = NavManager.GetInstance().GetCurrentState().Id == "Playing2p";
                     
                     //In 1p mode you can click wherever the screen
-                    if(!isOnePlayer)
+                    if(!isTwoPlayer)
                     {
                         ButtonPressed();
                     }
@@ -69,13 +69,13 @@ public class ManualController : PlayerController
 	    // Angle stage.
 	    if(m_playerModel.IsStunned())
 	    {
-	    	m_bWasPlayerStunndeLastFrame = true;
+	    	m_bWasPlayerStunnedLastFrame = true;
 	    	m_powerBar.gameObject.SetActive(false);
 	    }
-	    else if (m_bWasPlayerStunndeLastFrame)
+	    else if (m_bWasPlayerStunnedLastFrame)
 	    {
 	    	m_stage = Stage.Angle;
-	    	m_bWasPlayerStunndeLastFrame = false;
+	    	m_bWasPlayerStunnedLastFrame = false;
 	    }
 
         if(m_stage == Stage.Angle)
@@ -178,7 +178,7 @@ public class ManualController : PlayerController
 
         // Relies on the Stage order Wait=0..Fire=3: from Fire a tap goes back to Angle, otherwise
         // it steps Angle→Power→Fire.
-        if((int) m_stage >= 3)
+        if(m_stage >= Stage.Fire)
         {
             m_stage = Stage.Angle;
             return;
