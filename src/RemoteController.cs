@@ -45,7 +45,7 @@ public class RemoteController : AiController
             {
                 // Holding sprite 5 means the following Animate(3,0,7) steps to 6 and releases the
                 // ball at sprite 7.
-                m_playerModel.SetInPosition(5);
+                m_playerModel.SetInPosition(PlayerModel.animationStates.Attack0);
 
 
                 System.Action callback = delegate
