@@ -13,9 +13,7 @@ public class Cloud : MonoBehaviour
   {
     this.m_renderer = GetComponent<SpriteRenderer>();
 
-    int num = Random.Range(0, Sprites.Length);
-
-    m_renderer.sprite = Sprites[num];
+    m_renderer.sprite = Sprites[Random.Range(0, Sprites.Length)];
   }
 
   // Update is called once per frame
