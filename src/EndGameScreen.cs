@@ -70,7 +70,7 @@ public class EndGameScreen : BaseScreen
 
         this.m_texMask = new Texture2D(1, 1);
 
-        this.m_recText = new Rect((float)Screen.width * 0.5f - ScreenManager.ScreenUnit * 2, (float)Screen.height * 0.1f, ScreenManager.ScreenUnit * 4, ScreenManager.ScreenUnit * 2);
+        this.m_recText = new Rect(Screen.width * 0.5f - ScreenManager.ScreenUnit * 2, Screen.height * 0.1f, ScreenManager.ScreenUnit * 4, ScreenManager.ScreenUnit * 2);
 
         this.m_recRecordingStop = new Rect(ScreenManager.ScreenUnit * 0.2f, ScreenManager.ScreenUnit * 0.1f, ScreenManager.ScreenUnit * 0.4f, ScreenManager.ScreenUnit * 0.4f);
 

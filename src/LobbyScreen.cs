@@ -24,7 +24,7 @@ public class LobbyScreen : BaseScreen, IPlayerIoListener
     base.Awake();
 
     // Camera setup
-    Camera.main.orthographicSize = OrthographicSize * ((float)Screen.height / (float)Screen.width);
+    Camera.main.orthographicSize = OrthographicSize * ((float)Screen.height / Screen.width);
 
     // Register playerio messages
     PlayerIoManager.GetInstance().RegisterListener(this);
