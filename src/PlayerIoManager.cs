@@ -696,9 +696,9 @@ public class PlayerIoManager : MonoBehaviour
 	//--------------------------------------------------------------
 	// Unregister a listener
 	//--------------------------------------------------------------	
-	public void UnregisterListener( IPlayerIoListener mainLogic ) {
-		if( m_arrListeners.Contains( mainLogic ) ) {
-			m_arrListeners.Remove( mainLogic );	
+	public void UnregisterListener( IPlayerIoListener listener ) {
+		if( m_arrListeners.Contains( listener ) ) {
+			m_arrListeners.Remove( listener );	
 		}
 	}
 	
