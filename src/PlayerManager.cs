@@ -56,8 +56,7 @@ public class PlayerManager : MonoBehaviour
         m_nSelectedPlayerIndex = StorageManager.GetInt(PlayerManager.SELECTED_PLAYER_TAG, 0);
 
         XmlDocument xmlData = new XmlDocument();
-        string _data = Resources.Load<TextAsset>("playermodels").text;
-        xmlData.LoadXml(_data);
+        xmlData.LoadXml(Resources.Load<TextAsset>("playermodels").text);
 
         Sprite dummySprite = new Sprite();
 
