@@ -79,8 +79,8 @@ public class QuestManager : MonoBehaviour
 
 		m_arrAllQuests = new List<QuestData>();
 
-		TextAsset _data = Resources.Load<TextAsset>("quests/quests");
-		LoadFromText(_data.text);
+		TextAsset questsAsset = Resources.Load<TextAsset>("quests/quests");
+		LoadFromText(questsAsset.text);
 	}
 
 	public void LoadFromText(string text)
@@ -171,23 +171,23 @@ public class QuestManager : MonoBehaviour
 	//Returns 3 random quests from game data. No dulicates.
 	private string[] GetRandomQuests()
 	{
-		int[] ints = new int[3];
-		string[] quests = new string[3];
+		int[] questIds = new int[QUESTS_NUMBER];
+		string[] quests = new string[QUESTS_NUMBER];
 
-		for (int i = 0; i < ints.Length; i++)
+		for (int i = 0; i < questIds.Length; i++)
 		{
 			bool match = false;
 
 			do
 			{
 				match = false;
-				ints[i] = UnityEngine.Random.Range(0, m_arrAllQuests.Count);
+				questIds[i] = UnityEngine.Random.Range(0, m_arrAllQuests.Count);
 
 				if (i > 0)
 				{
 					for (int j = 0; j < i; j++)
 					{
-						if (ints[i] == ints[j])
+						if (questIds[i] == questIds[j])
 						{
 							match = true;
 							break;
@@ -198,9 +198,9 @@ public class QuestManager : MonoBehaviour
 			while (match);
 		}
 
-		for (int i = 0; i < ints.Length; i++)
+		for (int i = 0; i < questIds.Length; i++)
 		{
-			quests[i] = m_arrAllQuests.Where(q => q.ID == ints[i]).Single().Tag;
+			quests[i] = m_arrAllQuests.Where(q => q.ID == questIds[i]).Single().Tag;
 		}
 
 		return quests;
@@ -305,14 +305,14 @@ public class QuestManager : MonoBehaviour
 		NewQuests();
 	}
 
-	private int[] GetInitScores(string[] questIds)
+	private int[] GetInitScores(string[] questTags)
 	{
-		int[] ints = new int[questIds.Length];
-		for(int i = 0; i < questIds.Length; i++)
+		int[] scores = new int[questTags.Length];
+		for(int i = 0; i < questTags.Length; i++)
 		{
-			ints[i] = 0;
+			scores[i] = 0;
 		}
-		return ints;
+		return scores;
 	}
 
 	public string[] GetQuestTexts()
@@ -327,8 +327,7 @@ public class QuestManager : MonoBehaviour
 
 	public QuestData GetQuest(string questTag)
 	{
-		QuestData questData = m_arrAllQuests.Where(q => q.Tag == questTag).Single();
-		return questData;
+		return m_arrAllQuests.Where(q => q.Tag == questTag).Single();
 	}
 
 	public string[] GetActiveQuests()
