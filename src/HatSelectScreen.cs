@@ -284,12 +284,12 @@ public class HatSelectScreen : BaseScreen
 
         if (MarketingManager.GetInstance().IsRewardVideoAvailable ())
         {
-          bool bActive = SoundManager.GetInstance().IsMusicMuted();
+          bool bMusicWasMuted = SoundManager.GetInstance().IsMusicMuted();
           SoundManager.GetInstance().SetMusicMuted(true);
 
           MarketingManager.GetInstance().ShowRewardVideo(delegate
           {
-            SoundManager.GetInstance().SetMusicMuted(bActive);
+            SoundManager.GetInstance().SetMusicMuted(bMusicWasMuted);
 
             TrackingManager.GetInstance().Track(TrackingManager.TrackingType.Adverts, new string[] { "RewardVideoFreeHat", "End" });
             
@@ -300,7 +300,7 @@ public class HatSelectScreen : BaseScreen
           }, delegate
           {
             // Closed or failed without its reward: the music and the chest buttons are as before.
-            SoundManager.GetInstance().SetMusicMuted(bActive);
+            SoundManager.GetInstance().SetMusicMuted(bMusicWasMuted);
             m_bGoingToHatOpen = false;
           });
 
@@ -354,7 +354,7 @@ public class HatSelectScreen : BaseScreen
 
   public void Start()
   {
-    Camera.main.orthographicSize = OrthographicSize * ((float)Screen.height / (float)Screen.width);
+    Camera.main.orthographicSize = OrthographicSize * ((float)Screen.height / Screen.width);
     UpdateHat(m_nHatId);
   }
 
@@ -418,7 +418,7 @@ public class HatSelectScreen : BaseScreen
     if (!QuestManager.GetInstance().DoneToday())
     {
       m_bAllQuestsCompleted = QuestManager.GetInstance().QuestsCompleted();
-      for (int i = 0; i < 3; i++)
+      for (int i = 0; i < QuestManager.QUESTS_NUMBER; i++)
       {
         bool bQuestCompleted = QuestManager.GetInstance().QuestCompleted(i);
         Quests.Checkmarks[i].SetActive(bQuestCompleted);
@@ -489,7 +489,7 @@ public class HatSelectScreen : BaseScreen
 
           CoinsManager.GetInstance().AddCoins(300);
           QuestManager.GetInstance().EmptyQuests();
-          QuestManager.GetInstance().SetQuestsState(1);
+          QuestManager.GetInstance().SetQuestsState((int)QuestManager.QuestsState.Completed);
           SoundManager.GetInstance().PlaySound("snd_buttonclick", false, 0.4f);
           UpdateQuests();
           for (int i = 0; i < DissapearingCoins.Length; i++)
