@@ -46,18 +46,18 @@ public class MainScreen : BaseScreen {
             FirstTime = false;
         }
 
-        Cloud withCloud = (Cloud)Instantiate(CloudTemplate);
-        Cloud againCloud = (Cloud)Instantiate(CloudTemplate);
+        Cloud leftCloud = Instantiate(CloudTemplate);
+        Cloud rightCloud = Instantiate(CloudTemplate);
 
-        withCloud.transform.position = new Vector3(Random.Range(-8f, -1f),
+        leftCloud.transform.position = new Vector3(Random.Range(-8f, -1f),
                                                    Random.Range(3f, 5f),
                                                    -1);
-        againCloud.transform.position = new Vector3(Random.Range(1f, 8f),
+        rightCloud.transform.position = new Vector3(Random.Range(1f, 8f),
                                                     Random.Range(3f, 5f),
                                                     -1);
 
-        withCloud.StartMoving(0.005f);
-        againCloud.StartMoving(0.007f);
+        leftCloud.StartMoving(0.005f);
+        rightCloud.StartMoving(0.007f);
 
         if (!ISN_ReplayKit.Instance.IsAvailable) {
             RecordButton.Normal = RecordGrayed;
