@@ -115,7 +115,7 @@ public class IntroScreen : BaseScreen
 
   private void GoToGame()
   {
-    AsyncOperation objUnloadOperation = SceneManager.UnloadSceneAsync("Intro");
+    SceneManager.UnloadSceneAsync("Intro");
     NavManager.GetInstance().SendEvent(ConstantManager.IntroScene == "InfiniteLevel" ? "to_tutorial" : "finished_load");
   }
 
