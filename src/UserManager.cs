@@ -170,10 +170,10 @@ public class UserManager : MonoBehaviour
     public static void PublishUser(MonoBehaviour parent, string userName, string facebookId)
     {
         DebugManager.Print("UserManager::PublishUser()", userName, facebookId);
-        string str = "https://game-config.example/config/pathfinder/publishuser.php?id=" + WWW.EscapeURL(StorageManager.GetString("UNIQUE_ID", string.Empty))
+        string url = "https://game-config.example/config/pathfinder/publishuser.php?id=" + WWW.EscapeURL(StorageManager.GetString("UNIQUE_ID", string.Empty))
                     + "&name=" + WWW.EscapeURL(userName)
                     + "&fbid=" + facebookId;
-        ConnectionManager.GetInstance().GetFile(str, null);
+        ConnectionManager.GetInstance().GetFile(url, null);
     }
 
     public static void PublishChallenge(string id, MonoBehaviour parent, bool completed)
@@ -250,8 +250,8 @@ public class UserManager : MonoBehaviour
         // the server to decrypt
         string msg = string.Empty + LastScore.ToString().Length + LastScore + Util.ToHex(ConstantManager.COLORS[0]) + Util.ToHex(ConstantManager.BK_COLORS[0]) + LastTaunt.Text;
 
-        foreach (char kek in msg)
-            encryptedMsg += (char)(kek + (char)1);
+        foreach (char c in msg)
+            encryptedMsg += (char)(c + (char)1);
 
         encryptedMsg = WWW.EscapeURL(encryptedMsg);
 
