@@ -24,12 +24,12 @@ public class PurchaseManager : MonoBehaviour, ISingletonManager {
 	};	
 	private static PurchaseOffer[] PURCHASE_OFFERS = new PurchaseOffer[] {
 		new PurchaseOffer(PurchaseType.FACEBOOK_CONNECT, "TXT_PURCHASE_FBCOINS", SKU_FB_CONNECT, "Facebook Share", 3000,"TXT_FB_CONNECTCALLOUT"),
-		new PurchaseOffer(PurchaseType.VIDEO_ADCOLONY, "TXT_PURCHASE_VIDEO", SKU_AD_ADCOLONY, "Watch Video",(int) ConstantManager.VIDEO_AD_REWARD,ADCOLONY_ZONEID,"TXT_AD_WATCH"),
+		new PurchaseOffer(PurchaseType.VIDEO_ADCOLONY, "TXT_PURCHASE_VIDEO", SKU_AD_ADCOLONY, "Watch Video",ConstantManager.VIDEO_AD_REWARD,ADCOLONY_ZONEID,"TXT_AD_WATCH"),
 		new PurchaseOffer(PurchaseType.FACEBOOK_INVITE, "TXT_PURCHASE_FBINVITE", SKU_FB_INVITE, "Facebook Invite", 10,"TXT_FB_INVITECALLOUT"),
-		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Beginner Pack", "scroller.coinpacka", "A small coin pack to keep you going.", (int) ConstantManager.COIN_REWARD[0],"price"),
-		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Standard Pack", "scroller.coinpackb", "More coins, more fun.", (int) ConstantManager.COIN_REWARD[1],"price"),
-		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Ultimate Pack", "scroller.coinpackc", "Play for ages with our Ultimate Pack!" ,  (int) ConstantManager.COIN_REWARD[2],"price"),
-		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Super Pack", "scroller.coinpackd", "Super Pack. The best of the best.", (int) ConstantManager.COIN_REWARD[3],"price")
+		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Beginner Pack", "scroller.coinpacka", "A small coin pack to keep you going.", ConstantManager.COIN_REWARD[0],"price"),
+		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Standard Pack", "scroller.coinpackb", "More coins, more fun.", ConstantManager.COIN_REWARD[1],"price"),
+		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Ultimate Pack", "scroller.coinpackc", "Play for ages with our Ultimate Pack!" ,  ConstantManager.COIN_REWARD[2],"price"),
+		new PurchaseOffer(PurchaseType.COIN_PURCHASE, "Super Pack", "scroller.coinpackd", "Super Pack. The best of the best.", ConstantManager.COIN_REWARD[3],"price")
 	};
 
 	[SerializeField]
@@ -94,7 +94,7 @@ public class PurchaseManager : MonoBehaviour, ISingletonManager {
 			return new PurchaseOffer[]{};
 		}
 
-		DebugManager.Print ("PurchaseManager::GetOffers()", (int) m_arrOffers.Count);
+		DebugManager.Print ("PurchaseManager::GetOffers()", m_arrOffers.Count);
 		PurchaseOffer[] arrOffers = new PurchaseOffer[m_arrOffers.Values.Count];
 		m_arrOffers.Values.CopyTo(arrOffers, 0);
 		return arrOffers;
