@@ -73,8 +73,8 @@ public class NavManager : MonoBehaviour {
   }
 
   private int LoadState(NavState parent, string[] lines, int index, int baseDegree) {
-    var flag = false;
-    var text = string.Empty;
+    var named = false;
+    var name = string.Empty;
     var prefix = parent != null ? parent.Id : string.Empty;
     int degree = baseDegree;
     int i = index;
@@ -84,32 +84,32 @@ public class NavManager : MonoBehaviour {
         i++;
         continue;
       }
-      bool and = line.Contains("{");
-      bool flag3 = line.Contains("}");
-      degree += and ? 1 : (flag3 ? -1 : 0);
-      if(!flag && !and && !flag3) {
-        text = line;
-        m_arrStates.Add(prefix + text, new NavState());
-        m_arrStates[prefix + text].Id = text;
-        m_arrStates[prefix + text].Parent = parent;
+      bool opens = line.Contains("{");
+      bool closes = line.Contains("}");
+      degree += opens ? 1 : (closes ? -1 : 0);
+      if(!named && !opens && !closes) {
+        name = line;
+        m_arrStates.Add(prefix + name, new NavState());
+        m_arrStates[prefix + name].Id = name;
+        m_arrStates[prefix + name].Parent = parent;
         if(parent != null) {
-          parent.SubStates.Add(text, m_arrStates[prefix + text]);
+          parent.SubStates.Add(name, m_arrStates[prefix + name]);
         }
-        flag = true;
+        named = true;
         i++;
         continue;
       }
-      if(flag && !and && !flag3) {
-        NavState navState3 = m_arrStates[prefix + text];
-        navState3.InnerText = navState3.InnerText + line + "\n";
+      if(named && !opens && !closes) {
+        NavState state = m_arrStates[prefix + name];
+        state.InnerText = state.InnerText + line + "\n";
         if(line.Contains("Event")) {
-          i = LoadEvent(m_arrStates[prefix + text], lines, i, degree);
+          i = LoadEvent(m_arrStates[prefix + name], lines, i, degree);
         } else {
-          i = LoadState(m_arrStates[prefix + text], lines, i, degree);
+          i = LoadState(m_arrStates[prefix + name], lines, i, degree);
           i--;
         }
-      } else if(flag && flag3 && degree == baseDegree) {
-        flag = false;
+      } else if(named && closes && degree == baseDegree) {
+        named = false;
         i++;
         break;
       }
@@ -131,10 +131,10 @@ public class NavManager : MonoBehaviour {
       string line = lines[i];
       if(string.IsNullOrWhiteSpace(line))
         continue;
-      bool and = line.Contains("{");
-      bool flag2 = line.Contains("}");
-      degree += and ? 1 : (flag2 ? -1 : 0);
-      if(!and && !flag2) {
+      bool opens = line.Contains("{");
+      bool closes = line.Contains("}");
+      degree += opens ? 1 : (closes ? -1 : 0);
+      if(!opens && !closes) {
         NavAction action = new NavAction(line);
         navEvent.Actions.Add(action);
       }
@@ -295,17 +295,17 @@ public class NavAction {
   public List<string> Parameters = new List<string>();
 
   public NavAction(string line) {
-    string[] array = line.Split(new[] { '(', ')', ',', ';', ' ', '\"' }, StringSplitOptions.RemoveEmptyEntries);
-    if(array.Length == 0) {
+    string[] words = line.Split(new[] { '(', ')', ',', ';', ' ', '\"' }, StringSplitOptions.RemoveEmptyEntries);
+    if(words.Length == 0) {
       return;
     }
     try {
-      Type = (ActionType)Enum.Parse(typeof(ActionType), array[0]);
+      Type = (ActionType)Enum.Parse(typeof(ActionType), words[0]);
     } catch {
-      Id = array[0];
+      Id = words[0];
       Type = ActionType.Custom;
     }
-    Parameters = array.ToList();
+    Parameters = words.ToList();
     Parameters.RemoveAt(0);
   }
 
