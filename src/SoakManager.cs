@@ -46,7 +46,7 @@ public class SoakManager : MonoBehaviour {
 		DebugManager.Print ("SoakManager::Start()");
 		ParseScript();
 		m_bLoaded = true;
-		m_textArea = new Rect (0, (float) (Screen.height - 40), (float) Screen.width , 20);
+		m_textArea = new Rect (0, Screen.height - 40, Screen.width , 20);
 	}
 
 	public void Run() {
@@ -68,11 +68,11 @@ public class SoakManager : MonoBehaviour {
 	public void ParseScript() {
 		DebugManager.Print ("SoakManager::ParseScript()");
 		m_arrScript = new List<string>();
-		TextAsset text_txt_tsa = (TextAsset) Resources.Load("soak_menu", typeof(TextAsset));
+		TextAsset scriptAsset = (TextAsset) Resources.Load("soak_menu", typeof(TextAsset));
 
 		string[] arrLine = null;
-		if (null != text_txt_tsa) {
-			arrLine = text_txt_tsa.text.Split('\n','\r');
+		if (null != scriptAsset) {
+			arrLine = scriptAsset.text.Split('\n','\r');
 		}
 
 		if (arrLine != null) {
@@ -212,8 +212,7 @@ public class SoakManager : MonoBehaviour {
 			break;
 		}
 		WaitFor (swipeParam [2]);
-		int swipeInterval = int.Parse (swipeParam [3]);
-		m_nSwipeInterval = swipeInterval;
+		m_nSwipeInterval = int.Parse (swipeParam [3]);
 	}
 
 	private void WaitFor(string what) {
