@@ -427,7 +427,7 @@ public class DebugManager : MonoBehaviour {
 		m_arrDebugMessages = new string[23];
 		
 		m_stlDebug = new GUIStyle();
-		m_stlDebug.fontSize = (int)(14*((float)ScreenManager.ScreenUnit/97));
+		m_stlDebug.fontSize = (int)(14*(ScreenManager.ScreenUnit/97));
 		m_stlDebug.normal.textColor = Color.white;
 		
 		m_bShowDebug = false;

@@ -103,22 +103,22 @@ public class MyJoystick : MonoBehaviour
 
             // The checks run in order and the last held action wins, so Right beats all the
             // others.
-            if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Up, false))
+            if (InputManager.GetInstance().Get(InputManager.ActionType.Up, false))
 			{   
 				Pressed							= true;
 				Direction						= Direction4.Up;
 			}
-            if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Down, false))
+            if (InputManager.GetInstance().Get(InputManager.ActionType.Down, false))
 			{   
 				Pressed							= true;
 				Direction						= Direction4.Down;
 			}
-            if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Left, false))
+            if (InputManager.GetInstance().Get(InputManager.ActionType.Left, false))
 			{   
 				Pressed							= true;
 				Direction						= Direction4.Left;
 			}
-            if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Right, false))
+            if (InputManager.GetInstance().Get(InputManager.ActionType.Right, false))
 			{   
 				Pressed							= true;
 				Direction						= Direction4.Right;

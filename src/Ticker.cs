@@ -76,7 +76,7 @@ public class Ticker : MonoBehaviour
 			= Resources.Load<Texture2D>("ui/gray_circle");
 
 		// vars
-		m_backRect = new Rect(Screen.width-unit*2.0f,0.0f,unit*2.0f,(float)Screen.height);
+		m_backRect = new Rect(Screen.width-unit*2.0f,0.0f,unit*2.0f,Screen.height);
 		m_startRect = new Rect(unit*0.2f,Screen.height-unit*0.4f,unit*0.9f,unit*0.3f); 
 
 	}
