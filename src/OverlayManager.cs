@@ -55,14 +55,14 @@ public class OverlayManager : MonoBehaviour
 		// this needs to clone them
 		foreach( BaseOverlay overlayPrefab in m_arrOverlays ) 
 		{
-			GameObject temp = Instantiate(overlayPrefab.gameObject) as GameObject;
+			GameObject clone = Instantiate(overlayPrefab.gameObject);
 			// Instantiate appends "(Clone)" to the name, so the prefab's name is restored here to
 			// serve as the lookup key.
-			temp.name = overlayPrefab.gameObject.name;
+			clone.name = overlayPrefab.gameObject.name;
 			// Parenting keeps the clones grouped under the manager and moves them with it.
-			temp.transform.parent = this.gameObject.transform;				
+			clone.transform.parent = this.gameObject.transform;				
 			
-			m_arrOverlayInstances.Add( temp.name, temp.GetComponent<BaseOverlay>() );
+			m_arrOverlayInstances.Add( clone.name, clone.GetComponent<BaseOverlay>() );
 		}		
 
 		// Every clone starts hidden; a clone that already reports itself as hidden is not animated
@@ -144,10 +144,10 @@ public class OverlayManager : MonoBehaviour
 	{
 		DebugManager.Print("OverlayManager::GetOverlay()", name );
 		
-		BaseOverlay temp;
+		BaseOverlay overlay;
 		
 		// A missing key or a null component both give null, so callers must check the result.
-		if( m_arrOverlayInstances.TryGetValue( name, out temp ) && null != temp ) {
+		if( m_arrOverlayInstances.TryGetValue( name, out overlay ) && null != overlay ) {
 			return m_arrOverlayInstances[name].gameObject;		
 		}
 		return null;
