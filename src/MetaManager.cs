@@ -44,11 +44,11 @@ public class MetaManager : MonoBehaviour {
 
   void UpdateManagerList() {
     DebugManager.Print("MetaManager::UpdateManagerList()");
-    UnityEngine.Object[] gos = FindObjectsOfType(typeof(MonoBehaviour));
-    foreach(UnityEngine.Object go in gos) {
-      var manager = go as ISingletonManager;
+    UnityEngine.Object[] behaviours = FindObjectsOfType(typeof(MonoBehaviour));
+    foreach(UnityEngine.Object behaviour in behaviours) {
+      var manager = behaviour as ISingletonManager;
       if(manager != null) {
-        Type managerType = go.GetType();
+        Type managerType = behaviour.GetType();
         if(m_arrManagers.ContainsKey(managerType)) {
           m_arrManagers[managerType] = manager;
         } else {

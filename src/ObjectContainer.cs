@@ -12,22 +12,22 @@ public class ObjectContainer : MonoBehaviour {
   public void Awake() {
     DebugManager.Print("ObjectContainer::Awake()");
     m_arrContainer = new Dictionary<Type, Dictionary<string, UnityEngine.Object>>();
-    foreach(UnityEngine.Object go in Container) {
-      if(null != go) {
-        Type t = go.GetType();
+    foreach(UnityEngine.Object obj in Container) {
+      if(null != obj) {
+        Type t = obj.GetType();
         if(!m_arrContainer.ContainsKey(t)) {
           m_arrContainer.Add(t, new Dictionary<string, UnityEngine.Object>());
         }
-        m_arrContainer[t].Add(go.name, go);
+        m_arrContainer[t].Add(obj.name, obj);
       }
     }
   }
 
   public T Get<T>() where T : UnityEngine.Object {
     if(m_arrContainer.ContainsKey(typeof(T))) {
-      Dictionary<string, UnityEngine.Object> gos = m_arrContainer[typeof(T)];
-      foreach(string key in gos.Keys) {
-        return (T)gos[key];
+      Dictionary<string, UnityEngine.Object> objects = m_arrContainer[typeof(T)];
+      foreach(string key in objects.Keys) {
+        return (T)objects[key];
       }
     }
     return null;
@@ -35,9 +35,9 @@ public class ObjectContainer : MonoBehaviour {
 
   public T Get<T>(string name) where T : UnityEngine.Object {
     if(m_arrContainer.ContainsKey(typeof(T))) {
-      Dictionary<string, UnityEngine.Object> gos = m_arrContainer[typeof(T)];
-      if(gos.ContainsKey(name)) {
-        return (T)gos[name];
+      Dictionary<string, UnityEngine.Object> objects = m_arrContainer[typeof(T)];
+      if(objects.ContainsKey(name)) {
+        return (T)objects[name];
       }
     }
     return null;
