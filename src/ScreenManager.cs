@@ -252,37 +252,37 @@ public class ScreenManager : MonoBehaviour
         }
     }
 
-    private void AnimateOutFinished(string lastName)
+    private void AnimateOutFinished(string sceneName)
     {
-        DebugManager.Print("ScreenManager::AnimateOutFinished()", lastName);
+        DebugManager.Print("ScreenManager::AnimateOutFinished()", sceneName);
         m_bAnimatingOut = false;
-        LoadLevel(lastName);
+        LoadLevel(sceneName);
     }
 
-    private void LoadLevel(string lastName)
+    private void LoadLevel(string sceneName)
     {
-        DebugManager.Print("ScreenManager::LoadLevel()", lastName);
+        DebugManager.Print("ScreenManager::LoadLevel()", sceneName);
         m_bAnimatingOut = false;
-        m_strLevelToLoad = lastName;
+        m_strLevelToLoad = sceneName;
         Resources.UnloadUnusedAssets();
         GC.Collect();
-        SceneManager.LoadSceneAsync(lastName, LoadSceneMode.Single);
+        SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Single);
     }
 
     public void LevelWasLoaded(Scene level, LoadSceneMode mode)
     {
         PrintScreenStack();
 
-        string levelToLoadName = SceneManager.GetActiveScene().name;
-        DebugManager.Print("ScreenManager::OnLevelWasLoaded()", levelToLoadName);
+        string loadedLevelName = SceneManager.GetActiveScene().name;
+        DebugManager.Print("ScreenManager::OnLevelWasLoaded()", loadedLevelName);
 
         SetInputEnabled(true);
 
-        if (levelToLoadName != m_strLevelToLoad && m_strLevelToLoad != string.Empty)
+        if (loadedLevelName != m_strLevelToLoad && m_strLevelToLoad != string.Empty)
         {
             //Not all levels use the screenmanager to load, resulting in potential infinite 
             //LoadLevel loop if m_strLevelToLoad hasn't been reset, check that.
-            DebugManager.Assert(false, "Tried to load "+m_strLevelToLoad+", loaded "+ levelToLoadName+" instead","ASSERT SM");
+            DebugManager.Assert(false, "Tried to load "+m_strLevelToLoad+", loaded "+ loadedLevelName+" instead","ASSERT SM");
             LoadLevel(m_strLevelToLoad);
         }
         else
