@@ -100,8 +100,7 @@ public class DebugManager : MonoBehaviour {
 		DebugSettings();
 		
 
-		bool logs = Get<bool>("CreateLogs");
-		if(logs)
+		if(Get<bool>("CreateLogs"))
 			StartFileLog();
 		
 		m_background = new Rect(0,0,Screen.width, 150);
@@ -130,8 +129,6 @@ public class DebugManager : MonoBehaviour {
 	
 	public void Start () {
 
-		DateTime start = DateTime.Now;
-		
 		ReadTotalTime();
 		DebugCode();
 				
