@@ -100,8 +100,7 @@ public class DebugManager : MonoBehaviour {
 		DebugSettings();
 		
 
-		bool logs = Get<bool>("CreateLogs");
-		if(logs)
+		if(Get<bool>("CreateLogs"))
 			StartFileLog();
 		
 		m_background = new Rect(0,0,Screen.width, 150);
@@ -130,8 +129,6 @@ public class DebugManager : MonoBehaviour {
 	
 	public void Start () {
 
-		DateTime start = DateTime.Now;
-		
 		ReadTotalTime();
 		DebugCode();
 				
@@ -427,7 +424,7 @@ public class DebugManager : MonoBehaviour {
 		m_arrDebugMessages = new string[23];
 		
 		m_stlDebug = new GUIStyle();
-		m_stlDebug.fontSize = (int)(14*((float)ScreenManager.ScreenUnit/97));
+		m_stlDebug.fontSize = (int)(14*(ScreenManager.ScreenUnit/97));
 		m_stlDebug.normal.textColor = Color.white;
 		
 		m_bShowDebug = false;
