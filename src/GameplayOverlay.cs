@@ -318,7 +318,7 @@ public class GameplayOverlay : BaseOverlay
             }
         }
 
-        bool bButton = (bool)InputManager.GetInstance().Get(InputManager.ActionType.Y, false);
+        bool bButton = InputManager.GetInstance().Get(InputManager.ActionType.Y, false);
         if (bWon && m_bShowUpgradeSticker || bButton)
         {
             GUI.DrawTexture(m_upgradeStickerRect, m_upgradeSticker, ScaleMode.ScaleAndCrop);
@@ -347,7 +347,7 @@ public class GameplayOverlay : BaseOverlay
         m_centerButtonStyle.active.background = (bWon ? m_continuePressedTexture : m_tryagainPressedTexture);
         if (!OverlayManager.GetInstance().IsVisible("PurchaseOverlay") && !OverlayManager.GetInstance().IsVisible("SettingsOverlay"))
         {
-            if (GUI.Button(m_animatedCenterRect, string.Empty, m_centerButtonStyle) || (bool)InputManager.GetInstance().Get(InputManager.ActionType.Advance, false))
+            if (GUI.Button(m_animatedCenterRect, string.Empty, m_centerButtonStyle) || InputManager.GetInstance().Get(InputManager.ActionType.Advance, false))
             {
                 if (m_bSomethingPressed == true) return;
                 m_bSomethingPressed = true;

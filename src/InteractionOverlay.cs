@@ -324,7 +324,7 @@ public class InteractionOverlay : BaseOverlay
 		if(m_currentMode == InteractionMode.Offer || m_currentMode == InteractionMode.Hidden)
 		{
 			GUI.color = new Color(1, 1, 1);
-			if(GUI.Button(m_recPress, "" + m_currentInteraction, m_promptStyle) || (bool)InputManager.GetInstance().Get(InputManager.ActionType.Y, true))
+			if(GUI.Button(m_recPress, "" + m_currentInteraction, m_promptStyle) || InputManager.GetInstance().Get(InputManager.ActionType.Y, true))
 			{
 				//If it's opening a chest, execute the win callback
 				if(m_currentInteraction.Type == InteractionType.Text)
@@ -355,7 +355,7 @@ public class InteractionOverlay : BaseOverlay
 				GuiManager.ShadowLabel(m_recTitle, new GUIContent("Lore"), m_titleStyle, GuiManager.ShadowType.Small);
 
 				GUI.DrawTexture(m_recDoneButton, m_recDoneButton.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)) ? m_texDoneButtonPressed : m_texDoneButton);
-				if(GUI.Button(m_recDoneButton, string.Empty, m_style) || (bool)InputManager.GetInstance().Get(InputManager.ActionType.A, false) || (bool)InputManager.GetInstance().Get(InputManager.ActionType.B, false))
+				if(GUI.Button(m_recDoneButton, string.Empty, m_style) || InputManager.GetInstance().Get(InputManager.ActionType.A, false) || InputManager.GetInstance().Get(InputManager.ActionType.B, false))
 				{
 					ActionDone();
 				}
