@@ -53,7 +53,7 @@ public class GameplayOverlay : BaseOverlay
     private bool      m_bSomethingPressed = false;
 
     private AnimationManager.AnimationData m_animationData = null;
-    private float     m_fBacgkroundOpacity = 0.0f;
+    private float     m_fBackgroundOpacity = 0.0f;
     private float     m_fAlpha = 0.0f;
     private string    m_strDescription = string.Empty;
     private string    m_strTaunt = string.Empty;
@@ -183,7 +183,7 @@ public class GameplayOverlay : BaseOverlay
                                    m_animatedBackgroundRect.height * 0.17f);
             m_tauntStyle.fontSize = TextManager.ResizeText((int)(40 * (m_animatedBackgroundRect.width / m_backgroundRect.width)));
 
-            m_fBacgkroundOpacity = m_animationData.Opacity;
+            m_fBackgroundOpacity = m_animationData.Opacity;
         }
     }
 
@@ -254,7 +254,7 @@ public class GameplayOverlay : BaseOverlay
                                 m_animatedBackgroundRect.width * 0.94f,
                                 m_animatedBackgroundRect.height * 0.35f);
         m_tauntStyle.fontSize = TextManager.ResizeText((int)(40 * (m_animatedBackgroundRect.width / m_backgroundRect.width)));
-        m_fBacgkroundOpacity = 0.0f;
+        m_fBackgroundOpacity = 0.0f;
     }
 
 
@@ -277,7 +277,7 @@ public class GameplayOverlay : BaseOverlay
 
         bool bWon = state.Id.Contains("Won");
 
-        GUI.color = new Color(1, 1, 1, m_fBacgkroundOpacity);
+        GUI.color = new Color(1, 1, 1, m_fBackgroundOpacity);
 
         if (SkinManager.Platform == SkinManager.PlatformType.Mobile)
         {
@@ -289,12 +289,12 @@ public class GameplayOverlay : BaseOverlay
         }
 
         GUI.DrawTexture(m_animatedBackgroundRect, m_endBackground, ScaleMode.ScaleAndCrop);
-        Rect screenRect = new Rect(m_animatedBackgroundRect.center.x - m_animatedBackgroundRect.width * 0.2f, 
-                                   m_animatedBackgroundRect.y + m_animatedBackgroundRect.height * 0.27f,
-                                   m_animatedBackgroundRect.width * 0.4f,
-                                   m_animatedBackgroundRect.height * 0.25f);
+        Rect iconRect = new Rect(m_animatedBackgroundRect.center.x - m_animatedBackgroundRect.width * 0.2f, 
+                                 m_animatedBackgroundRect.y + m_animatedBackgroundRect.height * 0.27f,
+                                 m_animatedBackgroundRect.width * 0.4f,
+                                 m_animatedBackgroundRect.height * 0.25f);
 
-        GUI.DrawTexture(screenRect, bWon ? m_winIcon : m_loseIcon, ScaleMode.ScaleAndCrop);
+        GUI.DrawTexture(iconRect, bWon ? m_winIcon : m_loseIcon, ScaleMode.ScaleAndCrop);
         if (bWon)
         {
             GUI.DrawTexture(m_questStickerRect, m_questSticker, ScaleMode.ScaleAndCrop);
