@@ -103,7 +103,7 @@ public class HealthBar : MonoBehaviour
                 
         // The name tag sits three bar heights above the bar; the fill starts at the same x as the
         // back and its width is the health share, e.g. 80 of 100 fills 80% of the back width.
-        Rect neimRect								= new Rect(pos.x - m_backRect.width/2, Screen.height - pos.y - m_fOffset - m_backRect.height * 3, 
+        Rect nameRect								= new Rect(pos.x - m_backRect.width/2, Screen.height - pos.y - m_fOffset - m_backRect.height * 3, 
                                                             m_backRect.width, m_backRect.height),
 			backRect								= new Rect(pos.x - m_backRect.width/2, Screen.height - pos.y - m_fOffset, 
                                                             m_backRect.width, m_backRect.height),
@@ -112,7 +112,7 @@ public class HealthBar : MonoBehaviour
         
         //Name tag
         GUI.color									= new Color (1,1,1, m_fAlpha - 0.4f);
-        GUI.Label(neimRect, m_object.name, m_nameStyle);
+        GUI.Label(nameRect, m_object.name, m_nameStyle);
         
         GUI.color									= new Color (0.2f,0,0.2f, 0.1f + m_fAlpha);
         GUI.DrawTexture(backRect , m_texture);
