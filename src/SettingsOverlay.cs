@@ -293,11 +293,11 @@ public class SettingsOverlay : BaseOverlay
 		if (GUI.Button(m_recDoneButton, string.Empty, m_doneStyle))
 			ActionDone();
 
-		int num = 0;
+		int index = 0;
 		foreach ( Setting setting in m_arrSettings )
 		{
-			setting.Draw( num == m_nSelectedIndex );
-			num++;
+			setting.Draw( index == m_nSelectedIndex );
+			index++;
 		}
 	}	
 
@@ -357,14 +357,13 @@ public class SettingsOverlay : BaseOverlay
 			
 			// Draw button
 			ButtonLabel = (On) ? "ON" : "OFF";
-			bool on = On;
 			var rectangle = new Rect( Rectangle.xMax - Rectangle.width * 0.45f,
 			                         Rectangle.y,
 			                         Rectangle.width * 0.40f,
 			                         Rectangle.height);
 
 			bool result = GUI.Toggle( rectangle, On, new GUIContent( ButtonLabel, (On) ? OnTexture : OffTexture ), SettingsOverlay.Setting.ButtonLabelStyle );
-			if ( result != on )
+			if ( result != On )
 				CallAction();
 		}
 
