@@ -76,11 +76,11 @@ public class SpriteManager : MonoBehaviour {
 
 	public void LoadSprite(string absoluteImagePath, Util.GenericCallback onLoad)
 	{
-        string tmp = absoluteImagePath.Replace(".png", string.Empty);
-        Sprite sprite = Resources.Load<Sprite>(tmp);
+        string resourcePath = absoluteImagePath.Replace(".png", string.Empty);
+        Sprite sprite = Resources.Load<Sprite>(resourcePath);
         if (sprite != null)
         {
-            sprite.name = tmp;
+            sprite.name = resourcePath;
             if (!m_arrSprites.ContainsKey(absoluteImagePath))
             {
                 m_arrSprites.Add(absoluteImagePath, sprite);
