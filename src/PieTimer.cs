@@ -108,11 +108,10 @@ public class PieTimer : BaseSlider
 
         GUI.DrawTexture(rect.Value, Pressed ? TimerContourPressed : TimerContour,ScaleMode.ScaleToFit);
 
-        Transform t = DiskLeft.transform;
-        Vector3 v = rect.Value.center;
-        DiskOcclusion.transform.position = v;
-        DiskRight.transform.position = v;
-        t.position = v;
+        Vector3 center = rect.Value.center;
+        DiskOcclusion.transform.position = center;
+        DiskRight.transform.position = center;
+        DiskLeft.transform.position = center;
 
         // dirtyfix, defaults no necessary for GUIRotatable
         DiskLeft.size = DiskRight.size = DiskOcclusion.size = new Vector2(rect.Value.width,rect.Value.width);
