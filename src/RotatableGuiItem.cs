@@ -37,7 +37,7 @@ public class RotatableGuiItem : MonoBehaviour
 	{
 		if (!hidden)
 		{
-			m_vecPos = new Vector2(base.transform.position.x, base.transform.position.y);
+			m_vecPos = new Vector2(transform.position.x, transform.position.y);
 			m_rect = new Rect(m_vecPos.x - size.x * 0.5f, m_vecPos.y - size.y * 0.5f, size.x, size.y);
 			m_vecPivot = new Vector2(m_rect.xMin + m_rect.width * 0.5f, m_rect.yMin + m_rect.height * 0.5f);
 		}
