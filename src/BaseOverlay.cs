@@ -41,7 +41,7 @@ public class BaseOverlay : MonoBehaviour
 		DebugManager.Print("BaseOverlay::Start()");
 		enabled = true;
         // Runtime type name of the subclass, used as the prefix of the log lines below.
-        m_strClassName = string.Empty + GetType().Name;
+        m_strClassName = GetType().Name;
 	}
 	#endregion
 	
