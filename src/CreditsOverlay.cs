@@ -83,7 +83,6 @@ public class CreditsOverlay : BaseOverlay
         m_recTitle = new Rect((Screen.width - fBasis) * 0.5f, 0, 
                                 fBasis, 1 * ScreenManager.ScreenUnit);
 
-        float fHeight = m_recBackground.height * 0.3f;
         float fGap = m_recBackground.width * 0.1f;
 
         m_recText = new Rect(m_recBackground.xMin + fGap, 

@@ -150,7 +150,6 @@ public class InteractionOverlay : BaseOverlay
 							  fWidth,
 							  ScreenManager.ScreenUnit);
 
-		float fOffset = m_recBackground.height * 0.3f;
 		float fOffsetH = m_recBackground.width * 0.1f;
 
 		m_recText = new Rect(m_recBackground.xMin + fOffsetH,

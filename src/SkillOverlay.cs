@@ -310,8 +310,6 @@ public class SkillOverlay : BaseOverlay
 		int index = 0;
 
 		// Main depth
-		float fAlphaFactor = Screen.height;
-		
 		if (SkinManager.Platform != SkinManager.PlatformType.Mobile)
 		{
 			// Reset depth to start
