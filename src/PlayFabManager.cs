@@ -164,7 +164,7 @@ public class PlayFabManager: MonoBehaviour
 	//--------------------------------------------------------
 	private void SyncDataImmediate( List<string> keysToRemove = null )
 	{
-		int num = 0;
+		int itemsInChunk = 0;
 		Dictionary<string, string> chunkData = new Dictionary<string, string>();
 
 		foreach( string dirtyKey in m_arrDirtyKeys ) 
@@ -174,19 +174,19 @@ public class PlayFabManager: MonoBehaviour
 			if(m_data.ContainsKey( dirtyKey ) ) 
 			{
 				// have to pack the data into 10 item pieces otherwise the query fails - Playfab max call
-				num++;
+				itemsInChunk++;
 				chunkData.Add( dirtyKey, m_data[dirtyKey].Value );
 
 				// A request goes out every 9 values. For example, 20 dirty keys are sent as 9, 9
 				// and then the final 2.
-				if( num == 9 ) {
+				if( itemsInChunk == 9 ) {
 					SyncDataList( chunkData, keysToRemove );
 					
 					// only need them envoked once
 					keysToRemove = null;
 
 					// reset out next pass variables
-					num = 0;
+					itemsInChunk = 0;
 					chunkData = new Dictionary<string, string>();					
 				}
 			}
@@ -207,7 +207,7 @@ public class PlayFabManager: MonoBehaviour
 		PlayFabClientAPI.UpdateUserData(new UpdateUserDataRequest()
 		{
 			Data		= data,
-			KeysToRemove = ( keysToRemove == null? null: keysToRemove )
+			KeysToRemove = keysToRemove
 		}, OnDataUpdated, error => OnUpdateFailure( error, data, keysToRemove ));
 	}
 	
