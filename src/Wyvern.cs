@@ -148,16 +148,16 @@ public class Wyvern : MonoBehaviour
     private void ParseXml()
     {
         DebugManager.Print("Wyvern::ParseXml()");
-        XmlNode xmlNodes = m_xmlDoc.DocumentElement;
-        if (xmlNodes.Name != RootElementName)
+        XmlNode rootNode = m_xmlDoc.DocumentElement;
+        if (rootNode.Name != RootElementName)
         {
-            Debug.LogError("XMLERROR: Wrong format! Expected " + RootElementName + ", received " + xmlNodes.Name);
+            Debug.LogError("XMLERROR: Wrong format! Expected " + RootElementName + ", received " + rootNode.Name);
             return;
         }
 
-        m_strVersion = xmlNodes.Attributes["VER"].Value;
+        m_strVersion = rootNode.Attributes["VER"].Value;
 
-        foreach (XmlNode childNode in xmlNodes.ChildNodes)
+        foreach (XmlNode childNode in rootNode.ChildNodes)
         {
             if (childNode.Name == "scenarios")
             {
@@ -187,10 +187,10 @@ public class Wyvern : MonoBehaviour
             arrNames.Add(scenarioNode.Attributes["NAME"].Value);
         }
 
-        int num = UnityEngine.Random.Range(0, 100);
+        int roll = UnityEngine.Random.Range(0, 100);
         int cw = 0, i = 0;
 
-        for (; num >= cw && i < arrWeights.Count; cw += arrWeights[i], i++) ;
+        for (; roll >= cw && i < arrWeights.Count; cw += arrWeights[i], i++) ;
 
         m_strCurrentScenario = arrNames[i - 1];
     }
@@ -245,9 +245,9 @@ public class Wyvern : MonoBehaviour
     public void SetStatics(Type constantType)
     {
         DebugManager.Print("Wyvern::SetStatics()", constantType.Name);
-        System.Reflection.FieldInfo[] fieldInfo = constantType.GetFields();
+        System.Reflection.FieldInfo[] fields = constantType.GetFields();
 
-        foreach (System.Reflection.FieldInfo field in fieldInfo)
+        foreach (System.Reflection.FieldInfo field in fields)
         {
             if (m_arrValues.ContainsKey(field.Name))
             {
