@@ -128,19 +128,19 @@ public class TrackingManager : MonoBehaviour, ISingletonManager
 
         try
         {
-            string[] arr = new string[m_arrParamNames.Length];
+            string[] paramValues = new string[m_arrParamNames.Length];
             for (int i = 0; i < input.Length; i++)
-                arr[i] = input[i];
+                paramValues[i] = input[i];
 
             if (TrackGoogle)
             {
                 switch (type)
                 {
                     case TrackingType.Screen:
-                        GoogleLogScreen(arr[0]);
+                        GoogleLogScreen(paramValues[0]);
                         break;
                     default:
-                        GoogleLogEvent(type.ToString(), arr[0], arr[1], arr[2]);
+                        GoogleLogEvent(type.ToString(), paramValues[0], paramValues[1], paramValues[2]);
                         break;
                 }
             }
@@ -150,13 +150,13 @@ public class TrackingManager : MonoBehaviour, ISingletonManager
                 if (type == TrackingType.PurchaseComplete)
                     return;
 
-                Dictionary<string, string> end = new Dictionary<string, string>();
-                end.Add("category", type.ToString());
+                Dictionary<string, string> eventParams = new Dictionary<string, string>();
+                eventParams.Add("category", type.ToString());
                 int index = 0;
-                foreach (var kek in arr)
+                foreach (var paramValue in paramValues)
                 {
-                    if (!string.IsNullOrEmpty(kek))
-                        end.Add(m_arrParamNames[index], kek);
+                    if (!string.IsNullOrEmpty(paramValue))
+                        eventParams.Add(m_arrParamNames[index], paramValue);
 
                     index++;
                 }
