@@ -65,10 +65,10 @@ public class AchievementManager : MonoBehaviour
 
         TextAsset leaderboardText = Resources.Load<TextAsset>("leaderboards/leaderboards");
 
-        XmlDocument xml2 = new XmlDocument();
-        xml2.LoadXml(leaderboardText.text);
+        XmlDocument leaderboardXml = new XmlDocument();
+        leaderboardXml.LoadXml(leaderboardText.text);
 
-        foreach (XmlNode node in xml2.ChildNodes[0].ChildNodes)
+        foreach (XmlNode node in leaderboardXml.ChildNodes[0].ChildNodes)
         {
             LeaderboardData a = new LeaderboardData();
             a.Tag = node.Attributes["tag"].Value;
