@@ -72,9 +72,9 @@ public class ImageProcessor
 		for (int step = 0; step < sourcePix.Length; ++step) {
 			Color p = sourcePix[step];
 
-			float r = (float)(int)(p.r * levels) / (float)levels;
-			float g = (float)(int)(p.g * levels) / (float)levels;
-			float b = (float)(int)(p.b * levels) / (float)levels;
+			float r = (float)(int)(p.r * levels) / levels;
+			float g = (float)(int)(p.g * levels) / levels;
+			float b = (float)(int)(p.b * levels) / levels;
 			float a = 1.0f;
 
 			r *= 1.3f;
@@ -116,10 +116,6 @@ public class ImageProcessor
 		 Color[] aSourceColor = pSource.GetPixels(0);
 		 Vector2 vSourceSize = new Vector2(pSource.width,pSource.height);
 		 
-		 //*** Calculate New Size
-		 float xWidth2 = (float)xWidth;
-		 float xHeight2 = (float)xHeight;
-		 
 		 //*** Make New
 		 Texture2D oNewTex = new Texture2D((int)xWidth, (int)xHeight, TextureFormat.RGBA32, false);
 		 
@@ -127,7 +123,7 @@ public class ImageProcessor
 		 int xLength = (int)xWidth * (int)xHeight;
 		 Color[] aColor = new Color[xLength];
 		 
-		 Vector2 vPixelSize = new Vector2(vSourceSize.x / xWidth2,vSourceSize.y / xHeight2);
+		 Vector2 vPixelSize = new Vector2(vSourceSize.x / xWidth,vSourceSize.y / xHeight);
 		 
 		 //*** Loop through destination pixels and process
 		 Vector2 vCenter = new Vector2();
@@ -135,8 +131,8 @@ public class ImageProcessor
 		 {
 		     
 		     //*** Figure out x&y
-			 float xX = (float)i % xWidth;
-			 float xY = Mathf.Floor((float)i / xWidth);
+			 float xX = i % xWidth;
+			 float xY = Mathf.Floor(i / xWidth);
 			 
 			 //*** Calculate Center
 			 vCenter.x = (xX / xWidth) * vSourceSize.x;
@@ -151,7 +147,7 @@ public class ImageProcessor
 				int xSourceIndex = (int)((vCenter.y * vSourceSize.x) + vCenter.x);
 				
 				//*** Copy Pixel
-				aColor[(int)i] = aSourceColor[xSourceIndex];
+				aColor[i] = aSourceColor[xSourceIndex];
 			}
 			
 			//*** Bilinear Filter
@@ -168,7 +164,7 @@ public class ImageProcessor
 				int xIndexBR = (int)((Mathf.Min(Mathf.Ceil(vCenter.y), vSourceSize.y - 1) * vSourceSize.x) + Mathf.Min(Mathf.Ceil(vCenter.x), vSourceSize.x - 1));
 				
 				//*** Calculate Color
-				aColor[(int)i] = Color.Lerp(
+				aColor[i] = Color.Lerp(
 					Color.Lerp(aSourceColor[xIndexTL], aSourceColor[xIndexTR], xRatioX),
 					Color.Lerp(aSourceColor[xIndexBL], aSourceColor[xIndexBR], xRatioX),
 					xRatioY
@@ -201,7 +197,7 @@ public class ImageProcessor
 				}
 				
 				//*** Average Color
-				aColor[(int)i] = oColorTemp / (float)xGridCount;
+				aColor[i] = oColorTemp / xGridCount;
 			}
 		 }
 		 
