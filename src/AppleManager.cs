@@ -499,7 +499,7 @@ public class AppleManager : MonoBehaviour
 	
 	public void ScheduleAllNotificationsWithDelay(int seconds)
 	{
-		Invoke("ScheduleAllNotifications", (float)seconds);
+		Invoke("ScheduleAllNotifications", seconds);
 	}
 	
 	public void ScheduleAllNotifications()

@@ -398,7 +398,7 @@ public class ConnectionManager:MonoBehaviour{
 			DebugManager.Print("ConnectionManager::GetTextWithStorage()", "ERROR", webRequest.url);
 			text = null;
 			try{
-				text = (((TextAsset)Resources.Load(localPath, typeof(TextAsset))) as TextAsset).text;
+				text = ((TextAsset)Resources.Load(localPath, typeof(TextAsset))).text;
 			}
 			catch{}
 			

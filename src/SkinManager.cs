@@ -158,7 +158,7 @@ public class SkinManager : MonoBehaviour {
 	public void LoadSkin(string path) {		
 
 		// Unpack skins.
-		TextAsset skinRes = (TextAsset)(Resources.Load (path) as TextAsset);
+		TextAsset skinRes = Resources.Load (path) as TextAsset;
 
 
 		ZipConstants.DefaultCodePage = 0;
