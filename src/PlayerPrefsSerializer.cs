@@ -28,20 +28,18 @@ public class PlayerPrefsSerializer
 		DebugManager.Print("PlayerPrefsSerializer::GetObject()"+key);
 		XmlSerializer serializer = new XmlSerializer(typeof(T));
 
-		string strString = StorageManager.GetString(key, string.Empty);
+		string xml = StorageManager.GetString(key, string.Empty);
 
-		if (string.IsNullOrEmpty(strString)) {
+		if (string.IsNullOrEmpty(xml)) {
 			return default(T);
 		}
 		
-		StringReader reader = new StringReader(strString);
+		StringReader reader = new StringReader(xml);
 
 		XmlReaderSettings settings = new XmlReaderSettings();
 		settings.XmlResolver = null;
 		XmlReader xmlReader = XmlReader.Create(reader, settings);
 
-		T _object = (T)serializer.Deserialize(xmlReader);
-		
-		return _object;
+		return (T)serializer.Deserialize(xmlReader);
 	}
 }

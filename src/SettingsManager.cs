@@ -128,8 +128,7 @@ public class SettingsManager : MonoBehaviour {
 	public T Get<T>(string key, T defaultValue) {
 		if (m_arrSettings.ContainsKey (key)) {						
 			try {
-				T returnValue = (T) System.ComponentModel.TypeDescriptor.GetConverter (typeof(T)).ConvertFromInvariantString (m_arrSettings [key]);			
-				return returnValue;
+				return (T) System.ComponentModel.TypeDescriptor.GetConverter (typeof(T)).ConvertFromInvariantString (m_arrSettings [key]);			
 			} catch {
 				return defaultValue;
 			}

@@ -265,8 +265,7 @@ public class SkinManager : MonoBehaviour {
 
 	public static Color[] GetColors(string type) {
 		try {
-			Color[] colors = s_currentSkin.Colors [type];			
-			return colors;
+			return s_currentSkin.Colors [type];			
 		} catch {
 		}
 
