@@ -158,7 +158,7 @@ public class SkinManager : MonoBehaviour {
 	public void LoadSkin(string path) {		
 
 		// Unpack skins.
-		TextAsset skinRes = (TextAsset)(Resources.Load (path) as TextAsset);
+		TextAsset skinRes = Resources.Load (path) as TextAsset;
 
 
 		ZipConstants.DefaultCodePage = 0;
@@ -265,8 +265,7 @@ public class SkinManager : MonoBehaviour {
 
 	public static Color[] GetColors(string type) {
 		try {
-			Color[] colors = s_currentSkin.Colors [type];			
-			return colors;
+			return s_currentSkin.Colors [type];			
 		} catch {
 		}
 
