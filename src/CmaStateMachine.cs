@@ -135,8 +135,7 @@ public class CmaStateMachine {
 
   private void LoadFromFile(TextAsset asset) {
     DebugManager.Print("CmaStateMachine::LoadFromFile " + asset.name);
-    string text = asset.text;
-    string[] lines = text.Split(new[] { '\n' });
+    string[] lines = asset.text.Split(new[] { '\n' });
     m_arrStates = new Dictionary<string, CmaState>();
     for(int i = 0; i < lines.Length; i = LoadState(null, lines, i, 0)) {
     }
@@ -150,7 +149,7 @@ public class CmaStateMachine {
   }
 
   private int LoadState(CmaState parent, string[] lines, int index, int baseDegree) {
-    var flag = false;
+    var stateRead = false;
     var id = string.Empty;
     var prefix = parent != null ? parent.Id : string.Empty;
     int degree = baseDegree;
@@ -161,10 +160,10 @@ public class CmaStateMachine {
         i++;
         continue;
       }
-      bool and = line.Contains("{");
-      bool flag3 = line.Contains("}");
-      degree += and ? 1 : (flag3 ? -1 : 0);
-      if(!flag && !and && !flag3) {
+      bool opens = line.Contains("{");
+      bool closes = line.Contains("}");
+      degree += opens ? 1 : (closes ? -1 : 0);
+      if(!stateRead && !opens && !closes) {
         string[] statearray = line.Trim().Split(new[] { '\"', '(', ')', ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
         id = statearray[0];
         m_arrStates.Add(prefix + id, new CmaState());
@@ -181,21 +180,21 @@ public class CmaStateMachine {
         if(parent != null) {
           parent.SubStates.Add(id, m_arrStates[prefix + id]);
         }
-        flag = true;
+        stateRead = true;
         i++;
         continue;
       }
-      if(flag && !and && !flag3) {
-        CmaState navState3 = m_arrStates[prefix + id];
-        navState3.InnerText = navState3.InnerText + line + "\n";
+      if(stateRead && !opens && !closes) {
+        CmaState state = m_arrStates[prefix + id];
+        state.InnerText = state.InnerText + line + "\n";
         if(line.Contains("Event")) {
           i = LoadEvent(m_arrStates[prefix + id], lines, i, degree);
         } else {
           i = LoadState(m_arrStates[prefix + id], lines, i, degree);
           i--;
         }
-      } else if(flag && flag3 && degree == baseDegree) {
-        flag = false;
+      } else if(stateRead && closes && degree == baseDegree) {
+        stateRead = false;
         i++;
         break;
       }
@@ -206,9 +205,9 @@ public class CmaStateMachine {
 
   private int LoadEvent(CmaState state, string[] lines, int index, int baseDegree) {
     string firstLine = lines[index++].Trim();
-    string substring = firstLine.Split(new[] { '\"', '(', ')', ';' }, StringSplitOptions.RemoveEmptyEntries)[1];
-    CmaEvent evnt = new CmaEvent(substring, null);
-    if(substring == "on_finished")
+    string eventId = firstLine.Split(new[] { '\"', '(', ')', ';' }, StringSplitOptions.RemoveEmptyEntries)[1];
+    CmaEvent evnt = new CmaEvent(eventId, null);
+    if(eventId == "on_finished")
       state.OnFinished = evnt;
     state.Events.Add(evnt.Id, evnt);
     int degree = baseDegree;
@@ -220,10 +219,10 @@ public class CmaStateMachine {
       string line = lines[i];
       if(string.IsNullOrEmpty(line) || line.Contains("//"))
         continue;
-      bool and = line.Contains("{");
-      bool flag2 = line.Contains("}");
-      degree += and ? 1 : (flag2 ? -1 : 0);
-      if(!and && !flag2) {
+      bool opens = line.Contains("{");
+      bool closes = line.Contains("}");
+      degree += opens ? 1 : (closes ? -1 : 0);
+      if(!opens && !closes) {
         CmaAction action = new CmaAction(line);
         evnt.Actions.Add(action);
       }
