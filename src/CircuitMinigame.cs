@@ -20,16 +20,16 @@ public class CircuitMinigame : BaseMinigame
 	public override void Init(Util.GenericCallback winCallback, Util.GenericCallback loseCallback)
 	{
 		base.Init(winCallback, loseCallback);
-		SegmentSize = (float)Screen.width * 0.07f;
+		SegmentSize = Screen.width * 0.07f;
 		m_fullScreen = new Rect(0f, 0f, Screen.width, Screen.height);
 		m_arrSegments = new List<CircuitSegment>();
-		int num = int.Parse(Data.Param);
-		for (int i = 0; i < num; i++)
+		int segmentCount = int.Parse(Data.Param);
+		for (int i = 0; i < segmentCount; i++)
 		{
-			CircuitSegment circuitSegment = new CircuitSegment();
-			circuitSegment.Index = i;
-			circuitSegment.Init(Random.Range(3, 7));
-			m_arrSegments.Add(circuitSegment);
+			CircuitSegment segment = new CircuitSegment();
+			segment.Index = i;
+			segment.Init(Random.Range(3, 7));
+			m_arrSegments.Add(segment);
 		}
 	}
 
@@ -40,35 +40,35 @@ public class CircuitMinigame : BaseMinigame
 			return;
 		}
 		base.Update();
-		if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Left, true))
+		if (InputManager.GetInstance().Get(InputManager.ActionType.Left, true))
 		{
 			m_nSelectedIndex--;
 		}
-		if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Right, true))
+		if (InputManager.GetInstance().Get(InputManager.ActionType.Right, true))
 		{
 			m_nSelectedIndex++;
 		}
 		m_nSelectedIndex = Mathf.Clamp(m_nSelectedIndex, 0, m_arrSegments.Count - 1);
-		if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Up, true))
+		if (InputManager.GetInstance().Get(InputManager.ActionType.Up, true))
 		{
 			m_arrSegments[m_nSelectedIndex].Move(-1);
 		}
-		if ((bool)InputManager.GetInstance().Get(InputManager.ActionType.Down, true))
+		if (InputManager.GetInstance().Get(InputManager.ActionType.Down, true))
 		{
 			m_arrSegments[m_nSelectedIndex].Move(1);
 		}
-		foreach (CircuitSegment mArrSegment in m_arrSegments)
+		foreach (CircuitSegment segment in m_arrSegments)
 		{
-			if (mArrSegment.SelectedNode == null)
+			if (segment.SelectedNode == null)
 			{
 				m_currentNodeType = CircuitNode.NodeType.None;
 				break;
 			}
 			if (m_currentNodeType == CircuitNode.NodeType.None)
 			{
-				m_currentNodeType = mArrSegment.SelectedNode.Type;
+				m_currentNodeType = segment.SelectedNode.Type;
 			}
-			else if (mArrSegment.SelectedNode.Type != m_currentNodeType)
+			else if (segment.SelectedNode.Type != m_currentNodeType)
 			{
 				m_currentNodeType = CircuitNode.NodeType.None;
 				break;
@@ -79,10 +79,10 @@ public class CircuitMinigame : BaseMinigame
 			return;
 		}
 		m_bClamped = true;
-		foreach (CircuitSegment mArrSegment2 in m_arrSegments)
+		foreach (CircuitSegment segment in m_arrSegments)
 		{
-			mArrSegment2.Clamped = true;
-			mArrSegment2.MoveIndex = 1 - mArrSegment2.SelectedNode.Index;
+			segment.Clamped = true;
+			segment.MoveIndex = 1 - segment.SelectedNode.Index;
 		}
 		WinGame();
 	}
@@ -98,12 +98,12 @@ public class CircuitMinigame : BaseMinigame
 		{
 			GUI.Label(m_fullScreen, " TYPE MATCH " + m_currentNodeType);
 		}
-		Vector2 vector = new Vector2((float)(Screen.width / 2) - SegmentSize * (float)m_arrSegments.Count / 2f, (float)(Screen.height / 2) - SegmentSize * 2.5f);
-		int num = 0;
-		foreach (CircuitSegment mArrSegment in m_arrSegments)
+		Vector2 offset = new Vector2((float)(Screen.width / 2) - SegmentSize * m_arrSegments.Count / 2f, (float)(Screen.height / 2) - SegmentSize * 2.5f);
+		int index = 0;
+		foreach (CircuitSegment segment in m_arrSegments)
 		{
-			mArrSegment.Draw(alpha, vector, (m_nSelectedIndex == num) ? true : false);
-			num++;
+			segment.Draw(alpha, offset, m_nSelectedIndex == index);
+			index++;
 		}
 	}
 }

@@ -21,7 +21,7 @@ public class CircuitNode
 		{
 			GUI.color = new Color(1f, 1f, 0f, alpha);
 		}
-		Rect position2 = new Rect(position.x, position.y, CircuitMinigame.SegmentSize, CircuitMinigame.SegmentSize);
-		GUI.Button(position2, string.Empty + Type);
+		Rect buttonRect = new Rect(position.x, position.y, CircuitMinigame.SegmentSize, CircuitMinigame.SegmentSize);
+		GUI.Button(buttonRect, string.Empty + Type);
 	}
 }

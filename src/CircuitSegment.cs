@@ -13,37 +13,37 @@ public class CircuitSegment
 
 	public bool Clamped;
 
-	private float m_nActualMoveIndex;
+	private float m_fActualMoveIndex;
 
 	private int m_nTimer = 200;
 
 	public void Init(int count)
 	{
-		List<CircuitNode.NodeType> list = new List<CircuitNode.NodeType>();
+		List<CircuitNode.NodeType> freeTypes = new List<CircuitNode.NodeType>();
 		for (int i = 1; i < 4; i++)
 		{
-			list.Add((CircuitNode.NodeType)i);
+			freeTypes.Add((CircuitNode.NodeType)i);
 		}
 		Nodes = new List<CircuitNode>(count);
 		for (int j = 0; j < count; j++)
 		{
-			CircuitNode circuitNode = new CircuitNode();
-			if ((float)j == MoveIndex + 1f)
+			CircuitNode node = new CircuitNode();
+			if (j == MoveIndex + 1f)
 			{
-				circuitNode.Type = CircuitNode.NodeType.Max;
+				node.Type = CircuitNode.NodeType.Max;
 			}
-			else if (list.Count > 0)
+			else if (freeTypes.Count > 0)
 			{
-				int index = Random.Range(0, list.Count - 1);
-				circuitNode.Type = list[index];
-				list.RemoveAt(index);
+				int index = Random.Range(0, freeTypes.Count - 1);
+				node.Type = freeTypes[index];
+				freeTypes.RemoveAt(index);
 			}
 			else
 			{
-				circuitNode.Type = (CircuitNode.NodeType)Random.Range(1, 4);
+				node.Type = (CircuitNode.NodeType)Random.Range(1, 4);
 			}
-			circuitNode.Index = j;
-			Nodes.Add(circuitNode);
+			node.Index = j;
+			Nodes.Add(node);
 		}
 	}
 
@@ -67,15 +67,15 @@ public class CircuitSegment
 				m_nTimer--;
 			}
 		}
-		m_nActualMoveIndex -= (m_nActualMoveIndex - MoveIndex) * 0.1f;
-		int num = 1 - (int)MoveIndex;
-		SelectedNode = ((num >= 0 && num < Nodes.Count) ? Nodes[num] : null);
-		int num2 = 0;
+		m_fActualMoveIndex -= (m_fActualMoveIndex - MoveIndex) * 0.1f;
+		int selectedIndex = 1 - (int)MoveIndex;
+		SelectedNode = ((selectedIndex >= 0 && selectedIndex < Nodes.Count) ? Nodes[selectedIndex] : null);
+		int row = 0;
 		foreach (CircuitNode node in Nodes)
 		{
 			GUI.color = (selected ? new Color(1f, 1f, 1f, alpha) : new Color(0f, 0f, 0f, alpha));
-			node.Draw(alpha, offset + new Vector2((float)Index * CircuitMinigame.SegmentSize, ((float)num2 + m_nActualMoveIndex) * CircuitMinigame.SegmentSize), node == SelectedNode);
-			num2++;
+			node.Draw(alpha, offset + new Vector2(Index * CircuitMinigame.SegmentSize, (row + m_fActualMoveIndex) * CircuitMinigame.SegmentSize), node == SelectedNode);
+			row++;
 		}
 	}
 }
