@@ -120,7 +120,7 @@ public class MazeMinigame : BaseMinigame
 				LoseGame();
 			}
 		}
-		Rect backgroundRect = Cautare(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect();
+		Rect backgroundRect = GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect();
 		if (backgroundRect.Contains(new Vector3(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y, Input.mousePosition.z)) && m_bOnMouse)
 		{
 			m_bWin = true;
@@ -139,14 +139,14 @@ public class MazeMinigame : BaseMinigame
 				mazeTile.SetBackgroundRect(rect);
 				mazeTile.SetX(i);
 				mazeTile.SetY(j);
-				mazeTile.SetType(false);
+				mazeTile.SetOnPath(false);
 				m_tileMatrix[i][j] = mazeTile;
 			}
 		}
 		m_pathStack.Clear();
 		m_iMazeFirstTile = Random.Range(1, m_iTilesNr);
 		m_pathStack.Push(m_tileMatrix[m_iMazeFirstTile][1]);
-		m_pathStack.Peek().SetType(true);
+		m_pathStack.Peek().SetOnPath(true);
 		while (m_pathStack.Peek().GetY() != m_iTilesNr)
 		{
 			if (!m_visitedDictionary.ContainsKey(m_pathStack.Peek()))
@@ -195,42 +195,42 @@ public class MazeMinigame : BaseMinigame
 		}
 		foreach (MazeTile item2 in m_pathStack)
 		{
-			item2.SetType(true);
+			item2.SetOnPath(true);
 		}
 		m_iMazeLastTile = m_pathStack.Peek().GetX();
 		float num4 = 1f / (float)(m_iTilesNr + Screen.width / Screen.height) * (float)Screen.width / 5f;
-		m_startObjPosRect = new Rect(Cautare(m_iMazeFirstTile, 1).GetBackgroundRect().center.x - num4 / 2f, Cautare(m_iMazeFirstTile, 1).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
-		m_finishObjPosRect = new Rect(Cautare(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.x - num4 / 2f, Cautare(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
+		m_startObjPosRect = new Rect(GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.x - num4 / 2f, GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
+		m_finishObjPosRect = new Rect(GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.x - num4 / 2f, GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
 		bool flag = false;
 		bool flag2 = false;
-		if (!Cautare(m_iMazeFirstTile - m_iTilesNr / 5, 1).GetType() && !flag)
+		if (!GetTile(m_iMazeFirstTile - m_iTilesNr / 5, 1).IsOnPath() && !flag)
 		{
-			m_firstTileRect = Cautare(m_iMazeFirstTile - m_iTilesNr / 5, 1).GetBackgroundRect();
+			m_firstTileRect = GetTile(m_iMazeFirstTile - m_iTilesNr / 5, 1).GetBackgroundRect();
 			flag = true;
 		}
-		if (!Cautare(m_iMazeFirstTile + m_iTilesNr / 5, 1).GetType() && !flag)
+		if (!GetTile(m_iMazeFirstTile + m_iTilesNr / 5, 1).IsOnPath() && !flag)
 		{
-			m_firstTileRect = Cautare(m_iMazeFirstTile + m_iTilesNr / 5, 1).GetBackgroundRect();
+			m_firstTileRect = GetTile(m_iMazeFirstTile + m_iTilesNr / 5, 1).GetBackgroundRect();
 			flag = true;
 		}
-		if (!Cautare(m_iMazeFirstTile, m_iTilesNr / 5).GetType() && !flag)
+		if (!GetTile(m_iMazeFirstTile, m_iTilesNr / 5).IsOnPath() && !flag)
 		{
-			m_firstTileRect = Cautare(m_iMazeFirstTile, m_iTilesNr / 5).GetBackgroundRect();
+			m_firstTileRect = GetTile(m_iMazeFirstTile, m_iTilesNr / 5).GetBackgroundRect();
 			flag = true;
 		}
-		if (!Cautare(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).GetType() && !flag2)
+		if (!GetTile(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !flag2)
 		{
-			m_lastTileRect = Cautare(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
+			m_lastTileRect = GetTile(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
 			flag2 = true;
 		}
-		if (!Cautare(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).GetType() && !flag2)
+		if (!GetTile(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !flag2)
 		{
-			m_lastTileRect = Cautare(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
+			m_lastTileRect = GetTile(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
 			flag2 = true;
 		}
-		if (!Cautare(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).GetType() && !flag2)
+		if (!GetTile(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).IsOnPath() && !flag2)
 		{
-			m_lastTileRect = Cautare(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).GetBackgroundRect();
+			m_lastTileRect = GetTile(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).GetBackgroundRect();
 			flag2 = true;
 		}
 	}
@@ -246,7 +246,7 @@ public class MazeMinigame : BaseMinigame
 		{
 			for (int j = 1; j <= m_iTilesNr; j++)
 			{
-				if (m_tileMatrix[i][j].GetType())
+				if (m_tileMatrix[i][j].IsOnPath())
 				{
 					GUI.color = new Color(1f, 1f, 1f, 1f);
 					GUI.DrawTexture(m_tileMatrix[i][j].GetBackgroundRect(), m_texBackgroundWhite);
@@ -300,7 +300,7 @@ public class MazeMinigame : BaseMinigame
 		GUI.Label(m_bottomTextRect, "Put the mouse on the green square and try to get to the end tile without touching the black squares", m_hintsStyle);
 	}
 
-	private MazeTile Cautare(int x, int y)
+	private MazeTile GetTile(int x, int y)
 	{
 		return m_tileMatrix[x][y];
 	}
@@ -310,7 +310,7 @@ public class MazeMinigame : BaseMinigame
 		List<MazeTile> list = new List<MazeTile>();
 		if (x + 1 < m_iTilesNr + 1)
 		{
-			list.Add(Cautare(x + 1, y));
+			list.Add(GetTile(x + 1, y));
 		}
 		else
 		{
@@ -318,7 +318,7 @@ public class MazeMinigame : BaseMinigame
 		}
 		if (x - 1 > 0)
 		{
-			list.Add(Cautare(x - 1, y));
+			list.Add(GetTile(x - 1, y));
 		}
 		else
 		{
@@ -326,7 +326,7 @@ public class MazeMinigame : BaseMinigame
 		}
 		if (y + 1 < m_iTilesNr + 1)
 		{
-			list.Add(Cautare(x, y + 1));
+			list.Add(GetTile(x, y + 1));
 		}
 		else
 		{
@@ -334,7 +334,7 @@ public class MazeMinigame : BaseMinigame
 		}
 		if (y - 1 > 0)
 		{
-			list.Add(Cautare(x, y - 1));
+			list.Add(GetTile(x, y - 1));
 		}
 		else
 		{
@@ -356,7 +356,7 @@ public class MazeMinigame : BaseMinigame
 		{
 			for (int j = 1; j <= m_iTilesNr; j++)
 			{
-				if (Cautare(i, j).GetBackgroundRect().Contains(new Vector3(vector.x - num, vector.y - num, vector.y)) && Cautare(i, j).GetType() && !flag)
+				if (GetTile(i, j).GetBackgroundRect().Contains(new Vector3(vector.x - num, vector.y - num, vector.y)) && GetTile(i, j).IsOnPath() && !flag)
 				{
 					num2++;
 					flag = true;
@@ -367,7 +367,7 @@ public class MazeMinigame : BaseMinigame
 		{
 			for (int l = 1; l <= m_iTilesNr; l++)
 			{
-				if (Cautare(k, l).GetBackgroundRect().Contains(new Vector3(vector.x + num, vector.y + num, vector.y)) && Cautare(k, l).GetType() && !flag2)
+				if (GetTile(k, l).GetBackgroundRect().Contains(new Vector3(vector.x + num, vector.y + num, vector.y)) && GetTile(k, l).IsOnPath() && !flag2)
 				{
 					num2++;
 					flag2 = true;

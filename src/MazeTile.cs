@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MazeTile
 {
-	private bool type;
+	private bool onPath;
 
 	private Rect backgroundRect;
 
@@ -20,14 +20,14 @@ public class MazeTile
 		return backgroundRect;
 	}
 
-	public void SetType(bool value)
+	public void SetOnPath(bool value)
 	{
-		type = value;
+		onPath = value;
 	}
 
-	public new bool GetType()
+	public bool IsOnPath()
 	{
-		return type;
+		return onPath;
 	}
 
 	public void SetX(int val)
