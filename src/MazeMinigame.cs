@@ -63,15 +63,15 @@ public class MazeMinigame : BaseMinigame
 		{
 			m_tileMatrix[i] = new MazeTile[m_iTilesNr + 2];
 		}
-		float num = 1f / (float)(m_iTilesNr + Screen.width / Screen.height);
+		float tileScale = 1f / (m_iTilesNr + Screen.width / Screen.height);
 		m_texBackgroundWhite = Resources.Load<Texture2D>("ui/mazeBackgroundWhite");
 		m_texBackgroundBlack = Resources.Load<Texture2D>("ui/mazeBackgroundBlack");
 		m_texMovingObject = Resources.Load<Texture2D>("ui/mazeObject");
 		m_pathStack = new Stack<MazeTile>();
 		m_tryedOptionsList = new List<int>();
-		m_attemptsLeftRect = new Rect((float)Screen.width / 2f, num * (float)Screen.height / 2f, num, num);
-		m_bottomTextRect = new Rect((float)Screen.width / 2f, (float)Screen.height - num * (float)Screen.height / 2f, num, num);
-		m_centralPointRect = new Rect(0f, (float)Screen.height / 2f - 35f, Screen.width, 70f);
+		m_attemptsLeftRect = new Rect(Screen.width / 2f, tileScale * Screen.height / 2f, tileScale, tileScale);
+		m_bottomTextRect = new Rect(Screen.width / 2f, Screen.height - tileScale * Screen.height / 2f, tileScale, tileScale);
+		m_centralPointRect = new Rect(0f, Screen.height / 2f - 35f, Screen.width, 70f);
 		Start();
 		m_leftAttemptsStyle = new GUIStyle();
 		m_leftAttemptsStyle.alignment = TextAnchor.MiddleCenter;
@@ -121,7 +121,7 @@ public class MazeMinigame : BaseMinigame
 			}
 		}
 		Rect backgroundRect = GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect();
-		if (backgroundRect.Contains(new Vector3(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y, Input.mousePosition.z)) && m_bOnMouse)
+		if (backgroundRect.Contains(new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, Input.mousePosition.z)) && m_bOnMouse)
 		{
 			m_bWin = true;
 		}
@@ -129,12 +129,12 @@ public class MazeMinigame : BaseMinigame
 
 	private void GenerateLevel()
 	{
-		float num = 1f / (float)(m_iTilesNr + Screen.width / Screen.height);
+		float tileScale = 1f / (m_iTilesNr + Screen.width / Screen.height);
 		for (int i = 1; i <= m_iTilesNr; i++)
 		{
 			for (int j = 1; j <= m_iTilesNr; j++)
 			{
-				Rect rect = new Rect(num * (float)Screen.width + (float)(j - 1) * num * (float)Screen.width, num * (float)Screen.height + (float)(i - 1) * num * (float)Screen.height, num * (float)Screen.width, num * (float)Screen.height);
+				Rect rect = new Rect(tileScale * Screen.width + (j - 1) * tileScale * Screen.width, tileScale * Screen.height + (i - 1) * tileScale * Screen.height, tileScale * Screen.width, tileScale * Screen.height);
 				MazeTile mazeTile = new MazeTile();
 				mazeTile.SetBackgroundRect(rect);
 				mazeTile.SetX(i);
@@ -153,21 +153,21 @@ public class MazeMinigame : BaseMinigame
 			{
 				m_visitedDictionary.Add(m_pathStack.Peek(), value: true);
 			}
-			List<MazeTile> list = Neighbours(m_pathStack.Peek().GetX(), m_pathStack.Peek().GetY());
-			int num2 = 0;
-			int num3 = 0;
-			foreach (MazeTile item in list)
+			List<MazeTile> neighbours = Neighbours(m_pathStack.Peek().GetX(), m_pathStack.Peek().GetY());
+			int outsideCount = 0;
+			int visitedCount = 0;
+			foreach (MazeTile neighbour in neighbours)
 			{
-				if (item == null)
+				if (neighbour == null)
 				{
-					num2++;
+					outsideCount++;
 				}
-				else if (m_visitedDictionary.ContainsKey(item) && m_visitedDictionary[item])
+				else if (m_visitedDictionary.ContainsKey(neighbour) && m_visitedDictionary[neighbour])
 				{
-					num3++;
+					visitedCount++;
 				}
 			}
-			if (num2 + num3 == 4 || num3 >= 2)
+			if (outsideCount + visitedCount == 4 || visitedCount >= 2)
 			{
 				m_pathStack.Pop();
 				continue;
@@ -179,59 +179,59 @@ public class MazeMinigame : BaseMinigame
 			m_tryedOptionsList.Add(3);
 			while (m_tryedOptionsList.Count != 0)
 			{
-				int index2;
+				int direction;
 				int index = Random.Range(0, m_tryedOptionsList.Count);
-				index2 = m_tryedOptionsList[index];
-				if (list[index2] != null && !m_visitedDictionary.ContainsKey(list[index2]))
+				direction = m_tryedOptionsList[index];
+				if (neighbours[direction] != null && !m_visitedDictionary.ContainsKey(neighbours[direction]))
 				{
-					m_pathStack.Push(list[index2]);
+					m_pathStack.Push(neighbours[direction]);
 					break;
 				}
-				if (list[index2] == null || m_visitedDictionary.ContainsKey(list[index2]))
+				if (neighbours[direction] == null || m_visitedDictionary.ContainsKey(neighbours[direction]))
 				{
 					m_tryedOptionsList.RemoveAt(index);
 				}
 			}
 		}
-		foreach (MazeTile item2 in m_pathStack)
+		foreach (MazeTile tile in m_pathStack)
 		{
-			item2.SetOnPath(true);
+			tile.SetOnPath(true);
 		}
 		m_iMazeLastTile = m_pathStack.Peek().GetX();
-		float num4 = 1f / (float)(m_iTilesNr + Screen.width / Screen.height) * (float)Screen.width / 5f;
-		m_startObjPosRect = new Rect(GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.x - num4 / 2f, GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
-		m_finishObjPosRect = new Rect(GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.x - num4 / 2f, GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.y - num4 / 2f, num4, num4);
-		bool flag = false;
-		bool flag2 = false;
-		if (!GetTile(m_iMazeFirstTile - m_iTilesNr / 5, 1).IsOnPath() && !flag)
+		float objectSize = 1f / (m_iTilesNr + Screen.width / Screen.height) * Screen.width / 5f;
+		m_startObjPosRect = new Rect(GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.x - objectSize / 2f, GetTile(m_iMazeFirstTile, 1).GetBackgroundRect().center.y - objectSize / 2f, objectSize, objectSize);
+		m_finishObjPosRect = new Rect(GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.x - objectSize / 2f, GetTile(m_iMazeLastTile, m_iTilesNr).GetBackgroundRect().center.y - objectSize / 2f, objectSize, objectSize);
+		bool firstTileRectSet = false;
+		bool lastTileRectSet = false;
+		if (!GetTile(m_iMazeFirstTile - m_iTilesNr / 5, 1).IsOnPath() && !firstTileRectSet)
 		{
 			m_firstTileRect = GetTile(m_iMazeFirstTile - m_iTilesNr / 5, 1).GetBackgroundRect();
-			flag = true;
+			firstTileRectSet = true;
 		}
-		if (!GetTile(m_iMazeFirstTile + m_iTilesNr / 5, 1).IsOnPath() && !flag)
+		if (!GetTile(m_iMazeFirstTile + m_iTilesNr / 5, 1).IsOnPath() && !firstTileRectSet)
 		{
 			m_firstTileRect = GetTile(m_iMazeFirstTile + m_iTilesNr / 5, 1).GetBackgroundRect();
-			flag = true;
+			firstTileRectSet = true;
 		}
-		if (!GetTile(m_iMazeFirstTile, m_iTilesNr / 5).IsOnPath() && !flag)
+		if (!GetTile(m_iMazeFirstTile, m_iTilesNr / 5).IsOnPath() && !firstTileRectSet)
 		{
 			m_firstTileRect = GetTile(m_iMazeFirstTile, m_iTilesNr / 5).GetBackgroundRect();
-			flag = true;
+			firstTileRectSet = true;
 		}
-		if (!GetTile(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !flag2)
+		if (!GetTile(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !lastTileRectSet)
 		{
 			m_lastTileRect = GetTile(m_iMazeLastTile + m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
-			flag2 = true;
+			lastTileRectSet = true;
 		}
-		if (!GetTile(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !flag2)
+		if (!GetTile(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).IsOnPath() && !lastTileRectSet)
 		{
 			m_lastTileRect = GetTile(m_iMazeLastTile - m_iTilesNr / 5, m_iTilesNr).GetBackgroundRect();
-			flag2 = true;
+			lastTileRectSet = true;
 		}
-		if (!GetTile(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).IsOnPath() && !flag2)
+		if (!GetTile(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).IsOnPath() && !lastTileRectSet)
 		{
 			m_lastTileRect = GetTile(m_iMazeLastTile, m_iTilesNr - m_iTilesNr / 5).GetBackgroundRect();
-			flag2 = true;
+			lastTileRectSet = true;
 		}
 	}
 
@@ -241,7 +241,7 @@ public class MazeMinigame : BaseMinigame
 		{
 			return;
 		}
-		float num = 1f / (float)(m_iTilesNr + Screen.width / Screen.height) * (float)Screen.width / 5f;
+		float objectSize = 1f / (m_iTilesNr + Screen.width / Screen.height) * Screen.width / 5f;
 		for (int i = 1; i <= m_iTilesNr; i++)
 		{
 			for (int j = 1; j <= m_iTilesNr; j++)
@@ -263,7 +263,7 @@ public class MazeMinigame : BaseMinigame
 			GUI.color = new Color(1f, 1f, 1f, Mathf.PingPong(m_fTime, 50f) / 50f);
 			GUI.Label(m_lastTileRect, "Get here\nwithout\ntouching the\nblack squares", m_hintsStyle);
 			GUI.color = new Color(1f, 1f, 1f, 1f);
-			Rect position = new Rect(Input.mousePosition.x - num / 2f, (float)Screen.height - Input.mousePosition.y - num / 2f, num, num);
+			Rect position = new Rect(Input.mousePosition.x - objectSize / 2f, Screen.height - Input.mousePosition.y - objectSize / 2f, objectSize, objectSize);
 			GUI.DrawTexture(position, m_texMovingObject);
 		}
 		else if (!m_bWin && !m_bOnMouse)
@@ -272,7 +272,7 @@ public class MazeMinigame : BaseMinigame
 			GUI.DrawTexture(m_startObjPosRect, m_texMovingObject);
 			GUI.color = new Color(1f, 1f, 1f, Mathf.PingPong(m_fTime, 50f) / 50f);
 			GUI.Label(m_firstTileRect, "Put the mouse\n on the green\n square", m_hintsStyle);
-			if (m_startObjPosRect.Contains(new Vector3(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y, Input.mousePosition.z)))
+			if (m_startObjPosRect.Contains(new Vector3(Input.mousePosition.x, Screen.height - Input.mousePosition.y, Input.mousePosition.z)))
 			{
 				m_bOnMouse = true;
 				m_bWasOnMouse = true;
@@ -307,59 +307,58 @@ public class MazeMinigame : BaseMinigame
 
 	private List<MazeTile> Neighbours(int x, int y)
 	{
-		List<MazeTile> list = new List<MazeTile>();
+		List<MazeTile> neighbours = new List<MazeTile>();
 		if (x + 1 < m_iTilesNr + 1)
 		{
-			list.Add(GetTile(x + 1, y));
+			neighbours.Add(GetTile(x + 1, y));
 		}
 		else
 		{
-			list.Add(null);
+			neighbours.Add(null);
 		}
 		if (x - 1 > 0)
 		{
-			list.Add(GetTile(x - 1, y));
+			neighbours.Add(GetTile(x - 1, y));
 		}
 		else
 		{
-			list.Add(null);
+			neighbours.Add(null);
 		}
 		if (y + 1 < m_iTilesNr + 1)
 		{
-			list.Add(GetTile(x, y + 1));
+			neighbours.Add(GetTile(x, y + 1));
 		}
 		else
 		{
-			list.Add(null);
+			neighbours.Add(null);
 		}
 		if (y - 1 > 0)
 		{
-			list.Add(GetTile(x, y - 1));
+			neighbours.Add(GetTile(x, y - 1));
 		}
 		else
 		{
-			list.Add(null);
+			neighbours.Add(null);
 		}
-		return list;
+		return neighbours;
 	}
 
 	private bool IsOnWhite()
 	{
-		float num = 1f / (float)(m_iTilesNr + Screen.width / Screen.height) * (float)Screen.width / 10f;
-		bool flag = false;
-		bool flag2 = false;
-		int num2 = 0;
-		Vector3 vector = default(Vector3);
-		vector = Input.mousePosition;
-		vector.y = (float)Screen.height - vector.y;
+		float halfObjectSize = 1f / (m_iTilesNr + Screen.width / Screen.height) * Screen.width / 10f;
+		bool topLeftOnWhite = false;
+		bool bottomRightOnWhite = false;
+		int cornersOnWhite = 0;
+		Vector3 mousePosition = Input.mousePosition;
+		mousePosition.y = Screen.height - mousePosition.y;
 		for (int i = 1; i <= m_iTilesNr; i++)
 		{
 			for (int j = 1; j <= m_iTilesNr; j++)
 			{
-				if (GetTile(i, j).GetBackgroundRect().Contains(new Vector3(vector.x - num, vector.y - num, vector.y)) && GetTile(i, j).IsOnPath() && !flag)
+				if (GetTile(i, j).GetBackgroundRect().Contains(new Vector3(mousePosition.x - halfObjectSize, mousePosition.y - halfObjectSize, mousePosition.y)) && GetTile(i, j).IsOnPath() && !topLeftOnWhite)
 				{
-					num2++;
-					flag = true;
+					cornersOnWhite++;
+					topLeftOnWhite = true;
 				}
 			}
 		}
@@ -367,14 +366,14 @@ public class MazeMinigame : BaseMinigame
 		{
 			for (int l = 1; l <= m_iTilesNr; l++)
 			{
-				if (GetTile(k, l).GetBackgroundRect().Contains(new Vector3(vector.x + num, vector.y + num, vector.y)) && GetTile(k, l).IsOnPath() && !flag2)
+				if (GetTile(k, l).GetBackgroundRect().Contains(new Vector3(mousePosition.x + halfObjectSize, mousePosition.y + halfObjectSize, mousePosition.y)) && GetTile(k, l).IsOnPath() && !bottomRightOnWhite)
 				{
-					num2++;
-					flag2 = true;
+					cornersOnWhite++;
+					bottomRightOnWhite = true;
 				}
 			}
 		}
-		if (num2 == 2)
+		if (cornersOnWhite == 2)
 		{
 			return true;
 		}
