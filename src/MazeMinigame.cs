@@ -248,12 +248,12 @@ public class MazeMinigame : BaseMinigame
 			{
 				if (m_tileMatrix[i][j].IsOnPath())
 				{
-					GUI.color = new Color(1f, 1f, 1f, 1f);
+					GUI.color = Color.white;
 					GUI.DrawTexture(m_tileMatrix[i][j].GetBackgroundRect(), m_texBackgroundWhite);
 				}
 				else
 				{
-					GUI.color = new Color(1f, 1f, 1f, 1f);
+					GUI.color = Color.white;
 					GUI.DrawTexture(m_tileMatrix[i][j].GetBackgroundRect(), m_texBackgroundBlack);
 				}
 			}
@@ -262,13 +262,13 @@ public class MazeMinigame : BaseMinigame
 		{
 			GUI.color = new Color(1f, 1f, 1f, Mathf.PingPong(m_fTime, 50f) / 50f);
 			GUI.Label(m_lastTileRect, "Get here\nwithout\ntouching the\nblack squares", m_hintsStyle);
-			GUI.color = new Color(1f, 1f, 1f, 1f);
+			GUI.color = Color.white;
 			Rect position = new Rect(Input.mousePosition.x - objectSize / 2f, Screen.height - Input.mousePosition.y - objectSize / 2f, objectSize, objectSize);
 			GUI.DrawTexture(position, m_texMovingObject);
 		}
 		else if (!m_bWin && !m_bOnMouse)
 		{
-			GUI.color = new Color(1f, 1f, 1f, 1f);
+			GUI.color = Color.white;
 			GUI.DrawTexture(m_startObjPosRect, m_texMovingObject);
 			GUI.color = new Color(1f, 1f, 1f, Mathf.PingPong(m_fTime, 50f) / 50f);
 			GUI.Label(m_firstTileRect, "Put the mouse\n on the green\n square", m_hintsStyle);
@@ -280,7 +280,7 @@ public class MazeMinigame : BaseMinigame
 		}
 		if (m_bWin)
 		{
-			GUI.color = new Color(1f, 1f, 1f, 1f);
+			GUI.color = Color.white;
 			GUI.DrawTexture(m_finishObjPosRect, m_texMovingObject);
 			if (!m_bWinWasCalled)
 			{
@@ -290,12 +290,12 @@ public class MazeMinigame : BaseMinigame
 		}
 		if (m_fActualAttemptStartTimer + 160f >= m_fTime)
 		{
-			GUI.color = new Color(1f, 1f, 1f, 1f);
+			GUI.color = Color.white;
 			GUI.DrawTexture(m_centralPointRect, m_texBackgroundBlack);
 			GUI.color = new Color(1f, 1f, 1f, Mathf.PingPong(m_fTime, 50f) / 50f);
 			GUI.Label(m_centralPointRect, "You lost 1 life\nLeft Attempts: " + m_iAttemptsCount, m_hintsStyle);
 		}
-		GUI.color = new Color(1f, 1f, 1f, 1f);
+		GUI.color = Color.white;
 		GUI.Label(m_attemptsLeftRect, "Left Attempts: " + m_iAttemptsCount, m_leftAttemptsStyle);
 		GUI.Label(m_bottomTextRect, "Put the mouse on the green square and try to get to the end tile without touching the black squares", m_hintsStyle);
 	}
