@@ -17,7 +17,7 @@ public class MinigameManager : MonoBehaviour
 
         if (instance == null)
         {
-            instance = this as MinigameManager;
+            instance = this;
             DontDestroyOnLoad(this);
         }
         else
@@ -63,18 +63,18 @@ public class MinigameManager : MonoBehaviour
         xmlDoc.XmlResolver = null;
         xmlDoc.LoadXml(text.text);
 
-        foreach (XmlNode root in xmlDoc.ChildNodes[0].ChildNodes)
+        foreach (XmlNode minigameNode in xmlDoc.ChildNodes[0].ChildNodes)
         {
-            if (root.Name == "minigame")
+            if (minigameNode.Name == "minigame")
             {
                 BaseMinigame.MinigameData data = new BaseMinigame.MinigameData();
 
-                if (root.Attributes["ID"] != null) data.Id = root.Attributes["ID"].Value;
-                if (root.Attributes["CLASS"] != null) data.Class = root.Attributes["CLASS"].Value;
-                if (root.Attributes["DIFFICULTY"] != null) data.Difficulty = root.Attributes["DIFFICULTY"].Value;
-                if (root.Attributes["PARAM"] != null) data.Param = root.Attributes["PARAM"].Value;
-                if (root.Attributes["REWARD"] != null) data.Reward = root.Attributes["REWARD"].Value;
-                if (root.Attributes["REWARD_COUNT"] != null) data.Reward_Count = int.Parse(root.Attributes["REWARD_COUNT"].Value);
+                if (minigameNode.Attributes["ID"] != null) data.Id = minigameNode.Attributes["ID"].Value;
+                if (minigameNode.Attributes["CLASS"] != null) data.Class = minigameNode.Attributes["CLASS"].Value;
+                if (minigameNode.Attributes["DIFFICULTY"] != null) data.Difficulty = minigameNode.Attributes["DIFFICULTY"].Value;
+                if (minigameNode.Attributes["PARAM"] != null) data.Param = minigameNode.Attributes["PARAM"].Value;
+                if (minigameNode.Attributes["REWARD"] != null) data.Reward = minigameNode.Attributes["REWARD"].Value;
+                if (minigameNode.Attributes["REWARD_COUNT"] != null) data.Reward_Count = int.Parse(minigameNode.Attributes["REWARD_COUNT"].Value);
 
                 m_arrMinigames.Add(data.Id, data);
             }
