@@ -73,7 +73,7 @@ public class NavManager : MonoBehaviour {
   }
 
   private int LoadState(NavState parent, string[] lines, int index, int baseDegree) {
-    var named = false;
+    var stateRead = false;
     var name = string.Empty;
     var prefix = parent != null ? parent.Id : string.Empty;
     int degree = baseDegree;
@@ -87,7 +87,7 @@ public class NavManager : MonoBehaviour {
       bool opens = line.Contains("{");
       bool closes = line.Contains("}");
       degree += opens ? 1 : (closes ? -1 : 0);
-      if(!named && !opens && !closes) {
+      if(!stateRead && !opens && !closes) {
         name = line;
         m_arrStates.Add(prefix + name, new NavState());
         m_arrStates[prefix + name].Id = name;
@@ -95,11 +95,11 @@ public class NavManager : MonoBehaviour {
         if(parent != null) {
           parent.SubStates.Add(name, m_arrStates[prefix + name]);
         }
-        named = true;
+        stateRead = true;
         i++;
         continue;
       }
-      if(named && !opens && !closes) {
+      if(stateRead && !opens && !closes) {
         NavState state = m_arrStates[prefix + name];
         state.InnerText = state.InnerText + line + "\n";
         if(line.Contains("Event")) {
@@ -108,8 +108,8 @@ public class NavManager : MonoBehaviour {
           i = LoadState(m_arrStates[prefix + name], lines, i, degree);
           i--;
         }
-      } else if(named && closes && degree == baseDegree) {
-        named = false;
+      } else if(stateRead && closes && degree == baseDegree) {
+        stateRead = false;
         i++;
         break;
       }
@@ -120,9 +120,9 @@ public class NavManager : MonoBehaviour {
 
   private int LoadEvent(NavState state, string[] lines, int index, int baseDegree) {
     string firstLine = lines[index++].Trim();
-    string substring = firstLine.Split(new[] { '\"', '(', ')', ';' }, StringSplitOptions.RemoveEmptyEntries)[1];
-    NavEvent navEvent = new NavEvent(substring, null);
-    if(substring == "on_enter")
+    string eventId = firstLine.Split(new[] { '\"', '(', ')', ';' }, StringSplitOptions.RemoveEmptyEntries)[1];
+    NavEvent navEvent = new NavEvent(eventId, null);
+    if(eventId == "on_enter")
       state.OnEnter = navEvent;
     state.Events.Add(navEvent);
     int degree = baseDegree;
