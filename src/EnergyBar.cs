@@ -14,7 +14,7 @@ public class EnergyBar : MonoBehaviour
 
     public void Awake()
     {
-        DebugManager.Print("HealthBar::Awake()");
+        DebugManager.Print("EnergyBar::Awake()");
 
         m_background = new GameObject().AddComponent<SpriteRenderer>();
         m_foreground = new GameObject().AddComponent<SpriteRenderer>();

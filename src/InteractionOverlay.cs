@@ -114,11 +114,11 @@ public class InteractionOverlay : BaseOverlay
 	//--------------------
 	public void Awake()
 	{
-		DebugManager.Print("CreditsOverlay::Awake()");	
+		DebugManager.Print("InteractionOverlay::Awake()");	
 	}
 	public void Start()
 	{
-		DebugManager.Print("CreditsOverlay::Start()");
+		DebugManager.Print("InteractionOverlay::Start()");
 		SetVisible(false);
 
 		m_titleStyle = new GUIStyle();

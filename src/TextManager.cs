@@ -96,7 +96,7 @@ public class TextManager : MonoBehaviour
 
     public void Awake()
     {
-        DebugManager.Print("ScreenManager::Awake()", instance);
+        DebugManager.Print("TextManager::Awake()", instance);
 
         if (instance == null)
             instance = this;
@@ -170,7 +170,7 @@ public class TextManager : MonoBehaviour
 
     public static void SetTextColor(Color color)
     {
-        DebugManager.Print("TextManager::ResizeText()", color);
+        DebugManager.Print("TextManager::SetTextColor()", color);
 
         GUIText[] arrGUITexts = (GUIText[])FindObjectsOfType(typeof(GUIText));
         foreach (GUIText guiText in arrGUITexts)
