@@ -15,7 +15,7 @@ public class SettingsManager : MonoBehaviour {
 	}
 
 	void Awake() {
-		DebugManager.Print ("PlayerIoManager::Awake()");
+		DebugManager.Print ("SettingsManager::Awake()");
 		if (instance == null) {			
 			instance = this;			
 		} else {					

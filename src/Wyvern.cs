@@ -76,7 +76,7 @@ public class Wyvern : MonoBehaviour
 
     private string GenerateRequest()
     {
-        DebugManager.Print("IntroScript::GenerateRequest " + "https://game-config.example/config/pathfinder/config.xml");
+        DebugManager.Print("Wyvern::GenerateRequest " + "https://game-config.example/config/pathfinder/config.xml");
         string req = "https://game-config.example/config/pathfinder/config.xml";
         req += "?total_score=" + StorageManager.GetInt("TOTAL_SCORE", 0);
         req += "&max_score=" + StorageManager.GetInt("MAX_SCORE", 0);
@@ -223,7 +223,7 @@ public class Wyvern : MonoBehaviour
 
     private void ProcessVariable(XmlNode childNode)
     {
-        DebugManager.Print("Wyvern::ProcessScenario()", childNode.Name);
+        DebugManager.Print("Wyvern::ProcessVariable()", childNode.Name);
         if (m_currentBuild != BuildType.ANYTHING && m_currentBuild != DEVICE_BUILD)
             return;
 
