@@ -22,7 +22,7 @@ public class CharacterManager : MonoBehaviour
 	// Awake is called when the script instance is being loaded.
 	public void Awake()
 	{
-		DebugManager.Print("ChallengeManager::Awake()");
+		DebugManager.Print("CharacterManager::Awake()");
 
 		if (instance != null) {
 			DestroyImmediate(this);

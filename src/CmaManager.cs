@@ -40,7 +40,7 @@ public class CmaManager : MonoBehaviour {
  	}
 
   public CmaStateMachine GetStateMachine(string path, BaseCharacter character) {
-    DebugManager.Print("CmaManager::Awake() " + path);
+    DebugManager.Print("CmaManager::GetStateMachine() " + path);
     CmaStateMachine cma = new CmaStateMachine(m_arrTemplates[path], character);
     m_arrStateMachines.Add(cma);
     return cma;
