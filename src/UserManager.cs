@@ -221,7 +221,7 @@ public class UserManager : MonoBehaviour
             if (root != null)
             {
                 int receiveCoins = root["pending_coins"].AsInt;
-                DebugManager.Print("UserManager::RetrieveCoinsCoroutine()", "RECEIVED", receiveCoins);
+                DebugManager.Print("UserManager::RetrieveCoinsCallback()", "RECEIVED", receiveCoins);
                 if (receiveCoins > 0)
                     AddCoins(receiveCoins);
             }
