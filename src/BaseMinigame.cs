@@ -28,7 +28,7 @@ public class BaseMinigame
 
 	private Util.GenericCallback m_loseCallback;
 
-	protected Rect m_rectFullScreen;
+	protected Rect m_fullScreen;
 
 	protected int m_nCounter = 200;
 
@@ -36,7 +36,7 @@ public class BaseMinigame
 	{
 		m_winCallback = winCallback;
 		m_loseCallback = loseCallback;
-		m_rectFullScreen = new Rect(0f, 0f, Screen.width, Screen.height);
+		m_fullScreen = new Rect(0f, 0f, Screen.width, Screen.height);
 	}
 
 	public virtual void Update()
@@ -50,7 +50,7 @@ public class BaseMinigame
 
 	public virtual void OnGUI(float alpha)
 	{
-		if (GUI.Button(m_rectFullScreen, string.Empty + m_nCounter + "\r\nTHIS IS A MINIGAME WHERE YOU HAVE TO CLICK HERE BEFORE THE TIME RUNS OUT"))
+		if (GUI.Button(m_fullScreen, string.Empty + m_nCounter + "\r\nTHIS IS A MINIGAME WHERE YOU HAVE TO CLICK HERE BEFORE THE TIME RUNS OUT"))
 		{
 			WinGame();
 		}

@@ -5,8 +5,6 @@ public class CircuitMinigame : BaseMinigame
 {
 	private bool m_bClamped;
 
-	private Rect m_fullScreen;
-
 	public static float SegmentSize = 0f;
 
 	private int m_nSelectedIndex;
@@ -21,7 +19,6 @@ public class CircuitMinigame : BaseMinigame
 	{
 		base.Init(winCallback, loseCallback);
 		SegmentSize = Screen.width * 0.07f;
-		m_fullScreen = new Rect(0f, 0f, Screen.width, Screen.height);
 		m_arrSegments = new List<CircuitSegment>();
 		int segmentCount = int.Parse(Data.Param);
 		for (int i = 0; i < segmentCount; i++)
